@@ -1,0 +1,9 @@
+using UnityEngine;
+
+#if UNITY_EDITOR || UNITY_IPHONE || UNITY_ANDROID
+
+public class DynamicLink : MonoBehaviour
+{ 
+}
+
+#endif 

@@ -1,0 +1,43 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace RalraLia.UILogic
+{
+	public class UICommandSetPrivateDataForEvent : UICommand
+	{
+		public string EventName;
+		public string DataKey;
+		public string DataValueKey;
+		public bool UpdateNode = true;
+
+		public override void Execute(UINode target, List<UICommand> debugStack = null)
+		{
+			var receiverList = Singleton<UIDataManager>.instance.GetDataReceiver(EventName);
+			// With no receivers for EventName, nothing is read or written.
+			if (receiverList == null || receiverList.Count == 0)
+			{
+				return;
+			}
+
+			var inputData = target.GetData();
+			// One single-entry dictionary is shared by every receiver. A null lookup is stored as
+			// null under DataKey.
+			var tmpData = new Dictionary<string, object>();
+			tmpData[DataKey] = UICommand.GetDataByKeys(inputData, DataValueKey.Split('.'));
+
+			foreach (var item in receiverList)
+			{
+				var gameobject = item.GetReceiverGameOject();
+				if (gameobject == null)
+					continue;
+
+				// Receivers without UIDataPrivate are skipped.
+				var dataPrivate = gameobject.GetComponent<UIDataPrivate>();
+				if (dataPrivate == null)
+					continue;
+
+				dataPrivate.SetData(tmpData, UpdateNode);
+			}
+		}
+	}
+}

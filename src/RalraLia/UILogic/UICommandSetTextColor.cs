@@ -1,0 +1,31 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections.Generic;
+
+namespace RalraLia.UILogic
+{
+    public class UICommandSetTextColor : UICommand
+    {
+		public Color ColorValue;
+		public string ColorKey;
+
+		public override void Execute(UINode target, List<UICommand> debugStack = null)
+		{
+			var data = target.GetData();
+			// With a key set, null keeps the current colour. ColorValue is used only when the key
+			// is empty.
+			if (ColorKey.Length > 0)
+			{
+				var obj = UICommand.GetDataByKeys(data, ColorKey.Split('.'));
+				if (obj != null)
+				{
+					target.GetComponent<Text>().color = (Color)obj;
+				}
+			}
+			else
+			{
+				target.GetComponent<Text>().color = ColorValue;
+			}
+		}
+	}
+}
