@@ -7,6 +7,8 @@ using System;
 using System.Collections;
  
 using RalraLia;
+using TormeRix.Config;
+using TormeRix.Manager;
 
 namespace TormeRix 
 { 

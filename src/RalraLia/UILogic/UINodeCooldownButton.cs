@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using RalraLia.CustomDelegate;
+using static RalraLia.CustomDelegate;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;

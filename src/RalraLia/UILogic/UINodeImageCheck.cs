@@ -38,7 +38,7 @@ namespace RalraLia.UILogic
                 return;
             }
             Dictionary<string, object> data = GetData();
-            object obj = GetDataByKeys(data, ValueKey.Split('.'));
+            object obj = UICommand.GetDataByKeys(data, ValueKey.Split('.'));
             if (obj == null)
             {
                 return;

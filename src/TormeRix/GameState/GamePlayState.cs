@@ -51,6 +51,7 @@ namespace TormeRix.GameState
             Singleton<AchievementManager>.instance.RegisterSaveData();
             SingletonMono<SettingManager>.instance.RegisterSaveData();
             Singleton<DailyRewardManager>.instance.RegisterSaveData();
+            SingletonMono<QuestManager>.instance.RegisterSaveData();
 
             // Must come after all registrations and before the managers' Init, which reads the
             // loaded state.
@@ -68,6 +69,7 @@ namespace TormeRix.GameState
             Singleton<HeroesManager>.instance.Init();
 
             SingletonMono<CasinoManager>.instance.Init();
+            SingletonMono<QuestManager>.instance.Init();
 
             // Load Stage
             SingletonMono<GameDataManager>.instance.AddGold(0); 
@@ -102,6 +104,7 @@ namespace TormeRix.GameState
             
             // Run stages
             Singleton<StagesManager>.instance.Update(Time.deltaTime);
+            SingletonMono<QuestManager>.instance.CustomUpdate();
         }
 
         /// <summary>

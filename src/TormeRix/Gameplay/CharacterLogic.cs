@@ -82,30 +82,31 @@ namespace TormeRix.Gameplay
             return damage;
         }
 
-		public Action<Damage> OnApplyDamageEvent { get; set; }
+		public delegate void RefAction<T>(ref T value);
+		public RefAction<Damage> OnApplyDamageEvent { get; set; }
 
-		public Action<Damage> OnBuffAttackEvent { get; set; }
-		public Action<Damage> OnBuffSplashEvent { get; set; }
-		public static Action<Damage> OnBuffAllAttackEvent { get; set; }
+		public RefAction<Damage> OnBuffAttackEvent { get; set; }
+		public RefAction<Damage> OnBuffSplashEvent { get; set; }
+		public static RefAction<Damage> OnBuffAllAttackEvent { get; set; }
 
-		public Action<float> OnBuffCritRateEvent { get; set; }
-		public static Action<float> OnBuffAllCritRateEvent { get; set; }
+		public RefAction<float> OnBuffCritRateEvent { get; set; }
+		public static RefAction<float> OnBuffAllCritRateEvent { get; set; }
 
-		public Action<float> OnBuffCritDamEvent { get; set; }
-		public static Action<float> OnBuffAllCritDamEvent { get; set; }
+		public RefAction<float> OnBuffCritDamEvent { get; set; }
+		public static RefAction<float> OnBuffAllCritDamEvent { get; set; }
 
-		public Action<float> OnBuffSkillTimeEvent { get; set; }
+		public RefAction<float> OnBuffSkillTimeEvent { get; set; }
 
-		public Action<float> OnBuffSpeedEvent { get; set; }
-		public static Action<float> OnBuffAllSpeedEvent { get; set; }
+		public RefAction<float> OnBuffSpeedEvent { get; set; }
+		public static RefAction<float> OnBuffAllSpeedEvent { get; set; }
 
-		public Action<float> OnBuffHPEvent { get; set; }
+		public RefAction<float> OnBuffHPEvent { get; set; }
 
-        public static Action<float> OnBuffEnemyGoldEvent { get; set; }
-        public static Action<float> OnBuffBossGoldEvent { get; set; }
-        public static Action<int> OnBuffDiamondDropRateEvent { get; set; }
+        public static RefAction<float> OnBuffEnemyGoldEvent { get; set; }
+        public static RefAction<float> OnBuffBossGoldEvent { get; set; }
+        public static RefAction<int> OnBuffDiamondDropRateEvent { get; set; }
 
-        public Action<float> OnBuffSkillDamAttackEvent { get; set; }
+        public RefAction<float> OnBuffSkillDamAttackEvent { get; set; }
 
 		public static float GetElementAttackPower( eCharacterElement from , eCharacterElement to )
         {
@@ -210,6 +211,7 @@ namespace TormeRix.Gameplay
         {
             if(mCharacterInfo.EvolutionLevelInfos != null && mCharacterInfo.EvolutionLevelInfos.Count >0 )
             {
+                if(mPassiveSkills != null) foreach (var p in mPassiveSkills) p.DeActiveSkill();
                 mPassiveSkills = null;
                 if(mCharacterInfo.EvolutionLevelInfos[0].PassiveSkills != null)
                 {

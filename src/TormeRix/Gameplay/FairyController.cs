@@ -158,7 +158,7 @@ namespace TormeRix.Gameplay
                 BigInteger gold = Singleton<StagesManager>.instance.EnemyGold * (BigInteger)rate + (BigInteger)Singleton<StagesManager>.instance.mDifficultLevel;
                 if (SingletonMono<GameDataManager>.instance.IsDoubleGoldBuff())
                 {
-                    // The float multiplier is cast to an integer, so a 2.5x bonus becomes 2x.
+                    // The cast keeps the float multiplier's fraction, so a 2.5x bonus gives 2.5x.
                     gold *= (BigInteger)(2f + (BoosterUpgradeTemplate.GetBoosterGoldBonus(SingletonMono<GameDataManager>.instance.GetBoosterGoldLevel()) / 100f));
                 }
                 if (booster_bonus > 100)

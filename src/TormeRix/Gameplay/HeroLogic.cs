@@ -148,6 +148,8 @@ namespace TormeRix.Gameplay
             get; set;
         }
 
+		public new HeroStat CharacterStat { get { return mCharacterStat as HeroStat; } }
+
 		public void UpdateUIHeroInfo()
         {
 			if (OnHeroUpdate != null)

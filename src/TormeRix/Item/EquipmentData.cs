@@ -18,7 +18,7 @@ namespace TormeRix.Item
         /// <summary>
         /// Equip equipment to hero.
         /// </summary>
-        public void Equip(object[] args)
+        public void Equip(object[] args = null)
         {
             SingletonMono<InventoryManager>.instance.EquipItem(this);
         }
@@ -27,7 +27,7 @@ namespace TormeRix.Item
         /// Discard the equipment.
         /// </summary>
         /// <param name="args"></param>
-        public void Discard(object[] args)
+        public void Discard(object[] args = null)
         {
             SingletonMono<InventoryManager>.instance.DiscardItem(this);
         }
@@ -35,7 +35,7 @@ namespace TormeRix.Item
         /// <summary>
         /// Mark that item is viewed.
         /// </summary>
-        public void View(object[] args)
+        public void View(object[] args = null)
         {
             // Notifies the managers only on the first view, so repeat views cause no update.
             if (IsViewed == false)

@@ -27,6 +27,14 @@ namespace TormeRix.Manager
 
         }
 
+        /// <summary>
+        /// Achievement ids by name; the other ids are written as literals by their callers.
+        /// </summary>
+        public static class AchievementTag
+        {
+            public const int OPEN_CHEST = 4;
+        }
+
         AchievementDictionary mData;
 
         List<AchievementInfo> mInfos;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using RalraLia;
 using System;
-using TormeRix.EventTracking;
 
 namespace TormeRix.Manager
 {

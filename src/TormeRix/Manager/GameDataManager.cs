@@ -7,7 +7,7 @@ using DateTime = System.DateTime;
 using Random = UnityEngine.Random;
 using TormeRix.Config;
 
-using BundleItemData = GameData.BundleItemData;
+using BundleItemData = TormeRix.Manager.BundleItemData;
 using TormeRix.Gameplay;
 using TormeRix.UI;
 
@@ -1316,7 +1316,7 @@ namespace TormeRix.Manager
             }
         }
 
-        public GameData.BundleItemData BundleGetData(string packname)
+        public BundleItemData BundleGetData(string packname)
         {
             if (string.IsNullOrEmpty(packname))
             {
@@ -1325,7 +1325,7 @@ namespace TormeRix.Manager
             // Looking up an unknown pack name adds a default entry to the save data.
             if (!mData.BundleData.ContainsKey(packname))
             {
-                mData.BundleData[packname] = new GameData.BundleItemData();
+                mData.BundleData[packname] = new BundleItemData();
             }
             return mData.BundleData[packname];
         }

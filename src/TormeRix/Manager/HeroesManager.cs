@@ -125,7 +125,7 @@ namespace TormeRix.Manager
                 {
                     if (heroData.HeroID == (int)SpecialHeroes.Barbaros && Singleton<StagesManager>.instance.GetCurrentLevel() >= 7)
                     {
-                        BundleInfo bi = PopupAllShop_PackageTab.GetBundlePack("miletia.grimm.beast_evolution");
+                        BundleInfo bi = PopupAllShop_PackageTab.GetBundlePack("idlegames.grimm.beast_evolution");
                         SingletonMono<GameDataManager>.instance.BundleSetAvailable(bi.PackName, false);
                     }
                     else if (heroData.HeroID == (int)SpecialHeroes.Mermaid)
@@ -159,7 +159,7 @@ namespace TormeRix.Manager
                     if (heroData.HeroID == (int)SpecialHeroes.Barbaros)
                     {
                         SingletonMono<GameDataManager>.instance.BundleSetAvailable("legacygrimm.grimm.beast_ultimate", false);
-                        SingletonMono<GameDataManager>.instance.BundleForceExpire("miletia.grimm.beast_evolution");
+                        SingletonMono<GameDataManager>.instance.BundleForceExpire("idlegames.grimm.beast_evolution");
 
                     }
                     else if (heroData.HeroID == (int)SpecialHeroes.Mermaid)
@@ -287,7 +287,7 @@ namespace TormeRix.Manager
             return mHeroes.ContainsKey(heroID);
         }
 
-        public void SetLeaderHero(object[] agrs)
+        public void SetLeaderHero(params object[] agrs)
         {
             int newLeaderHeroID = (int)agrs[1];
 
@@ -365,7 +365,7 @@ namespace TormeRix.Manager
 
                     if (heroLogic.CharacterInfo.id == (int)SpecialHeroes.Barbaros)
                     {
-                        BundleInfo bi = PopupAllShop_PackageTab.GetBundlePack("miletia.grimm.beast_evolution");
+                        BundleInfo bi = PopupAllShop_PackageTab.GetBundlePack("idlegames.grimm.beast_evolution");
                         SingletonMono<GameDataManager>.instance.BundleSetAvailable(bi.PackName, false);
                     }
                     else if (heroLogic.CharacterInfo.id == (int)SpecialHeroes.Mermaid)
@@ -438,7 +438,7 @@ namespace TormeRix.Manager
             }
         }
 
-        public CharacterLogic GetEnemyTarget(bool withoutLeader)
+        public CharacterLogic GetEnemyTarget(bool withoutLeader = false)
         {
             List<HeroLogic> candidate = new List<HeroLogic>();
 

@@ -39,7 +39,7 @@ namespace TormeRix.Manager
 
         public static string GetHost()
         {
-            return HOST;
+            return Environment.GetEnvironmentVariable("GAME_SERVER_HOST") ?? HOST;
         }
 
         void Awake()

@@ -42,7 +42,7 @@ namespace TormeRix.Manager {
         /// Comparing only the day of year still spots a new day across a year change, but one year
         /// apart on the same day would match.
         /// </summary>
-        void CustomUpdate()
+        public void CustomUpdate()
         {
             DateTime time = Utility.GetCurrentTime();
             if (mData.mDailyQuestTime != time.DayOfYear)

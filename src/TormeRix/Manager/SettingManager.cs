@@ -84,29 +84,29 @@ namespace TormeRix.Manager
 			set { mData.RateGame = true; }
 		}
 
-		public void ChangeSFXStatus(object[] args)
+		public void ChangeSFXStatus(params object[] args)
 		{
 			mData.SFX = !mData.SFX;
 			SingletonMono<SoundManager>.instance.SetSFXState(mData.SFX);
 		}
 
-		public void ChangeMusicStatus(object[] args)
+		public void ChangeMusicStatus(params object[] args)
 		{
 			mData.Music = !mData.Music;
 			SoundManager.instance.SetMusicState(mData.Music);
 		}
 
-		public void GoToFacebookPage(object[] args)
+		public void GoToFacebookPage(params object[] args)
 		{
             Application.OpenURL("https://www.facebook.com/ExampleGamePage/");
 		}
 
-		public void SendFeedbackMail(object[] args)
+		public void SendFeedbackMail(params object[] args)
 		{
 			PopupRating.OpenMailToFeedback();
 		}
 
-		public void ClearData(object[] args)
+		public void ClearData(params object[] args)
 		{
 			PopupBase popup = SingletonMono<PopUpManager>.instance.PushPopup("PopupYesNo", null);
 			((PopupYesNo)popup).Init("Are you sure you want to reset save game?\nGame will exist after confirm.", ClearDataConfirm);

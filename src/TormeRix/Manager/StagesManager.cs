@@ -284,11 +284,11 @@ namespace TormeRix.Manager
             FairyPrefab = ResourceManager.Load<GameObject>("Assets/Resources_Asset/Common/Prefabs/Fairy.prefab");
 
             if (GetCurrentLevel() >= 25) {
-              SingletonMono<GameDataManager>.instance.BundleSetAvailable("bravevel.grimm.finger_pack", false);
+              SingletonMono<GameDataManager>.instance.BundleSetAvailable("legacygrimm.grimm.finger_pack", false);
             }
 
             if (GetCurrentLevel() >= 35) {
-              SingletonMono<GameDataManager>.instance.BundleSetAvailable("bravevel.grimm.golden_pack", false);
+              SingletonMono<GameDataManager>.instance.BundleSetAvailable("legacygrimm.grimm.golden_pack", false);
             }
 
             AchievementManager.instance.AchievementSet( 2 , GetCurrentLevel());
@@ -421,7 +421,7 @@ namespace TormeRix.Manager
                                     },
                                     () => {
                                         if (GameDataManager.CheckNoelEventAvailable())
-                                            SingletonMono<GameDataManager>.instance.BundleCheckDaily("bravevel.grimm.noel_pack");
+                                            SingletonMono<GameDataManager>.instance.BundleCheckDaily("legacygrimm.grimm.noel_pack");
                                     }
                                     );
                         }
@@ -449,7 +449,7 @@ namespace TormeRix.Manager
                             SingletonMono<TutorialManager>.instance.TriggerTutorial(TutorialManager.T10_UPGRADE_SUCCESS_RATE, 
                                 () => { SingletonMono<PopUpManager>.instance.PushPopup("PopupHeroInfo");
                                     var hero = Singleton<HeroesManager>.instance.GetHero(0);
-                                    var price = hero.CharacterStat.GetCurrentSkillPrice();
+                                    var price = (hero.CharacterStat as HeroStat).GetCurrentSkillPrice();
                                     // This grants just enough gold to afford hero 0's skill price.
                                     // For example, with a price of 500 and 320 gold held, 180 is
                                     // added.
@@ -466,19 +466,19 @@ namespace TormeRix.Manager
                         if (!SingletonMono<TutorialManager>.instance.IsCompleteTutorial(TutorialManager.T15_GET_FINGERPACK) && GetCurrentLevel() >= 21)
                         {
                           SingletonMono<TutorialManager>.instance.TriggerTutorial(TutorialManager.T15_GET_FINGERPACK);
-                          SingletonMono<GameDataManager>.instance.BundleSetAvailable("bravevel.grimm.finger_pack", false);
+                          SingletonMono<GameDataManager>.instance.BundleSetAvailable("legacygrimm.grimm.finger_pack", false);
                         }
 
                         if (!SingletonMono<TutorialManager>.instance.IsCompleteTutorial(TutorialManager.T16_GET_GOLDENPACK) && GetCurrentLevel() >= 41)
                       {
                           SingletonMono<TutorialManager>.instance.TriggerTutorial(TutorialManager.T16_GET_GOLDENPACK);
-                          SingletonMono<GameDataManager>.instance.BundleSetAvailable("bravevel.grimm.golden_pack", false);
+                          SingletonMono<GameDataManager>.instance.BundleSetAvailable("legacygrimm.grimm.golden_pack", false);
                       }
 
                       // The check runs on every Update while the level is 25, so the bundle is
                       // marked every frame, not just once.
                       if (GetCurrentLevel() == 25) {
-                        var bundleinfo = PopupAllShop_PackageTab.GetBundlePack("miletia.grimm.beast_evolution");
+                        var bundleinfo = PopupAllShop_PackageTab.GetBundlePack("idlegames.grimm.beast_evolution");
                         SingletonMono<GameDataManager>.instance.BundleSetAvailable(bundleinfo.PackName, false);
                       }
 
@@ -604,8 +604,8 @@ namespace TormeRix.Manager
                                 // which is how a boss fight is retried after Fight Boss.
                                 SingletonMono<SoundManager>.instance.PlayMusic(
                                     mCurrentMode.Data.Wave == GetBossWaveId() && !mRandomWave
-                                    ? SoundManager.SOUND_MUSIC.GAMEPLAY_BOSS
-                                    : SoundManager.SOUND_MUSIC.GAMEPLAY_NORMAL
+                                    ? SoundManager.SOUND_MUSIC.BOSS
+                                    : SoundManager.SOUND_MUSIC.NORMAL
                                 );
 
                                 SpawnNextWave();
@@ -864,7 +864,7 @@ namespace TormeRix.Manager
             Singleton<WavesManager>.instance.SpawnMirrorHero();
         }
 
-        public void OnLeaveBossButton(object[] args)
+        public void OnLeaveBossButton(params object[] args)
         {
             UIBossWarning.instance.ShowWarning(false,null);
             // If the boss is already dead, leaving the boss does nothing, and the failed attempt
@@ -897,7 +897,7 @@ namespace TormeRix.Manager
             SingletonMono<TrackingManager>.instance.TrackEvent(TrackType.FAIL_MAP.ToString(), data);
         }
 
-        public void OnFightBossButton(object[] args)
+        public void OnFightBossButton(params object[] args)
         {
             // This clears random mode and forces a wave end, so that the next Update respawns the
             // current wave with the boss fight forced.

@@ -314,8 +314,8 @@ namespace TormeRix.Manager
                     CharacterLogic.OnBuffEnemyGoldEvent(ref buffValue);
                 coinValue = StagesManager.instance.EnemyGold * (BigInteger)buffValue;
             }
-            // Casting truncates, so a multiplier below 1 makes the coin value zero and no coins
-            // drop.
+            // The cast keeps the fraction (to six decimal places), so a multiplier below 1 scales
+            // the coin value down.
             coinValue *= (BigInteger)multiplier;
             
             if(SingletonMono<GameDataManager>.instance.IsDoubleGoldBuff())

@@ -1,7 +1,7 @@
 using System;
 using RalraLia;
 using DG.Tweening;
-using TormeRix.GamePlay;
+using TormeRix.Gameplay;
 using TormeRix.Gameplay;
 using TormeRix.Manager;
 using TormeRix.TL;

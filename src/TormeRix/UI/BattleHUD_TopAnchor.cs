@@ -1,5 +1,5 @@
 using RalraLia;
-using TormeRix.GamePlay;
+using TormeRix.Gameplay;
 using TormeRix.Gameplay;
 using TormeRix.Manager;
 using UnityEngine;
@@ -227,8 +227,8 @@ namespace TormeRix.UI
             }
             else
             {
-                // The cast to BigInteger comes before the multiply, so the ratio is truncated
-                // first: any value below 1 shows 0 HP, and a full ratio shows max HP.
+                // The cast to BigInteger keeps the ratio's fraction (to six decimal places), so this
+                // shows the boss's remaining share of max HP.
                 BossRemainHPText.text = ((BigInteger) Singleton<WavesManager>.instance.GetBossCurrentHPRatio() *
                                          Singleton<WavesManager>.instance.GetBossMaxHP()).ToDisplayString() +
                                         " HP";

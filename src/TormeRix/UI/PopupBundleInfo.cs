@@ -176,7 +176,7 @@ namespace TormeRix.UI
 
                             case eItemType.AutoPermanent:
                             case eItemType.DoublePermanent:
-                                SingletonMono<GameDataManager>.instance.EarnReward(info.PackageID, 1);
+                                SingletonMono<GameDataManager>.instance.EarnReward(info.PackName, 1);
                                 break;
 
                             case eItemType.Chest0:

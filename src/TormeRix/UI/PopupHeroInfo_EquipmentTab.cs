@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using RalraLia;
 using TormeRix.Config;
+using TormeRix.Gameplay;
 using TormeRix.Item;
 using TormeRix.Manager;
 using UnityEngine;

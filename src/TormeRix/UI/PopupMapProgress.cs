@@ -154,7 +154,7 @@ namespace TormeRix.UI
         /// Walks the cleared chapters in order. It stops at the first chapter that is not yet
         /// complete, so the config must be sorted by stage.
         /// </summary>
-        public static void TryEarnReward(bool hasPopup)
+        public static void TryEarnReward(bool hasPopup = true)
         {
             int curLevel = Singleton<StagesManager>.instance.GetCurrentLevel();
             var rewardList = Singleton<ConfigManager>.instance.mConfigChapterReward.GetConfigList();

@@ -17,7 +17,7 @@ namespace TormeRix.UI
         public delegate void voidBoolFunction(bool result);
 
         voidBoolFunction mCallback;
-        public void Init(string text, voidBoolFunction callback)
+        public void Init(string text, voidBoolFunction callback = null)
         {
             mText.text = text;
             mCallback = callback;

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace RalraLia
+{
+    /// <summary>
+    /// Base of the full-screen menus that MenuManager creates.
+    /// </summary>
+    public class BaseMenu : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace TormeRix.Config
+{
+    public enum eAchievementRewardType
+    {
+        Diamond,
+        WoodenChest,
+        RareChest,
+        CritDmgBuff,
+        DamageBuff
+    }
+}

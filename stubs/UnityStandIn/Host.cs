@@ -1,0 +1,84 @@
+// The host of the plain Unity stand-in: it plays Unity's part for play/ and the tests. It registers scenes by
+// build index, runs frames of 1/30 s, queues touches, and sends the application messages.
+// Frame order: queued input, pending async scene loads, Start (for components not started yet), Update,
+// coroutines, the Tick event, LateUpdate, WaitForEndOfFrame coroutines, then the Destroys of the frame.
+// An exception thrown by a message or a coroutine is logged to standard error and the frame goes on.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace UnityStandIn
+{
+	public static class Host
+	{
+		const float FrameTime = 1f / 30f;
+
+		public static event Action Tick;
+
+		// null until set: Application.persistentDataPath then answers the PersistentData folder beside the assembly
+		public static string PersistentDataPath { get; set; }
+		public static string AssetsRoot { get; set; } = Path.Combine(AppContext.BaseDirectory, "Assets");
+
+		public static void RegisterScene(int buildIndex, Action build) { SceneManager.sBuilders[buildIndex] = build; }
+
+		public static void Frame()
+		{
+			Time.Advance(FrameTime);
+			Input.BeginFrame();
+			Guard(SceneManager.ProcessPending);
+			Engine.StartPass();
+			Engine.UpdatePass("Update");
+			Coroutines.StepAll(false);
+			if (Tick != null)
+			{
+				foreach (Action a in Tick.GetInvocationList()) Guard(a);
+			}
+			Engine.UpdatePass("LateUpdate");
+			Coroutines.StepAll(true);
+			Engine.ProcessDestroys();
+		}
+
+		static void Guard(Action a)
+		{
+			try { a(); }
+			catch (Exception e) { Debug.LogException(e); }
+		}
+
+		public static void Run(float seconds)
+		{
+			int frames = (int)Math.Ceiling(seconds / FrameTime - 0.001);
+			for (int i = 0; i < frames; i++) Frame();
+		}
+
+		public static void QueueTouch(Vector2 screenPoint) { Input.Queue(screenPoint); }
+
+		public static void Quit() { Engine.Broadcast("OnApplicationQuit", null); }
+
+		public static void Pause(bool paused)
+		{
+			Engine.Broadcast("OnApplicationFocus", !paused);
+			Engine.Broadcast("OnApplicationPause", paused);
+		}
+
+		public static void Reset()
+		{
+			Engine.Clear();
+			Coroutines.Clear();
+			SceneManager.Reset();
+			AssetStore.Clear();
+			Input.Reset();
+			PlayerPrefs.Reset();
+			Time.Reset();
+		}
+
+		public static List<GameObject> AllObjects()
+		{
+			List<GameObject> list = new List<GameObject>();
+			foreach (GameObject go in Engine.sObjects)
+				if (!go.mDestroyed) list.Add(go);
+			return list;
+		}
+	}
+}
