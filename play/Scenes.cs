@@ -27,6 +27,8 @@ namespace Play
 				GameObject camera = Spawn("Main Camera", typeof(Camera), typeof(CameraScale));
 				camera.tag = "MainCamera";
 				Spawn("EventSystem", typeof(EventSystem));
+				// The parent that InventoryManager.Init puts itself under.
+				Spawn("Manager");
 				Spawn("UIManager", typeof(RalraLia.UIManager));
 				Spawn("PopUpManager", typeof(RalraLia.PopUpManager));
 				Spawn("SoundManager", typeof(RalraLia.SoundManager));

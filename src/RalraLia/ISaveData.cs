@@ -1,6 +1,6 @@
 namespace RalraLia
 {
-	// Data that SaveGameManager keeps: GetData gives the object to write, SetData gets its JSON back (null when none).
+	// Data that SaveGameManager keeps: GetData gives the object to write, SetData gets its JSON back (an empty string when none).
 	public interface ISaveData
 	{
 		object GetData();

@@ -34,7 +34,8 @@ namespace RalraLia
 		}
 
 		/// <summary>
-		/// Hands every registered object its saved JSON, or null when the file or its key is absent.
+		/// Hands every registered object its saved JSON, or an empty string when the file or its key
+		/// is absent (the managers test for string.Empty to start afresh).
 		/// </summary>
 		public void Load()
 		{
@@ -115,7 +116,7 @@ namespace RalraLia
 				string json;
 				if (loaded == null || !loaded.TryGetValue(pair.Key, out json))
 				{
-					json = null;
+					json = string.Empty;
 				}
 				pair.Value.SetData(json);
 			}

@@ -160,6 +160,9 @@ namespace Spine.Unity
 
 		void Awake()
 		{
+			// the real component requires a mesh filter and a renderer on its object
+			if (GetComponent<MeshFilter>() == null) gameObject.AddComponent<MeshFilter>();
+			if (GetComponent<MeshRenderer>() == null) gameObject.AddComponent<MeshRenderer>();
 			Initialize(false);
 		}
 

@@ -13,7 +13,6 @@ namespace UnityEngine
 		internal bool mActiveSelf = true;
 		internal bool mTemplate;      // a prefab template: not in the scene, gets no messages
 		internal bool mDontDestroy;
-		internal bool mDestroyPending;
 
 		public GameObject() : this("New Game Object") { }
 

@@ -2,7 +2,7 @@
 // scale and the parent/child links; world values are computed through the parents.
 // Rule for RectTransform: an object has one when its prefab node says "rect": true, when its parent had one at the
 // time it was created (prefab children, placeholders), when it is the placeholder for a RectTransform field, or
-// when a component from UnityEngine.UI / UnityEngine.EventSystems is added to it (its Transform is then replaced).
+// when a component of a UnityEngine.UI type (or derived from one) is added to it (its Transform is then replaced).
 using System;
 using System.Collections;
 using System.Collections.Generic;

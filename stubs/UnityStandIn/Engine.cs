@@ -93,7 +93,7 @@ namespace UnityStandIn
 		static bool IsUiType(Type t)
 		{
 			for (; t != null; t = t.BaseType)
-				if (t.Namespace == "UnityEngine.UI" || t.Namespace == "UnityEngine.EventSystems") return true;
+				if (t.Namespace == "UnityEngine.UI") return true;
 			return false;
 		}
 
@@ -422,6 +422,22 @@ namespace UnityStandIn
 			return t == typeof(MonoBehaviour) || t == typeof(Behaviour) || t == typeof(Component) || t == typeof(Transform) || t == typeof(Object) || t == typeof(object);
 		}
 
+		// the game's own classes: only the fields Unity serialises are copied (the rest keep the new object's
+		// initial values); the stand-ins' own classes keep their state in private fields: all are copied
+		static bool Copies(FieldInfo f)
+		{
+			if (f.DeclaringType.Assembly == typeof(Engine).Assembly) return true;
+			return Defaults.IsSerialized(f) && IsUnityCopyable(f.FieldType);
+		}
+
+		static bool IsUnityCopyable(Type t)
+		{
+			if (typeof(Object).IsAssignableFrom(t)) return true;
+			if (t.IsArray) return IsUnityCopyable(t.GetElementType());
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsUnityCopyable(t.GetGenericArguments()[0]);
+			return UnityContractResolver.IsSerializableType(t);
+		}
+
 		static void CopyFields(Component src, Component dst, Dictionary<object, object> map)
 		{
 			for (Type t = src.GetType(); t != null && !IsEngineBase(t); t = t.BaseType)
@@ -429,7 +445,7 @@ namespace UnityStandIn
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					object value;
-					if (TryCopy(f.GetValue(src), map, out value)) f.SetValue(dst, value);
+					if (Copies(f) && TryCopy(f.GetValue(src), map, out value)) f.SetValue(dst, value);
 				}
 			}
 		}
@@ -495,16 +511,20 @@ namespace UnityStandIn
 			}
 			if (v is IRemapTarget r) { result = r.Remap(map); return true; }
 			if (!IsDataClass(t)) return false;
-			object n = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+			object n = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+				? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 			map[v] = n;
+			if (v is ISerializationCallbackReceiver before) before.OnBeforeSerialize();
 			for (Type bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)
 			{
 				foreach (FieldInfo f in bt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
+					if (!Copies(f)) continue;
 					object fv = f.GetValue(v), nv;
 					f.SetValue(n, TryCopy(fv, map, out nv) ? nv : fv);
 				}
 			}
+			if (n is ISerializationCallbackReceiver after) after.OnAfterDeserialize();
 			result = n;
 			return true;
 		}

@@ -75,16 +75,16 @@ namespace Game.Tests
 			Holder game, settings;
 			SaveGameManager manager = NewManager(out game, out settings);
 			manager.Load();
-			// Nothing saved yet: every holder is handed null.
-			Assert.Null(game.Received);
-			Assert.Null(settings.Received);
+			// Nothing saved yet: every holder is handed an empty string.
+			Assert.Equal("", game.Received);
+			Assert.Equal("", settings.Received);
 
 			game.Data.Stage = 5;
 			settings.Data.Stage = 2;
 			manager.Save(false, true);
 			manager = NewManager(out game, out settings);
 			manager.Load();
-			Assert.Null(game.Received);
+			Assert.Equal("", game.Received);
 			Assert.Equal(2, settings.Data.Stage);
 
 			game.Data.Stage = 5;
@@ -96,8 +96,8 @@ namespace Game.Tests
 
 			manager.DeleteAll();
 			manager.Load();
-			Assert.Null(game.Received);
-			Assert.Null(settings.Received);
+			Assert.Equal("", game.Received);
+			Assert.Equal("", settings.Received);
 		}
 
 		[Fact]

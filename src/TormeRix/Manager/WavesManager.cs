@@ -322,9 +322,9 @@ namespace TormeRix.Manager
                 coinValue *= (BigInteger)(2.0f + BoosterUpgradeTemplate.GetBoosterGoldBonus(SingletonMono<GameDataManager>.instance.GetBoosterGoldLevel()) / 100f);
 
             SoundManager.instance.PlaySFX(isBoss ? "Assets/Resources_Asset/Common/Sound/SFX/Boss_Death.mp3" : "Assets/Resources_Asset/Common/Sound/SFX/MonsterDeath.mp3");
-            // Splits the value across the remaining piles; e.g. 10 over 3 gives 3, 3, 4. When the
-            // value is below the pile count each pile gets at least 1 and the loop stops once it
-            // runs out.
+            // Splits the value across the remaining piles; e.g. 10 over 3 gives 3.333333, 3.333333,
+            // 3.333334. When the value is below the pile count each pile gets at least 1 and the
+            // loop stops once it runs out.
             while (remain > 0 && coinValue > 0)
             {
                 var beenSplit = coinValue / remain;
