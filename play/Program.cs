@@ -27,12 +27,13 @@ namespace Play
 				Host.Frame();
 
 				string line;
-				while ((line = Console.ReadLine()) != null)
+				while (!Host.HasQuit && (line = Console.ReadLine()) != null)
 				{
 					if (!Run(line.Trim()))
 						break;
 				}
-				Host.Quit();
+				if (!Host.HasQuit)
+					Host.Quit();
 			}
 			return 0;
 		}

@@ -34,6 +34,8 @@ namespace Play
 				Spawn("SoundManager", typeof(RalraLia.SoundManager));
 				Spawn("IAPManager", typeof(TormeRix.IAP.IAPManager));
 				Spawn("CutSceneManager", typeof(CutSceneManager));
+				Spawn("UserNotifyManager", typeof(TormeRix.Manager.UserNotifyManager));
+				Spawn("CloudSaveManager", typeof(TormeRix.Manager.CloudSaveManager));
 				Spawn("GameplayState", typeof(TormeRix.GameState.GameplayState));
 			});
 		}

@@ -22,6 +22,7 @@ namespace RalraLia
 
 		private Dictionary<string, ISaveData> mMandatoryData = new Dictionary<string, ISaveData>();
 		private Dictionary<string, ISaveData> mOptionalData = new Dictionary<string, ISaveData>();
+		private bool mDeleted;
 
 		public void RegisterMandatoryData(string key, ISaveData data)
 		{
@@ -52,6 +53,12 @@ namespace RalraLia
 
 		public void Save(bool mandatory, bool optional)
 		{
+			// After DeleteAll, or once the cloud copy has replaced the mandatory file, the game quits:
+			// the quit's save must not write the old game back.
+			if (mDeleted || Singleton<GooglePlayServiceManager>.instance.OnLoadFromCloud)
+			{
+				return;
+			}
 			if (mandatory)
 			{
 				SaveToMandatoryFile(Encode(mMandatoryData));
@@ -64,6 +71,7 @@ namespace RalraLia
 
 		public void DeleteAll()
 		{
+			mDeleted = true;
 			File.Delete(Utility.GetSavePath() + MANDATORY_FILE);
 			File.Delete(Utility.GetSavePath() + OPTIONAL_FILE);
 		}

@@ -165,7 +165,7 @@ namespace RalraLia
             mStepButton = null;
 
             TutorialStep step = mTutorialConfigs.GetConfig(mCurrentId).steps[mCurrentStep];
-            Debug.Log("Tutorial " + mCurrentId + " step " + (mCurrentStep + 1) + ": " + (string.IsNullOrEmpty(step.button) ? "tap" : "press " + step.button));
+            Debug.LogWarning("Tutorial " + mCurrentId + " step " + (mCurrentStep + 1) + ": " + (string.IsNullOrEmpty(step.button) ? "tap" : "press " + step.button));
 
             if (OnTutorialEvent != null)
                 OnTutorialEvent(mCurrentId, ETutorialEventTrigger.SpawnGameObject);

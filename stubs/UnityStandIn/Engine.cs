@@ -24,6 +24,9 @@ namespace UnityStandIn
 
 		internal static void Clear()
 		{
+			// destroyed as on quitting: OnDisable/OnDestroy run, so static hooks are let go
+			foreach (GameObject go in sObjects.ToArray())
+				if (Object.IsAlive(go) && go.mTransform.mParent == null) DoDestroy(go);
 			foreach (GameObject go in sObjects)
 			{
 				go.mDestroyed = true;

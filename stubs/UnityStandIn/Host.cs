@@ -54,7 +54,10 @@ namespace UnityStandIn
 
 		public static void QueueTouch(Vector2 screenPoint) { Input.Queue(screenPoint); }
 
-		public static void Quit() { Engine.Broadcast("OnApplicationQuit", null); }
+		public static void Quit() { HasQuit = true; Engine.Broadcast("OnApplicationQuit", null); }
+
+		/// <summary>True once the game has quit (Application.Quit or Quit): the host stops running frames.</summary>
+		public static bool HasQuit { get; private set; }
 
 		public static void Pause(bool paused)
 		{
@@ -65,6 +68,7 @@ namespace UnityStandIn
 		public static void Reset()
 		{
 			Engine.Clear();
+			HasQuit = false;
 			Coroutines.Clear();
 			SceneManager.Reset();
 			AssetStore.Clear();

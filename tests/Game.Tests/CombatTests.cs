@@ -19,6 +19,12 @@ namespace Game.Tests
 		/// <summary>Boots into the gameplay scene with the tutorials done, until a wave is out.</summary>
 		static void BootToFight()
 		{
+			// The static buff hooks outlive Host.Reset (it sends no OnDestroy), so an earlier boot's
+			// buffs are dropped here.
+			foreach (PropertyInfo hook in typeof(CharacterLogic).GetProperties(BindingFlags.Public | BindingFlags.Static))
+			{
+				hook.SetValue(null, null);
+			}
 			TestGame.Boot(0.5f);
 			for (int i = 0; i < 600 && (HeroesManager.instance.GetLeaderHero() == null || WavesManager.instance.mEnemies.Count == 0); i++)
 			{

@@ -625,37 +625,37 @@ namespace TormeRix.Gameplay
 				//Beast
 				if (this.CharacterInfo.id == 0)
                 {
-					SingletonMono<GameDataManager>.instance.BundleSetAvailable("bravevel.grimm.beast_ultimate", false);
-                    SingletonMono<GameDataManager>.instance.BundleForceExpire("miletia.grimm.beast_evolution");
+					SingletonMono<GameDataManager>.instance.BundleSetAvailable("legacygrimm.grimm.beast_ultimate", false);
+                    SingletonMono<GameDataManager>.instance.BundleForceExpire("idlegames.grimm.beast_evolution");
 				}
                 //Mermaid
                 else if (this.CharacterInfo.id == 1)
                 {
-					SingletonMono<GameDataManager>.instance.BundleSetAvailable("bravevel.grimm.mermaid_ultimate", false);
-					SingletonMono<GameDataManager>.instance.BundleForceExpire("bravevel.grimm.legacy.starter_pack");
+					SingletonMono<GameDataManager>.instance.BundleSetAvailable("legacygrimm.grimm.mermaid_ultimate", false);
+					SingletonMono<GameDataManager>.instance.BundleForceExpire("legacygrimm.grimm.legacy.starter_pack");
 				}
 				//Jack
 				else if (this.CharacterInfo.id == 2)
 				{
-                    SingletonMono<GameDataManager>.instance.BundleSetAvailable("bravevel.grimm.jack_ultimate", false);
-                    SingletonMono<GameDataManager>.instance.BundleForceExpire("bravevel.grimm.jack_evolution");
+                    SingletonMono<GameDataManager>.instance.BundleSetAvailable("legacygrimm.grimm.jack_ultimate", false);
+                    SingletonMono<GameDataManager>.instance.BundleForceExpire("legacygrimm.grimm.jack_evolution");
                 }
 				//Cat
                 else if (this.CharacterInfo.id == 3)
                 {
-                    SingletonMono<GameDataManager>.instance.BundleSetAvailable("bravevel.grimm.cat_ultimate", false);
-                    SingletonMono<GameDataManager>.instance.BundleForceExpire("bravevel.grimm.cat_evolution");
+                    SingletonMono<GameDataManager>.instance.BundleSetAvailable("legacygrimm.grimm.cat_ultimate", false);
+                    SingletonMono<GameDataManager>.instance.BundleForceExpire("legacygrimm.grimm.cat_evolution");
                 }
 				//Alad
                 else if (this.CharacterInfo.id == 4)
                 {
-                    SingletonMono<GameDataManager>.instance.BundleSetAvailable("bravevel.grimm.alad_ultimate", false);
-                    SingletonMono<GameDataManager>.instance.BundleForceExpire("bravevel.grimm.alad_evolution");
+                    SingletonMono<GameDataManager>.instance.BundleSetAvailable("legacygrimm.grimm.alad_ultimate", false);
+                    SingletonMono<GameDataManager>.instance.BundleForceExpire("legacygrimm.grimm.alad_evolution");
                 }
 				//Santa
                 else if (this.CharacterInfo.id == 5)
                 {
-					SingletonMono<GameDataManager>.instance.BundleForceExpire("bravevel.grimm.santa_pack_2");
+					SingletonMono<GameDataManager>.instance.BundleForceExpire("legacygrimm.grimm.santa_pack_2");
                 }
 			}
 			else if ((mCharacterStat as HeroStat).EvolutionLevel >= 2)
@@ -663,27 +663,27 @@ namespace TormeRix.Gameplay
 				//Beast
 				if (this.CharacterInfo.id == 0)
                 {
-					SingletonMono<GameDataManager>.instance.BundleForceExpire("bravevel.grimm.beast_ultimate");
+					SingletonMono<GameDataManager>.instance.BundleForceExpire("legacygrimm.grimm.beast_ultimate");
 				}
 				//Mermaid
 				else if (this.CharacterInfo.id == 1)
                 {
-                    SingletonMono<GameDataManager>.instance.BundleForceExpire("bravevel.grimm.mermaid_ultimate");
+                    SingletonMono<GameDataManager>.instance.BundleForceExpire("legacygrimm.grimm.mermaid_ultimate");
                 }
 				//Jack
                 else if (this.CharacterInfo.id == 2)
                 {
-                    SingletonMono<GameDataManager>.instance.BundleForceExpire("bravevel.grimm.jack_ultimate");
+                    SingletonMono<GameDataManager>.instance.BundleForceExpire("legacygrimm.grimm.jack_ultimate");
                 }
                 //Cat
                 else if (this.CharacterInfo.id == 3)
                 {
-                    SingletonMono<GameDataManager>.instance.BundleForceExpire("bravevel.grimm.cat_ultimate");
+                    SingletonMono<GameDataManager>.instance.BundleForceExpire("legacygrimm.grimm.cat_ultimate");
                 }
                 //Alad
                 else if (this.CharacterInfo.id == 4)
                 {
-                    SingletonMono<GameDataManager>.instance.BundleForceExpire("bravevel.grimm.alad_ultimate");
+                    SingletonMono<GameDataManager>.instance.BundleForceExpire("legacygrimm.grimm.alad_ultimate");
                 }
             }
 			// Cloud save runs after the bundle state changes.

@@ -94,8 +94,8 @@ namespace TormeRix.Manager
 
         public double GetRemainTime()
         {
-            // Computed as now plus one day, minus NextTime.
-            return (DateTime.UtcNow.AddDays(1) - DateTime.Parse(mData.NextTime)).TotalSeconds;
+            // Seconds until NextTime, when the next claim opens.
+            return (DateTime.Parse(mData.NextTime) - DateTime.UtcNow).TotalSeconds;
         }
 
         public int GetClaimedDay()

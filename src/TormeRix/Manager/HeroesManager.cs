@@ -317,6 +317,7 @@ namespace TormeRix.Manager
                 heroLogic.gameObject.SetActive(true);
 
                 heroLogic.UpdatePassiveSkill();
+                heroLogic.UpdateUIHeroInfo();
 
                 mNextHero2Unlock.Remove(heroLogic);
 

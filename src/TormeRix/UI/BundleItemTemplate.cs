@@ -48,7 +48,7 @@ namespace TormeRix.UI
             PriceText.text = price;
 
             // Only these two bundles show a daily remaining count.
-            if(BundleName == "bravevel.grimm.daily_boost" || BundleName == "bravevel.grimm.noel_pack") {
+            if(BundleName == "legacygrimm.grimm.daily_boost" || BundleName == "legacygrimm.grimm.noel_pack") {
                 RemainText.gameObject.SetActive(true);
             }
             else {

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using RalraLia;
 using TormeRix.Manager;
+using TormeRix.IAP;
 
 namespace TormeRix.UI
 {
@@ -21,6 +22,14 @@ namespace TormeRix.UI
                 localPos.x = 0f;
                 Content.localPosition = localPos;
             }
+        }
+
+        /// <summary>
+        /// A gem pack's buy button, wired in the prefab with the pack's store id.
+        /// </summary>
+        public void BuyPackage(string packageID)
+        {
+            SingletonMono<IAPManager>.instance.PurchaseItem(packageID);
         }
     }
 }

@@ -94,7 +94,7 @@ namespace TormeRix.UI
                 {
                     NextFreeSpin.gameObject.SetActive(true);
                     double remainSeconds = (SingletonMono<CasinoManager>.instance.GetNextFreeTime() - SingletonMono<TimeServer>.instance.CurrentDateTime).TotalSeconds;
-                    NextFreeSpin.text = string.Format("FREE SPIN {0:00}:{1:00}:{2:00}", Mathf.FloorToInt(((float)remainSeconds) / 3600), Mathf.FloorToInt(((float)remainSeconds % 3600) / 60), Mathf.CeilToInt((float)remainSeconds % 60));
+                    NextFreeSpin.text = string.Format("FREE SPIN {0:00}:{1:00}:{2:00}", Mathf.FloorToInt(((float)remainSeconds) / 3600), Mathf.FloorToInt(((float)remainSeconds % 3600) / 60), Mathf.FloorToInt((float)remainSeconds % 60));
                 }
             }
 

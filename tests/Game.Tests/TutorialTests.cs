@@ -1,0 +1,101 @@
+using RalraLia;
+using TormeRix.Manager;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityStandIn;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class TutorialTests
+	{
+		[Fact]
+		public void TheFirstTutorialRunsItsStepsAndIsSaved()
+		{
+			string save = ProgressTests.NewSaveFolder();
+			ProgressTests.Start(save);
+
+			// A new player gets the first tutorial as soon as there are enemies; the fight waits.
+			Assert.True(ProgressTests.RunUntil(() => TutorialManager.instance.IsOnTutorial(0), 10));
+			Assert.True(TutorialManager.instance.OnTutorial);
+
+			// One step per tap.
+			Host.QueueTouch(new Vector2(360, 640));
+			Host.Run(0.2f);
+			Assert.True(TutorialManager.instance.IsCompleteTutorialStep(0, 0));
+			Assert.False(TutorialManager.instance.IsCompleteTutorialStep(0, 1));
+			Host.QueueTouch(new Vector2(360, 640));
+			Host.Run(0.2f);
+			Host.QueueTouch(new Vector2(360, 640));
+			Host.Run(0.2f);
+
+			Assert.False(TutorialManager.instance.OnTutorial);
+			Assert.True(TutorialManager.instance.IsCompleteTutorial(0));
+
+			// Saved at once: a restart without quitting knows it is done and does not start it.
+			ProgressTests.Start(save);
+			Assert.True(TutorialManager.instance.IsCompleteTutorial(0));
+			Host.Run(3);
+			Assert.False(TutorialManager.instance.IsOnTutorial(0));
+		}
+
+		[Fact]
+		public void AButtonStepEndsWhenItsButtonIsPressed()
+		{
+			ProgressTests.Start(ProgressTests.NewSaveFolder());
+			ProgressTests.TapThroughFirstTutorial();
+
+			bool started = false, done = false;
+			TutorialManager.instance.TriggerTutorial(1, () => started = true, () => done = true);
+			Assert.True(started);
+			Assert.True(TutorialManager.instance.IsOnTutorial(1));
+
+			// A tap elsewhere does not end the step.
+			Host.QueueTouch(new Vector2(360, 640));
+			Host.Run(0.2f);
+			Assert.True(TutorialManager.instance.IsOnTutorial(1));
+
+			string buttonName = TutorialManager.instance.mTutorialConfigs.GetConfig(1).steps[0].button;
+			Button button = FindButton(buttonName);
+			Assert.NotNull(button);
+			button.onClick.Invoke();
+			Host.Run(0.2f);
+
+			Assert.True(done);
+			Assert.False(TutorialManager.instance.OnTutorial);
+			Assert.True(TutorialManager.instance.IsCompleteTutorial(1));
+		}
+
+		/// <summary>The active button whose path ends with the given name, as play's click finds it.</summary>
+		static Button FindButton(string name)
+		{
+			foreach (Button button in Object.FindObjectsOfType<Button>())
+			{
+				string path = button.name;
+				for (Transform t = button.transform.parent; t != null; t = t.parent)
+					path = t.name + "/" + path;
+				if (button.gameObject.activeInHierarchy && (path == name || path.EndsWith("/" + name)))
+					return button;
+			}
+			return null;
+		}
+
+		[Fact]
+		public void AFinishedTutorialDoesNotTriggerAgain()
+		{
+			ProgressTests.Start(ProgressTests.NewSaveFolder());
+			ProgressTests.TapThroughFirstTutorial();
+
+			bool started = false;
+			TutorialManager.instance.TriggerTutorial(0, () => started = true);
+			Assert.False(started);
+			Assert.False(TutorialManager.instance.OnTutorial);
+
+			// Done outside the tutorial: it never starts afterwards.
+			TutorialManager.instance.ForceDoneTutorial(6);
+			TutorialManager.instance.TriggerTutorial(6, () => started = true);
+			Assert.False(started);
+			Assert.False(TutorialManager.instance.IsOnTutorial(6));
+		}
+	}
+}
