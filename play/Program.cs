@@ -80,7 +80,15 @@ namespace Play
 				Console.WriteLine("no button " + name);
 				return false;
 			}
-			button.onClick.Invoke();
+			try
+			{
+				button.onClick.Invoke();
+			}
+			catch (Exception e)
+			{
+				// As in Unity, a handler's exception is logged and the game goes on.
+				Debug.LogException(e);
+			}
 			Host.Frame();
 			return true;
 		}

@@ -71,6 +71,11 @@ namespace RalraLia
 
         public TutorialConfigs mTutorialConfigs;
 
+        /// <summary>
+        /// Tells the player what the current step waits for; empty when no tutorial is on.
+        /// </summary>
+        public Text StepText;
+
         public event Action<int, ETutorialEventTrigger> OnTutorialEvent;
 
         private TutorialSaveData mData = new TutorialSaveData();
@@ -123,13 +128,6 @@ namespace RalraLia
             if (OnTutorial || IsCompleteTutorial(id))
                 return;
 
-            TutorialConfig config = mTutorialConfigs.GetConfig(id);
-            if (config == null)
-            {
-                Debug.LogError("No tutorial config " + id);
-                return;
-            }
-
             mCurrentId = id;
             mCurrentStep = 0;
             mOnDone = onDone;
@@ -150,6 +148,7 @@ namespace RalraLia
             {
                 mCurrentId = -1;
                 mStepButton = null;
+                StepText.text = string.Empty;
             }
 
             if (IsCompleteTutorial(id))
@@ -165,26 +164,40 @@ namespace RalraLia
             mStepButton = null;
 
             TutorialStep step = mTutorialConfigs.GetConfig(mCurrentId).steps[mCurrentStep];
-            Debug.LogWarning("Tutorial " + mCurrentId + " step " + (mCurrentStep + 1) + ": " + (string.IsNullOrEmpty(step.button) ? "tap" : "press " + step.button));
+            StepText.text = "Tutorial " + mCurrentId + " step " + (mCurrentStep + 1) + ": " + (string.IsNullOrEmpty(step.button) ? "tap" : "press " + step.button);
 
             if (OnTutorialEvent != null)
                 OnTutorialEvent(mCurrentId, ETutorialEventTrigger.SpawnGameObject);
+
+            WatchStepButton();
         }
 
         void Update()
         {
-            if (!OnTutorial || Time.frameCount == mStepFrame)
+            if (!OnTutorial)
                 return;
 
             TutorialStep step = mTutorialConfigs.GetConfig(mCurrentId).steps[mCurrentStep];
             if (string.IsNullOrEmpty(step.button))
             {
-                if (Input.GetMouseButtonDown(0))
+                if (Input.GetMouseButtonDown(0) && Time.frameCount != mStepFrame)
                     DoneStep();
                 return;
             }
 
-            // The button may appear later (a popup opening), so it is looked for until found.
+            WatchStepButton();
+        }
+
+        /// <summary>
+        /// Listens to the current step's button. It may appear later (a popup opening), so it is
+        /// looked for until found.
+        /// </summary>
+        void WatchStepButton()
+        {
+            TutorialStep step = mTutorialConfigs.GetConfig(mCurrentId).steps[mCurrentStep];
+            if (string.IsNullOrEmpty(step.button))
+                return;
+
             if (mStepButton == null || !mStepButton.gameObject.activeInHierarchy)
             {
                 mStepButton = FindButton(step.button);
@@ -240,6 +253,7 @@ namespace RalraLia
             mData.CompletedTutorials.Add(mCurrentId);
             mCurrentId = -1;
             mStepButton = null;
+            StepText.text = string.Empty;
             Singleton<SaveGameManager>.instance.Save();
 
             Action onDone = mOnDone;

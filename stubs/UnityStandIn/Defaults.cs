@@ -42,10 +42,12 @@ namespace UnityStandIn
 				&& !typeof(Delegate).IsAssignableFrom(t) && Engine.IsDataClass(t) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
 		}
 
-		internal static void Fill(Component c)
+		// fields that prefab data sets to null stay null
+		internal static void Fill(Component c, ICollection<string> nulls = null)
 		{
 			foreach (FieldInfo f in SerializedFields(c.GetType()))
 			{
+				if (nulls != null && nulls.Contains(f.Name)) continue;
 				object v = f.GetValue(c);
 				if (v == null)
 				{

@@ -32,8 +32,6 @@ namespace TormeRix.Manager
             var data = levelConfig.GetConfig(Singleton<StagesManager>.instance.GetCurrentLevel());
             if (data == null)
                 data = levelConfig.GetConfig(-1);
-            if (data == null || string.IsNullOrEmpty(data.OFFLINE_GOLD))
-                return 0;
 
             BigInteger perMinute = data.OFFLINE_GOLD;
             return perMinute * minutes * (BigInteger)SingletonMono<OfflineGold>.instance.OfflineGoldModifier;
