@@ -36,6 +36,7 @@ namespace Play
 				Spawn("CutSceneManager", typeof(CutSceneManager));
 				Spawn("UserNotifyManager", typeof(TormeRix.Manager.UserNotifyManager));
 				Spawn("CloudSaveManager", typeof(TormeRix.Manager.CloudSaveManager));
+				Spawn("BackgoundManager", typeof(MeshRenderer), typeof(TormeRix.Manager.BackgoundManager));
 				Spawn("GameplayState", typeof(TormeRix.GameState.GameplayState));
 			});
 		}

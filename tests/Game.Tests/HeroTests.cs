@@ -96,7 +96,7 @@ namespace Game.Tests
 			HeroesManager.instance.BuyNextHero(new object[] { 11 });
 			HeroLogic mermaid = HeroesManager.instance.GetHero(1);
 			SingletonMono<PopUpManager>.instance.PushPopup("PopupHeroInfo");
-			Assert.True(Play.Program.Click("Hero1/AvatarBtn"));
+			Assert.True(Play.Program.Click("PopupHeroInfo_Button_1/AvatarBtn"));
 			Assert.True(Play.Program.Click("LeaderButton"));
 
 			Assert.True(mermaid.IsLeader());

@@ -137,6 +137,14 @@ namespace Game.Tests
 			Assert.Equal(0, item.MaxBuy);
 			Assert.Equal(equipments + (item.Type == PopupAllShop_DailyItemTab.eDailyType.Equipment ? 1 : 0), InventoryManager.instance.GetEquipmentList().Count);
 			Assert.False(UnityEngine.Object.FindObjectOfType<PopupAllShop_DailyItemTab>().ItemList[0].BuyObject.activeSelf);
+
+			// The reroll costs 20 gems and puts five new items up.
+			Data.AddGem(20);
+			Host.Run(0.1f);
+			Click("ResetButton");
+			Assert.Equal(0, Data.GetCurrentGem().ToFloat());
+			Assert.NotSame(item, Data.GetDailyItems()[0]);
+			Assert.All(Data.GetDailyItems(), i => Assert.Equal(1, i.MaxBuy));
 		}
 
 		[Fact]

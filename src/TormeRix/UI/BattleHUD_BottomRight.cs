@@ -58,7 +58,7 @@ namespace TormeRix.UI
                 var slot4 = hero.HasNewNotice("Slot4Notice");
                 var slot5 = hero.HasNewNotice("Slot5Notice");
 
-                var skilllMax = ((HeroStat)hero.CharacterStat).SkillLevel
+                var skilllMax = hero.CharacterStat.SkillLevel
                     [0] >= HeroLogic.EvolMaxActiveSkill(hero.CharacterStat.EvolutionLevel);
                 bShowNotice |= (evolNotice 
                 				|| (changedSkillNotice && !skilllMax) 

@@ -217,7 +217,7 @@ namespace TormeRix.UI
             HeroHPRightText.text = heroLogic.GetMaxHP().ToDisplayString();
             HeroDeltaHPRightText.text = "LV UP +"  + heroLogic.GetNextLevelBonusHP().ToDisplayString();
 
-            var price = ((Gameplay.HeroStat)heroLogic.CharacterStat).DamageUpgradePrice;
+            var price = heroLogic.CharacterStat.DamageUpgradePrice;
             // Despite the name, this is true when current gold covers the price; it enables the
             // button and removes the grey.
             var freeUpgrade = SingletonMono<GameDataManager>.instance.GetCurrentGold() >= price;
@@ -231,7 +231,7 @@ namespace TormeRix.UI
         {
             var heroLogic = mParent.GetCurrentFocusHero();
 
-            EvolButtonText.text = ((Gameplay.HeroStat)heroLogic.CharacterStat).EvolutionPieceCollected + "/" + heroLogic.EvolveCost;
+            EvolButtonText.text = heroLogic.CharacterStat.EvolutionPieceCollected + "/" + heroLogic.EvolveCost;
             // The tab badge shows only while the tab is not selected, because a selected tab is
             // non-interactable.
             TabNotice.SetActive(TabButton.interactable && heroLogic.HasNewNotice("EvolNotice"));
@@ -244,7 +244,7 @@ namespace TormeRix.UI
             var heroLogic = mParent.GetCurrentFocusHero();
             // Opening the evolve popup without enough pieces marks the evolve notice as viewed,
             // which clears the badge.
-            if (((Gameplay.HeroStat)heroLogic.CharacterStat).EvolutionPieceCollected < heroLogic.EvolveCost)
+            if (heroLogic.CharacterStat.EvolutionPieceCollected < heroLogic.EvolveCost)
             {
                 heroLogic.ViewNotice("EvolNotice", true);
             }
