@@ -19,24 +19,9 @@ namespace Game.Tests
 		/// <summary>Boots into the gameplay scene with the tutorials done, until a wave is out.</summary>
 		static void BootToFight()
 		{
-			// The static buff hooks outlive Host.Reset (it sends no OnDestroy), so an earlier boot's
-			// buffs are dropped here.
-			foreach (PropertyInfo hook in typeof(CharacterLogic).GetProperties(BindingFlags.Public | BindingFlags.Static))
-			{
-				hook.SetValue(null, null);
-			}
-			TestGame.Boot(0.5f);
-			for (int i = 0; i < 600 && (HeroesManager.instance.GetLeaderHero() == null || WavesManager.instance.mEnemies.Count == 0); i++)
-			{
-				Host.Frame();
-			}
-			for (int id = 0; id < 20; id++)
-			{
-				TutorialManager.instance.ForceDoneTutorial(id);
-			}
-			Host.Run(0.5f);
+			TestGame.StartPastTutorials();
+			Assert.True(TestGame.RunUntil(() => WavesManager.instance.mEnemies.Count > 0, 20));
 			Assert.NotNull(HeroesManager.instance.GetLeaderHero());
-			Assert.NotEmpty(WavesManager.instance.mEnemies);
 		}
 
 		static BigInteger Hp(CharacterLogic character)
@@ -72,14 +57,15 @@ namespace Game.Tests
 			leader.CharacterStat.AttackSpeed = 1000;
 			Host.Run(1.5f);
 			Assert.True(leader.GetLeaderDPS() == 0);
+			EnemyLogic[] enemies = WavesManager.instance.mEnemies.ToArray();
 
 			Host.QueueTouch(new Vector2(360, 500));
 			Host.Run(0.4f);
 
-			CharacterLogic target = leader.AttackTarget;
-			Assert.NotNull(target);
+			Assert.NotNull(leader.AttackTarget);
 			Assert.True(leader.GetLeaderDPS() > 0);
-			Assert.True(Hp(target) < target.GetMaxHP());
+			// The hit may kill its target (a crit), after which the leader turns to the next one.
+			Assert.Contains(enemies, enemy => enemy.CharacterStat.Died || Hp(enemy) < enemy.GetMaxHP());
 		}
 
 		[Fact]

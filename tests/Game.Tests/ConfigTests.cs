@@ -25,13 +25,13 @@ namespace Game.Tests
 			Assert.NotNull(config.mConfigLevelNormalMode.GetConfig(-1));
 			Assert.NotNull(config.mConfigAchievement.GetConfig(9));
 			Assert.Null(config.mConfigAchievement.GetConfig(10));
-			Assert.Equal(2, config.mConfigChapterReward.GetConfigList().Count);
+			Assert.Equal(3, config.mConfigChapterReward.GetConfigList().Count);
 			// Several files append their records.
 			ConfigChapterReward twice = null;
 			string chapters = "Assets/Resources_Asset/Common/Config/ConfigChapterReward.json";
 			ConfigLoader.LoadDataConfig(ref twice, chapters, chapters);
-			Assert.Equal(4, twice.GetConfigList().Count);
-			Assert.Equal(twice.GetConfigList()[2].Chapter, twice.GetConfigList()[0].Chapter);
+			Assert.Equal(6, twice.GetConfigList().Count);
+			Assert.Equal(twice.GetConfigList()[3].Chapter, twice.GetConfigList()[0].Chapter);
 			// Quest texts have their placeholders filled once loaded.
 			Assert.DoesNotContain("%", config.mConfigQuests.GetConfigList()[0].text);
 			Assert.NotEmpty(config.mConfigQuests.GetConfig(QuestType.DAILY_QUEST_SKILL_TYPE));

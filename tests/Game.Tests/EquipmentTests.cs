@@ -18,11 +18,6 @@ namespace Game.Tests
 	{
 		static HeroLogic Boot()
 		{
-			// The static buff hooks outlive Host.Reset, so an earlier boot's buffs are dropped.
-			foreach (PropertyInfo hook in typeof(CharacterLogic).GetProperties(BindingFlags.Public | BindingFlags.Static))
-			{
-				hook.SetValue(null, null);
-			}
 			TestGame.Boot(3f);
 			return HeroesManager.instance.GetHero(0);
 		}
@@ -98,12 +93,7 @@ namespace Game.Tests
 			string save = Host.PersistentDataPath;
 			Host.Quit();
 
-			Host.Reset();
-			TestGame.ForgetSingletons();
-			Host.PersistentDataPath = save;
-			Play.Scenes.Register();
-			UnityEngine.SceneManagement.SceneManager.LoadScene(0);
-			Host.Run(3f);
+			TestGame.Boot(3f, save);
 
 			HeroLogic hero = HeroesManager.instance.GetHero(0);
 			Assert.Equal(50, InventoryManager.instance.GetEquipmentList()[key].Effects[0].Percentage);

@@ -17,21 +17,7 @@ namespace Game.Tests
 		/// <summary>Boots into the gameplay scene with the tutorials done and a wave out.</summary>
 		static HeroLogic Boot()
 		{
-			// The static buff hooks outlive Host.Reset, so an earlier boot's buffs are dropped.
-			foreach (PropertyInfo hook in typeof(CharacterLogic).GetProperties(BindingFlags.Public | BindingFlags.Static))
-			{
-				hook.SetValue(null, null);
-			}
-			TestGame.Boot(0.5f);
-			for (int i = 0; i < 600 && (HeroesManager.instance.GetLeaderHero() == null || WavesManager.instance.mEnemies.Count == 0); i++)
-			{
-				Host.Frame();
-			}
-			for (int id = 0; id < 20; id++)
-			{
-				TutorialManager.instance.ForceDoneTutorial(id);
-			}
-			Host.Run(0.5f);
+			TestGame.StartPastTutorials();
 			return HeroesManager.instance.GetHero(0);
 		}
 

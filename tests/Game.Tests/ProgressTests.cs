@@ -14,41 +14,10 @@ namespace Game.Tests
 {
 	public class ProgressTests
 	{
-		/// <summary>Starts the game on the given save folder and runs until the stage runs.</summary>
-		internal static void Start(string saveFolder)
-		{
-			Host.Reset();
-			TestGame.ForgetSingletons();
-			Host.PersistentDataPath = saveFolder;
-			Directory.CreateDirectory(saveFolder);
-			Play.Scenes.Register();
-			SceneManager.LoadScene(0);
-			RunUntil(() => !LoadingState.IsInLoadingState() && StagesManager.instance.IsGameStarted(), 20);
-			// The map's 1 s entrance, after which the stage runs (and its first checks are done).
-			Host.Run(1.1f);
-		}
-
-		internal static string NewSaveFolder()
-		{
-			return Path.Combine(Path.GetTempPath(), "game-tests", Path.GetRandomFileName());
-		}
-
-		/// <summary>Runs frames until the condition holds; false when the time ran out first.</summary>
-		internal static bool RunUntil(Func<bool> condition, float seconds)
-		{
-			for (float t = 0; t < seconds; t += 0.1f)
-			{
-				if (condition())
-					return true;
-				Host.Run(0.1f);
-			}
-			return condition();
-		}
-
 		/// <summary>The first tutorial waits for three taps.</summary>
 		internal static void TapThroughFirstTutorial()
 		{
-			Assert.True(RunUntil(() => TutorialManager.instance.IsOnTutorial(0), 10));
+			Assert.True(TestGame.RunUntil(() => TutorialManager.instance.IsOnTutorial(0), 10));
 			for (int i = 0; i < 3; i++)
 			{
 				Host.QueueTouch(new Vector2(360, 640));
@@ -60,7 +29,7 @@ namespace Game.Tests
 		/// <summary>Kills the enemies of each wave (the instant-kill skill) until the boss wave.</summary>
 		internal static void ClearWavesToBoss()
 		{
-			Assert.True(RunUntil(() =>
+			Assert.True(TestGame.RunUntil(() =>
 			{
 				if (StagesManager.instance.IsBossWave() && WavesManager.instance.GetRemainEnemy() > 0)
 					return true;
@@ -72,13 +41,13 @@ namespace Game.Tests
 		[Fact]
 		public void ClearedWavesAdvanceTheStage()
 		{
-			Start(NewSaveFolder());
+			TestGame.Start();
 			TapThroughFirstTutorial();
 			TutorialManager.instance.ForceDoneTutorial(1);
 			Assert.Equal(1, StagesManager.instance.GetCurrentLevel());
 			Assert.Equal(0, StagesManager.instance.GetCurrentWave());
 
-			Assert.True(RunUntil(() =>
+			Assert.True(TestGame.RunUntil(() =>
 			{
 				WavesManager.instance.InstantKill();
 				return StagesManager.instance.GetCurrentWave() >= 1;
@@ -87,7 +56,7 @@ namespace Game.Tests
 
 			ClearWavesToBoss();
 			Assert.Equal(9, StagesManager.instance.GetCurrentWave());
-			Assert.True(RunUntil(() =>
+			Assert.True(TestGame.RunUntil(() =>
 			{
 				WavesManager.instance.InstantKill();
 				return StagesManager.instance.GetCurrentLevel() == 2;
@@ -98,7 +67,7 @@ namespace Game.Tests
 		[Fact]
 		public void BossTimeoutOffersTheReviveThenLeavesTheBoss()
 		{
-			Start(NewSaveFolder());
+			TestGame.Start();
 			TapThroughFirstTutorial();
 			TutorialManager.instance.ForceDoneTutorial(1);
 			ClearWavesToBoss();
@@ -110,8 +79,8 @@ namespace Game.Tests
 			typeof(CharacterLogic).GetField("mCurrentHP", BindingFlags.NonPublic | BindingFlags.Instance)
 				.SetValue(boss, (BigInteger)"1e30");
 
-			Assert.True(RunUntil(() => StagesManager.instance.BossAttackStage, 35));
-			Assert.True(RunUntil(() => PopUpManager.instance.OnStackPopup("PopupRevive"), 5));
+			Assert.True(TestGame.RunUntil(() => StagesManager.instance.BossAttackStage, 35));
+			Assert.True(TestGame.RunUntil(() => PopUpManager.instance.OnStackPopup("PopupRevive"), 5));
 			Assert.Equal(1, StagesManager.instance.GetCurrentLevel());
 
 			// Leaving goes back to plain waves of the same stage.
@@ -123,14 +92,90 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ProgressSurvivesQuitAndRestart()
+		public void ASecondTimeoutAfterTheReviveLeavesTheBossAndTheFightGoesOn()
 		{
-			string save = NewSaveFolder();
-			Start(save);
+			TestGame.Start();
 			TapThroughFirstTutorial();
 			TutorialManager.instance.ForceDoneTutorial(1);
 			ClearWavesToBoss();
-			Assert.True(RunUntil(() =>
+			Host.Run(0.5f);
+			EnemyLogic boss = WavesManager.instance.mEnemies[0];
+			boss.CharacterStat.Hp = (BigInteger)"1e30";
+			typeof(CharacterLogic).GetField("mCurrentHP", BindingFlags.NonPublic | BindingFlags.Instance)
+				.SetValue(boss, (BigInteger)"1e30");
+			Assert.True(TestGame.RunUntil(() => PopUpManager.instance.OnStackPopup("PopupRevive"), 40));
+			UnityEngine.Object.FindObjectOfType<TormeRix.UI.PopupRevive>().AdsButton.onClick.Invoke();
+
+			// The video revive restarts the 30 s; the second timeout leaves the boss 3 s later.
+			Assert.True(TestGame.RunUntil(() => StagesManager.instance.IsRandomWave(), 40));
+			Host.Run(1);
+			Assert.False(StagesManager.instance.BossAttackStage);
+			Assert.False(TormeRix.UI.UIBossWarning.instance.WarningObject.activeSelf);
+		}
+
+		[Fact]
+		public void TheThirdChapterBossIsAMirrorHeroThatFightsAndClearsTheStage()
+		{
+			TestGame.Start();
+			TapThroughFirstTutorial();
+			// The tutorials of the later stages would pause the fights.
+			for (int id = 1; id <= 20; id++)
+				TutorialManager.instance.ForceDoneTutorial(id);
+			// Stage 29: its boss's death leads into the third chapter, whose stage 30 boss is a mirror hero.
+			var mode = (StagesManager.GameModeInfo)typeof(StagesManager)
+				.GetField("mCurrentMode", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(StagesManager.instance);
+			mode.Data.Level = 29;
+			StagesManager.instance.mDifficultLevel = 29;
+			ClearWavesToBoss();
+			Assert.True(TestGame.RunUntil(() =>
+			{
+				WavesManager.instance.InstantKill();
+				return StagesManager.instance.GetCurrentLevel() == 30;
+			}, 30));
+
+			ClearWavesToBoss();
+			EnemyLogic mirror = Assert.IsType<MirrorHeroLogic>(WavesManager.instance.mEnemies[0]);
+			// The heroes fight it.
+			FieldInfo hp = typeof(CharacterLogic).GetField("mCurrentHP", BindingFlags.NonPublic | BindingFlags.Instance);
+			Assert.True(TestGame.RunUntil(() => (BigInteger)hp.GetValue(mirror) < mirror.GetMaxHP(), 10));
+
+			Assert.True(TestGame.RunUntil(() =>
+			{
+				WavesManager.instance.InstantKill();
+				return StagesManager.instance.GetCurrentLevel() == 31;
+			}, 30));
+		}
+
+		[Fact]
+		public void TheGoldEnemyDropsCoinsWhenHit()
+		{
+			TestGame.Start();
+			TapThroughFirstTutorial();
+			TutorialManager.instance.ForceDoneTutorial(1);
+			// About one spawn in ten of a plain wave is the gold enemy.
+			EnemyLogic gold = null;
+			Assert.True(TestGame.RunUntil(() =>
+			{
+				gold = WavesManager.instance.mEnemies.Find(e => e is GoldEnemyLogic && e.CanBeAttacked());
+				if (gold == null)
+					WavesManager.instance.InstantKill();
+				return gold != null;
+			}, 300));
+
+			int coins = UnityEngine.Object.FindObjectsOfType<CoinLogic>().Length;
+			gold.ApplyDamage(new Damage((BigInteger)1, Damage.eDamageType.EDT_Normal, eCharacterElement.ECE_NONE));
+			Assert.Equal(coins + 1, UnityEngine.Object.FindObjectsOfType<CoinLogic>().Length);
+		}
+
+		[Fact]
+		public void ProgressSurvivesQuitAndRestart()
+		{
+			string save = TestGame.NewSaveFolder();
+			TestGame.Start(save);
+			TapThroughFirstTutorial();
+			TutorialManager.instance.ForceDoneTutorial(1);
+			ClearWavesToBoss();
+			Assert.True(TestGame.RunUntil(() =>
 			{
 				WavesManager.instance.InstantKill();
 				return StagesManager.instance.GetCurrentLevel() == 2;
@@ -139,7 +184,7 @@ namespace Game.Tests
 			Assert.True(gold > 0);
 
 			Host.Quit();
-			Start(save);
+			TestGame.Start(save);
 
 			Assert.Equal(2, StagesManager.instance.GetCurrentLevel());
 			Assert.True(GameDataManager.instance.GetCurrentGold() >= gold);
@@ -148,12 +193,12 @@ namespace Game.Tests
 		[Fact]
 		public void TheAutosaveKeepsProgressWithoutQuit()
 		{
-			string save = NewSaveFolder();
-			Start(save);
+			string save = TestGame.NewSaveFolder();
+			TestGame.Start(save);
 			TapThroughFirstTutorial();
 			TutorialManager.instance.ForceDoneTutorial(1);
 			ClearWavesToBoss();
-			Assert.True(RunUntil(() =>
+			Assert.True(TestGame.RunUntil(() =>
 			{
 				WavesManager.instance.InstantKill();
 				return StagesManager.instance.GetCurrentLevel() == 2;
@@ -162,7 +207,7 @@ namespace Game.Tests
 			// The autosave runs every 5 minutes of play.
 			Host.Run(301);
 
-			Start(save);
+			TestGame.Start(save);
 			Assert.True(StagesManager.instance.GetCurrentLevel() >= 2);
 		}
 	}

@@ -21,17 +21,6 @@ namespace Game.Tests
 	/// </summary>
 	public class RewardTests
 	{
-		/// <summary>Starts the game on a save folder and runs until the battle is on, tutorials done.</summary>
-		static void StartGame(string save = null)
-		{
-			ProgressTests.Start(save ?? ProgressTests.NewSaveFolder());
-			for (int id = 0; id < 20; id++)
-			{
-				TutorialManager.instance.ForceDoneTutorial(id);
-			}
-			Host.Run(0.5f);
-		}
-
 		/// <summary>Presses an active button as play's click does, without running a frame after it.</summary>
 		static void Press(string name)
 		{
@@ -59,7 +48,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheDailyRewardIsClaimedOnceADay()
 		{
-			StartGame();
+			TestGame.StartPastTutorials();
 			BigInteger gold = Gold();
 			Assert.True(Program.Click("DailyRewardBtn"));
 			Press("ClaimButton");
@@ -75,7 +64,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheVideoDoublesTheDailyReward()
 		{
-			StartGame();
+			TestGame.StartPastTutorials();
 			BigInteger gold = Gold();
 			Assert.True(Program.Click("DailyRewardBtn"));
 			Press("VideoButton");
@@ -85,14 +74,14 @@ namespace Game.Tests
 		[Fact]
 		public void AKillQuestCountsKillsAndIsClaimedOnce()
 		{
-			StartGame();
+			TestGame.StartPastTutorials();
 			Quest quest = QuestManager.instance.GetDailyQuests().Values.First(q => q.mObjectives.ContainsKey(Quest.KillQuest));
 			long left = quest.mObjectives[Quest.KillQuest];
-			Assert.True(ProgressTests.RunUntil(() => { WavesManager.instance.InstantKill(); return quest.mObjectives[Quest.KillQuest] < left; }, 10));
+			Assert.True(TestGame.RunUntil(() => { WavesManager.instance.InstantKill(); return quest.mObjectives[Quest.KillQuest] < left; }, 10));
 
 			// The last kill left.
 			quest.mObjectives[Quest.KillQuest] = 1;
-			Assert.True(ProgressTests.RunUntil(() => { WavesManager.instance.InstantKill(); return quest.CanClaim(); }, 10));
+			Assert.True(TestGame.RunUntil(() => { WavesManager.instance.InstantKill(); return quest.CanClaim(); }, 10));
 
 			Assert.True(Program.Click("DailyQuestBtn"));
 			string text = ConfigManager.instance.mConfigQuests.GetConfig(quest.mId).text;
@@ -114,10 +103,10 @@ namespace Game.Tests
 		[Fact]
 		public void AnAchievementLevelIsClaimedForItsRewardAndMirroredToPlayGames()
 		{
-			StartGame();
+			TestGame.StartPastTutorials();
 			// Monster Hunter (3): 50 kills give 5 gems; the kills come from the enemies.
 			AchievementManager.instance.AchievementAdd(3, 49);
-			Assert.True(ProgressTests.RunUntil(() => { WavesManager.instance.InstantKill(); return AchievementManager.instance.GetAchievementData(3).CurrentPoint >= 50; }, 10));
+			Assert.True(TestGame.RunUntil(() => { WavesManager.instance.InstantKill(); return AchievementManager.instance.GetAchievementData(3).CurrentPoint >= 50; }, 10));
 			// Explorer (2): reaching stage 5 gives a 5 % damage buff.
 			AchievementManager.instance.AchievementSet(2, 5);
 
@@ -155,9 +144,9 @@ namespace Game.Tests
 		[Fact]
 		public void AFreeSpinWaitsFiveMinutesAndAPaidSpinCostsTenGems()
 		{
-			StartGame();
+			TestGame.StartPastTutorials();
 			Assert.True(Program.Click("CasinoBtn"));
-			Assert.True(ProgressTests.RunUntil(() => CasinoManager.instance.IsFreeSpinAvailable(), 2));
+			Assert.True(TestGame.RunUntil(() => CasinoManager.instance.IsFreeSpinAvailable(), 2));
 			BigInteger gold = Gold();
 			BigInteger gem = Gem();
 			int pieces = SantaPieces();
@@ -199,19 +188,19 @@ namespace Game.Tests
 		[Fact]
 		public void AChapterRewardIsGrantedOnce()
 		{
-			StartGame();
+			TestGame.StartPastTutorials();
 			typeof(PopupMapProgress).GetField("s_lastRewardIndex", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
 			// The chapter popup waits while a daily reward is left to claim.
 			DailyRewardManager.instance.ClaimReward();
 
 			Assert.True(Program.Click("MapProgressButton"));
-			Assert.Equal(new[] { "Chapter 1", "Chapter 2" }, PopUpManager.instance.GetCurrentPopup().GetComponentsInChildren<UIMapProgressElement>().Select(r => r.MapNameText.text));
+			Assert.Equal(new[] { "Chapter 1", "Chapter 2", "Chapter 3" }, PopUpManager.instance.GetCurrentPopup().GetComponentsInChildren<UIMapProgressElement>().Select(r => r.MapNameText.text));
 			Assert.True(Program.Click("CloseButton"));
 
 			// Chapter 1 is stages 1-10; the check runs when the map changes.
 			SetStage(11);
 			PopupMapProgress.TryEarnReward();
-			Assert.True(ProgressTests.RunUntil(() => PopUpManager.instance.OnStackPopup("PopupChapterReward"), 5));
+			Assert.True(TestGame.RunUntil(() => PopUpManager.instance.OnStackPopup("PopupChapterReward"), 5));
 			PopupChapterReward popup = PopUpManager.instance.GetCurrentPopup().GetComponent<PopupChapterReward>();
 			Assert.Equal("Your reward after finish chapter 1", popup.CurrentChapterText.text);
 			Assert.Equal("Unlocked new powerful hero: Mermaid", popup.RewardText.text);
@@ -224,9 +213,9 @@ namespace Game.Tests
 		{
 			// The static event outlives Host.Reset: earlier games' HUDs are dropped from it.
 			typeof(FairyController).GetField("OnFairyEvent", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			StartGame();
+			TestGame.StartPastTutorials();
 			SetStage(12);
-			Assert.True(ProgressTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<FairyController>() != null, 4));
+			Assert.True(TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<FairyController>() != null, 4));
 			FairyController fairy = UnityEngine.Object.FindObjectOfType<FairyController>();
 			// On screen after a few seconds of its path.
 			Host.Run(4);
@@ -240,7 +229,7 @@ namespace Game.Tests
 				Host.Frame();
 				Assert.Equal(1, AchievementManager.instance.GetAchievementData(6).CurrentPoint);
 				// The treasure falls below y = -1.5, then pays: gold, gems, a speed buff, or the x3 video offer.
-				Assert.True(ProgressTests.RunUntil(() => fairy == null, 3));
+				Assert.True(TestGame.RunUntil(() => fairy == null, 3));
 				Assert.True(paid || PopUpManager.instance.OnStackPopup("PopupEnhanceRewardAds"));
 			}
 			finally
@@ -252,13 +241,13 @@ namespace Game.Tests
 		[Fact]
 		public void OfflineGoldPaysTheTimeAwayFromTheHud()
 		{
-			string save = ProgressTests.NewSaveFolder();
-			StartGame(save);
+			string save = TestGame.NewSaveFolder();
+			TestGame.StartPastTutorials(save);
 			// Two hours away.
 			SettingManager.instance.OfflineGoldDate = DateTime.UtcNow.AddHours(-2).ToString("o", System.Globalization.CultureInfo.InvariantCulture);
 			Host.Quit();
 
-			StartGame(save);
+			TestGame.StartPastTutorials(save);
 			BigInteger gold = Gold();
 			Press("OfflineGoldObj");
 			Assert.True(Gold() == gold + OfflineGold.GetOfflineGoldNumber(120));

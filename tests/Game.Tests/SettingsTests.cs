@@ -16,13 +16,7 @@ namespace Game.Tests
 		/// <summary>A second start of the game in the same save folder.</summary>
 		static void Restart(float seconds)
 		{
-			string folder = Host.PersistentDataPath;
-			Host.Reset();
-			TestGame.ForgetSingletons();
-			Host.PersistentDataPath = folder;
-			Play.Scenes.Register();
-			SceneManager.LoadScene(0);
-			Host.Run(seconds);
+			TestGame.Boot(seconds, Host.PersistentDataPath);
 		}
 
 		[Fact]

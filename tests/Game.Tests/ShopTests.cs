@@ -20,29 +20,16 @@ namespace Game.Tests
 		/// <summary>Starts the game on a fresh save with the tutorials done.</summary>
 		static void StartGame()
 		{
-			ProgressTests.Start(ProgressTests.NewSaveFolder());
-			for (int id = 0; id < 20; id++)
-			{
-				TutorialManager.instance.ForceDoneTutorial(id);
-			}
 			// The reward cards of an earlier game are kept in the popup's static list.
 			PopupOpenChest.rewardItemList.Clear();
-			Host.Run(0.5f);
+			TestGame.StartPastTutorials();
 		}
 
 		/// <summary>Presses the active button whose name or path end is given, as play's click does.</summary>
 		static void Click(string name)
 		{
-			Button button = UnityEngine.Object.FindObjectsOfType<Button>().Last(b => b.gameObject.activeInHierarchy
-				&& (b.name == name || Path(b.transform).EndsWith("/" + name)));
-			Assert.True(button.interactable);
-			button.onClick.Invoke();
+			Assert.True(Play.Program.Click(name));
 			Host.Run(0.1f);
-		}
-
-		static string Path(Transform t)
-		{
-			return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 		}
 
 		static Button Find(string name)

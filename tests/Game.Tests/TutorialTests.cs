@@ -12,11 +12,11 @@ namespace Game.Tests
 		[Fact]
 		public void TheFirstTutorialRunsItsStepsAndIsSaved()
 		{
-			string save = ProgressTests.NewSaveFolder();
-			ProgressTests.Start(save);
+			string save = TestGame.NewSaveFolder();
+			TestGame.Start(save);
 
 			// A new player gets the first tutorial as soon as there are enemies; the fight waits.
-			Assert.True(ProgressTests.RunUntil(() => TutorialManager.instance.IsOnTutorial(0), 10));
+			Assert.True(TestGame.RunUntil(() => TutorialManager.instance.IsOnTutorial(0), 10));
 			Assert.True(TutorialManager.instance.OnTutorial);
 
 			// One step per tap.
@@ -33,7 +33,7 @@ namespace Game.Tests
 			Assert.True(TutorialManager.instance.IsCompleteTutorial(0));
 
 			// Saved at once: a restart without quitting knows it is done and does not start it.
-			ProgressTests.Start(save);
+			TestGame.Start(save);
 			Assert.True(TutorialManager.instance.IsCompleteTutorial(0));
 			Host.Run(3);
 			Assert.False(TutorialManager.instance.IsOnTutorial(0));
@@ -42,7 +42,7 @@ namespace Game.Tests
 		[Fact]
 		public void AButtonStepEndsWhenItsButtonIsPressed()
 		{
-			ProgressTests.Start(ProgressTests.NewSaveFolder());
+			TestGame.Start();
 			ProgressTests.TapThroughFirstTutorial();
 
 			bool started = false, done = false;
@@ -83,7 +83,7 @@ namespace Game.Tests
 		[Fact]
 		public void AFinishedTutorialDoesNotTriggerAgain()
 		{
-			ProgressTests.Start(ProgressTests.NewSaveFolder());
+			TestGame.Start();
 			ProgressTests.TapThroughFirstTutorial();
 
 			bool started = false;

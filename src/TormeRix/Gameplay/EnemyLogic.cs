@@ -266,6 +266,7 @@ namespace TormeRix.Gameplay
         IEnumerator CRLeaveBossStage()
         {
             yield return new WaitForSeconds(3);
+            mFightBossTimer = 0;
             StagesManager.instance.OnLeaveBossButton();
         }
 
