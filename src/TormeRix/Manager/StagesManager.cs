@@ -449,7 +449,7 @@ namespace TormeRix.Manager
                             SingletonMono<TutorialManager>.instance.TriggerTutorial(TutorialManager.T10_UPGRADE_SUCCESS_RATE, 
                                 () => { SingletonMono<PopUpManager>.instance.PushPopup("PopupHeroInfo");
                                     var hero = Singleton<HeroesManager>.instance.GetHero(0);
-                                    var price = (hero.CharacterStat as HeroStat).GetCurrentSkillPrice();
+                                    var price = hero.CharacterStat.GetCurrentSkillPrice();
                                     // This grants just enough gold to afford hero 0's skill price.
                                     // For example, with a price of 500 and 320 gold held, 180 is
                                     // added.
