@@ -64,20 +64,24 @@ namespace Game.Tests
 			Assert.Equal(0, StagesManager.instance.GetCurrentWave());
 		}
 
-		[Fact]
-		public void BossTimeoutOffersTheReviveThenLeavesTheBoss()
+		/// <summary>Plays to the stage-1 boss and gives it more health than the heroes can take away in its 30 s.</summary>
+		static void StartBossThatOutlivesItsTimer()
 		{
 			TestGame.Start();
 			TapThroughFirstTutorial();
 			TutorialManager.instance.ForceDoneTutorial(1);
 			ClearWavesToBoss();
-
-			// Once it is set up, the boss gets more health than the heroes can take away in its 30 s.
 			Host.Run(0.5f);
 			EnemyLogic boss = WavesManager.instance.mEnemies[0];
 			boss.CharacterStat.Hp = (BigInteger)"1e30";
 			typeof(CharacterLogic).GetField("mCurrentHP", BindingFlags.NonPublic | BindingFlags.Instance)
 				.SetValue(boss, (BigInteger)"1e30");
+		}
+
+		[Fact]
+		public void BossTimeoutOffersTheReviveThenLeavesTheBoss()
+		{
+			StartBossThatOutlivesItsTimer();
 
 			Assert.True(TestGame.RunUntil(() => StagesManager.instance.BossAttackStage, 35));
 			Assert.True(TestGame.RunUntil(() => PopUpManager.instance.OnStackPopup("PopupRevive"), 5));
@@ -94,15 +98,7 @@ namespace Game.Tests
 		[Fact]
 		public void ASecondTimeoutAfterTheReviveLeavesTheBossAndTheFightGoesOn()
 		{
-			TestGame.Start();
-			TapThroughFirstTutorial();
-			TutorialManager.instance.ForceDoneTutorial(1);
-			ClearWavesToBoss();
-			Host.Run(0.5f);
-			EnemyLogic boss = WavesManager.instance.mEnemies[0];
-			boss.CharacterStat.Hp = (BigInteger)"1e30";
-			typeof(CharacterLogic).GetField("mCurrentHP", BindingFlags.NonPublic | BindingFlags.Instance)
-				.SetValue(boss, (BigInteger)"1e30");
+			StartBossThatOutlivesItsTimer();
 			Assert.True(TestGame.RunUntil(() => PopUpManager.instance.OnStackPopup("PopupRevive"), 40));
 			UnityEngine.Object.FindObjectOfType<TormeRix.UI.PopupRevive>().AdsButton.onClick.Invoke();
 
