@@ -59,7 +59,7 @@ namespace RalraLia.UILogic
 				// round up. FormatString then wraps it as {0}.
 				var totalSeconds = timeDifference.TotalSeconds;				
 				mText.text = string.Format("{0:00}:{1:00}:{2:00}", UnityEngine.Mathf.FloorToInt((float)(totalSeconds / 3600)),
-					UnityEngine.Mathf.FloorToInt((float)(totalSeconds % 3600) / 60), UnityEngine.Mathf.CeilToInt((float)(totalSeconds % 60)));
+					UnityEngine.Mathf.FloorToInt((float)(totalSeconds % 3600) / 60), UnityEngine.Mathf.FloorToInt((float)(totalSeconds % 60)));
 				mText.text = string.Format(FormatString, mText.text);
 			}
 		}

@@ -65,7 +65,7 @@ namespace TormeRix.UI
                 // shows only once server time is confirmed.
                 var _totalSec = (DateTime.Parse(SingletonMono<GameDataManager>.instance.StarterPack1Time) - DateTime.UtcNow).TotalSeconds;
                 // Example: 3725 seconds left displays as 01:02:05.
-                CountdownText.text = string.Format("Don't misss out! Only {0:00}:{1:00}:{2:00} time left", Mathf.FloorToInt((float)(_totalSec / 3600)), Mathf.FloorToInt((float)(_totalSec % 3600) / 60), Mathf.CeilToInt((float)(_totalSec % 60)));
+                CountdownText.text = string.Format("Don't misss out! Only {0:00}:{1:00}:{2:00} time left", Mathf.FloorToInt((float)(_totalSec / 3600)), Mathf.FloorToInt((float)(_totalSec % 3600) / 60), Mathf.FloorToInt((float)(_totalSec % 60)));
             }
             else
                 CountdownText.text = string.Empty;
