@@ -1,3 +1,4 @@
+// Plain stand-in for the game's server (gift codes only), on 127.0.0.1: not the real server.
 using System;
 using System.Collections.Generic;
 using System.IO;
