@@ -38,6 +38,20 @@ namespace Game.Tests
 			}, 120));
 		}
 
+		/// <summary>Starts on the save, past the first tutorials, and kills the boss of stage 1.</summary>
+		static void PlayToStage2(string save)
+		{
+			TestGame.Start(save);
+			TapThroughFirstTutorial();
+			TutorialManager.instance.ForceDoneTutorial(1);
+			ClearWavesToBoss();
+			Assert.True(TestGame.RunUntil(() =>
+			{
+				WavesManager.instance.InstantKill();
+				return StagesManager.instance.GetCurrentLevel() == 2;
+			}, 30));
+		}
+
 		[Fact]
 		public void ClearedWavesAdvanceTheStage()
 		{
@@ -167,15 +181,7 @@ namespace Game.Tests
 		public void ProgressSurvivesQuitAndRestart()
 		{
 			string save = TestGame.NewSaveFolder();
-			TestGame.Start(save);
-			TapThroughFirstTutorial();
-			TutorialManager.instance.ForceDoneTutorial(1);
-			ClearWavesToBoss();
-			Assert.True(TestGame.RunUntil(() =>
-			{
-				WavesManager.instance.InstantKill();
-				return StagesManager.instance.GetCurrentLevel() == 2;
-			}, 30));
+			PlayToStage2(save);
 			BigInteger gold = GameDataManager.instance.GetCurrentGold();
 			Assert.True(gold > 0);
 
@@ -190,15 +196,7 @@ namespace Game.Tests
 		public void TheAutosaveKeepsProgressWithoutQuit()
 		{
 			string save = TestGame.NewSaveFolder();
-			TestGame.Start(save);
-			TapThroughFirstTutorial();
-			TutorialManager.instance.ForceDoneTutorial(1);
-			ClearWavesToBoss();
-			Assert.True(TestGame.RunUntil(() =>
-			{
-				WavesManager.instance.InstantKill();
-				return StagesManager.instance.GetCurrentLevel() == 2;
-			}, 30));
+			PlayToStage2(save);
 
 			// The autosave runs every 5 minutes of play.
 			Host.Run(301);
