@@ -47,7 +47,7 @@ namespace Game.Tests
 
 		static void FreshSaveFolder()
 		{
-			Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Path.GetRandomFileName());
+			Host.PersistentDataPath = TestGame.NewSaveFolder();
 		}
 
 		[Fact]
