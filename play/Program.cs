@@ -56,6 +56,14 @@ namespace Play
 				case "click":
 					Click(line.Substring(5).Trim());
 					break;
+				case "type":
+					string[] parts = line.Split(' ', 3);
+					Type(parts.Length > 1 ? parts[1] : "", parts.Length > 2 ? parts[2] : "");
+					break;
+				case "back":
+					Host.QueueKey(KeyCode.Escape);
+					Host.Frame();
+					break;
 				case "wait":
 					Host.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
 					break;
@@ -74,7 +82,7 @@ namespace Play
 		/// <summary>Presses the topmost active button named NAME (or whose path ends with it).</summary>
 		public static bool Click(string name)
 		{
-			UnityEngine.UI.Button button = Buttons().LastOrDefault(b => b.gameObject.name == name || Path(b.transform).EndsWith("/" + name));
+			UnityEngine.UI.Button button = Active<UnityEngine.UI.Button>().LastOrDefault(b => b.gameObject.name == name || Path(b.transform).EndsWith("/" + name));
 			if (button == null || !button.interactable)
 			{
 				Console.WriteLine("no button " + name);
@@ -93,10 +101,20 @@ namespace Play
 			return true;
 		}
 
-		static IEnumerable<UnityEngine.UI.Button> Buttons()
+		/// <summary>Sets the text of the topmost active field named NAME (or whose path ends with it).</summary>
+		static void Type(string name, string text)
+		{
+			UnityEngine.UI.Text field = Active<UnityEngine.UI.Text>().LastOrDefault(t => t.gameObject.name == name || Path(t.transform).EndsWith("/" + name));
+			if (field == null)
+				Console.WriteLine("no field " + name);
+			else
+				field.text = text;
+		}
+
+		static IEnumerable<T> Active<T>() where T : Component
 		{
 			return Host.AllObjects().Where(o => o.activeInHierarchy && o.transform.parent == null)
-				.SelectMany(o => o.GetComponentsInChildren<UnityEngine.UI.Button>(false));
+				.SelectMany(o => o.GetComponentsInChildren<T>(false));
 		}
 
 		/// <summary>Prints the open menu and popups: each active Text as `path: text`, each Button's name.</summary>

@@ -1,13 +1,13 @@
 // Stand-in for UnityEngine.Input (a plain stand-in). UnityStandIn.Host.QueueTouch queues a screen point; in the
-// next frame it is one Began touch and a mouse-button-0 press at that point (the button is released the frame
-// after). No keys are ever pressed.
+// next frame it is one Began touch and a mouse-button-0 press at that point. UnityStandIn.Host.QueueKey queues a
+// key: in the next frame GetKeyDown answers true for it.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
-	public enum KeyCode { None = 0, Escape = 27, UpArrow = 273, DownArrow = 274 }
+	public enum KeyCode { None = 0, Escape = 27 }
 
 	public struct Touch
 	{
@@ -19,25 +19,25 @@ namespace UnityEngine
 	public static class Input
 	{
 		static List<Vector2> sQueued = new List<Vector2>();
+		static List<KeyCode> sQueuedKeys = new List<KeyCode>(), sKeysDown = new List<KeyCode>();
 		static Touch[] sTouches = new Touch[0];
-		static bool sDown, sUp, sHeld;
+		static bool sDown;
 
 		public static int touchCount { get { return sTouches.Length; } }
 		public static Touch[] touches { get { return (Touch[])sTouches.Clone(); } }
 		public static Touch GetTouch(int index) { return sTouches[index]; }
 		public static Vector3 mousePosition { get; private set; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && sDown; }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && sUp; }
-		public static bool GetMouseButton(int button) { return button == 0 && sHeld; }
-		public static bool GetKey(KeyCode key) { return false; }
-		public static bool GetKeyDown(KeyCode key) { return false; }
+		public static bool GetKeyDown(KeyCode key) { return sKeysDown.Contains(key); }
 
 		internal static void Queue(Vector2 point) { sQueued.Add(point); }
+		internal static void Queue(KeyCode key) { sQueuedKeys.Add(key); }
 
 		internal static void BeginFrame()
 		{
-			sUp = sHeld;
-			sHeld = sDown = sQueued.Count > 0;
+			sDown = sQueued.Count > 0;
+			sKeysDown = sQueuedKeys;
+			sQueuedKeys = new List<KeyCode>();
 			sTouches = new Touch[sQueued.Count];
 			for (int i = 0; i < sQueued.Count; i++)
 				sTouches[i] = new Touch { fingerId = i, position = sQueued[i], phase = TouchPhase.Began };
@@ -48,8 +48,10 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			sQueued.Clear();
+			sQueuedKeys.Clear();
+			sKeysDown.Clear();
 			sTouches = new Touch[0];
-			sDown = sUp = sHeld = false;
+			sDown = false;
 			mousePosition = Vector3.zero;
 		}
 	}

@@ -1,5 +1,5 @@
 // The host of the plain Unity stand-in: it plays Unity's part for play/ and the tests. It registers scenes by
-// build index, runs frames of 1/30 s, queues touches, and sends the application messages.
+// build index, runs frames of 1/30 s, queues touches and keys, and sends the application messages.
 // Frame order: queued input, pending async scene loads, Start (for components not started yet), Update,
 // coroutines, the Tick event, LateUpdate, WaitForEndOfFrame coroutines, then the Destroys of the frame.
 // An exception thrown by a message or a coroutine is logged to standard error and the frame goes on.
@@ -53,6 +53,7 @@ namespace UnityStandIn
 		}
 
 		public static void QueueTouch(Vector2 screenPoint) { Input.Queue(screenPoint); }
+		public static void QueueKey(KeyCode key) { Input.Queue(key); }
 
 		public static void Quit() { HasQuit = true; Engine.Broadcast("OnApplicationQuit", null); }
 
