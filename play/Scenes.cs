@@ -18,6 +18,8 @@ namespace Play
 			// 0: the loading scene.
 			Host.RegisterScene(0, () =>
 			{
+				// Sets up its analytics backend before LoadingState sends the first events.
+				Spawn("TrackingManager", typeof(TormeRix.Manager.TrackingManager));
 				Spawn("LoadingState", typeof(TormeRix.LoadingState));
 			});
 

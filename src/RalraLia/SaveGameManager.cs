@@ -77,7 +77,7 @@ namespace RalraLia
 		}
 
 		/// <summary>
-		/// The dictionary held in a save file's bytes; null for no bytes.
+		/// The dictionary held in a save file's bytes; null for no bytes or bytes that are no save.
 		/// </summary>
 		public LoadGameDictionary ParseData(byte[] data)
 		{
@@ -85,7 +85,14 @@ namespace RalraLia
 			{
 				return null;
 			}
-			return JsonConvert.DeserializeObject<LoadGameDictionary>(Encoding.UTF8.GetString(data));
+			try
+			{
+				return JsonConvert.DeserializeObject<LoadGameDictionary>(Encoding.UTF8.GetString(data));
+			}
+			catch (JsonException)
+			{
+				return null;
+			}
 		}
 
 		/// <summary>

@@ -203,6 +203,9 @@ namespace RalraLia
                 mStepButton = FindButton(step.button);
                 if (mStepButton != null)
                 {
+                    // The step points at this button, so it can be pressed even where its screen
+                    // shows it as already chosen (the selected hero's avatar, the open tab).
+                    mStepButton.interactable = true;
                     int id = mCurrentId;
                     int stepIndex = mCurrentStep;
                     mStepButton.onClick.AddListener(() =>

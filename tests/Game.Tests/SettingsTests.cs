@@ -83,6 +83,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnUnreadableCloudFileIsReplacedByTheLocalGame()
+		{
+			TestGame.Boot(5);
+			Host.Quit();
+			string cloudFile = Path.Combine(Host.PersistentDataPath, "CloudSave", GameDataManager.GG_SaveGame_FileName);
+			File.WriteAllText(cloudFile, "not a save");
+
+			Restart(5);
+			Assert.False(UIManager.instance.ConfictDataDialog.activeSelf);
+			// The upload that falls due.
+			SettingManager.instance.TriggerSaveToCloud();
+			Host.Run(1);
+			Assert.NotNull(SaveGameManager.instance.ParseData(File.ReadAllBytes(cloudFile)));
+		}
+
+		[Fact]
 		public void AGiftCodeIsGrantedOnce()
 		{
 			using (Play.GameServer server = Play.GameServer.Start())

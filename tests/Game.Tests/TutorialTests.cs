@@ -66,6 +66,21 @@ namespace Game.Tests
 			Assert.True(TutorialManager.instance.IsCompleteTutorial(1));
 		}
 
+		[Fact]
+		public void AStepOnTheTabAlreadyOpenCanBePressed()
+		{
+			TestGame.Start();
+			ProgressTests.TapThroughFirstTutorial();
+			// The hero info popup was last closed on the skill tab, so it reopens there.
+			PopUpManager.instance.PushPopup("PopupHeroInfo");
+			Assert.True(Play.Program.Click("SkillUpTab"));
+			PopUpManager.instance.OnBackKey();
+
+			TutorialManager.instance.TriggerTutorial(TutorialManager.T10_UPGRADE_SUCCESS_RATE, () => PopUpManager.instance.PushPopup("PopupHeroInfo"));
+			Assert.True(Play.Program.Click("SkillUpTab"));
+			Assert.True(TutorialManager.instance.IsCompleteTutorialStep(TutorialManager.T10_UPGRADE_SUCCESS_RATE, 0));
+		}
+
 		/// <summary>The active button whose path ends with the given name, as play's click finds it.</summary>
 		static Button FindButton(string name)
 		{

@@ -74,8 +74,9 @@ namespace TormeRix.Gameplay
         {
             base.OnAnimationEvent(entry, e);
 
-            if (!string.IsNullOrEmpty(mMeleePrepareAttackEvent) && e.Data.Name == mMeleePrepareAttackEvent)
+            if (!string.IsNullOrEmpty(mMeleePrepareAttackEvent) && e.Data.Name == mMeleePrepareAttackEvent && mCharacterLogic.AttackTarget != null)
             {
+                // An attack whose target died mid-animation has no one to leap at.
                 // pos is computed but the tween moves to the target's own position and back to
                 // mStandPos, taking 0.1 seconds each way.
                 Vector3 pos = mCharacterLogic.AttackTarget.transform.position;

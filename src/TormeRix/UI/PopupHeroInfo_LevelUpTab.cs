@@ -92,17 +92,17 @@ namespace TormeRix.UI
                 else
                     valueDisplay.DamageText.text = string.Format("DAMAGE PER HIT: {0}", currentDamage.ToDisplayString());
 
-                float baseCritRate = heroLogic.CharacterInfo.CritChange;
+                float baseCritRate = heroLogic.CharacterInfo.CritChange * 100;
                 // Rounded to one decimal before the sign test, so differences that round to zero
                 // show no bonus line.
-                float bonusCritRate = Utility.NormalizeFloat(heroLogic.GetCritRate() - baseCritRate, 1);
+                float bonusCritRate = Utility.NormalizeFloat(heroLogic.GetCritRate() * 100 - baseCritRate, 1);
                 if (bonusCritRate > 0)
                     valueDisplay.CritRateText.text = string.Format("CRITICAL RATE: {0}% <color=#00FF00>+ {1}%</color>", Utility.NormalizeFloat(baseCritRate, 1), bonusCritRate);
                 else
                     valueDisplay.CritRateText.text = string.Format("CRITICAL RATE: {0}%", Utility.NormalizeFloat(baseCritRate, 1));
 
-                float baseCritDamage = heroLogic.CharacterInfo.CritDamage;
-                float bonusCritDamage = Utility.NormalizeFloat(heroLogic.GetCritDMGRate() - baseCritDamage, 1);
+                float baseCritDamage = heroLogic.CharacterInfo.CritDamage * 100;
+                float bonusCritDamage = Utility.NormalizeFloat(heroLogic.GetCritDMGRate() * 100 - baseCritDamage, 1);
                 if (bonusCritDamage > 0)
                     valueDisplay.CritDamText.text = string.Format("CRITICAL DAMAGE: {0}% <color=#00FF00>+ {1}%</color>", Utility.NormalizeFloat(baseCritDamage, 1), bonusCritDamage);
                 else
