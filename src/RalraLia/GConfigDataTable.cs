@@ -19,13 +19,11 @@ namespace RalraLia
 
 		protected List<T> records = new List<T>();
 
-		private string mName;
 		// Field name -> Dictionary<K, List<T>> of the records by that field's value.
 		private Dictionary<string, object> mIndices = new Dictionary<string, object>();
 
 		public GConfigDataTable(string name)
 		{
-			mName = name;
 		}
 
 		// Appends the records of one JSON text, then lets the table rebuild its indices.

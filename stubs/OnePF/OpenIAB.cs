@@ -73,7 +73,6 @@ namespace OnePF
 	public static class OpenIAB
 	{
 		static readonly HashSet<string> sMapped = new HashSet<string>();
-		static readonly List<KeyValuePair<int, Action>> sLater = new List<KeyValuePair<int, Action>>();
 
 		public static void mapSku(string sku, string storeName, string storeSku)
 		{
@@ -82,7 +81,7 @@ namespace OnePF
 
 		public static void init(Options options)
 		{
-			Later(OpenIABEventManager.RaiseBillingSupported);
+			UnityStandIn.Host.Later(OpenIABEventManager.RaiseBillingSupported);
 		}
 
 		public static void queryInventory(string[] inAppSkus)
@@ -94,38 +93,24 @@ namespace OnePF
 				skus.Add(new SkuDetails { Sku = sku, Title = sku, PriceValue = "0.99", CurrencyCode = "USD" });
 			}
 			Inventory inventory = new Inventory(skus);
-			Later(() => OpenIABEventManager.RaiseQueryInventorySucceeded(inventory));
+			UnityStandIn.Host.Later(() => OpenIABEventManager.RaiseQueryInventorySucceeded(inventory));
 		}
 
 		public static void purchaseProduct(string sku, string developerPayload = "")
 		{
 			Debug.Log("Billing stand-in: purchase of " + sku + " is not paid");
-			Later(() => OpenIABEventManager.RaisePurchaseFailed(1, "Purchase not paid (billing is not available here)"));
+			UnityStandIn.Host.Later(() => OpenIABEventManager.RaisePurchaseFailed(1, "Purchase not paid (billing is not available here)"));
 		}
 
 		public static void consumeProduct(Purchase purchase)
 		{
-			Later(() => OpenIABEventManager.RaiseConsumePurchaseSucceeded(purchase));
+			UnityStandIn.Host.Later(() => OpenIABEventManager.RaiseConsumePurchaseSucceeded(purchase));
 		}
 
 		// For tests only: completes a purchase of this SKU at once, as if it had been paid.
 		public static void TestCompletePurchase(string sku)
 		{
 			OpenIABEventManager.RaisePurchaseSucceeded(new Purchase { Sku = sku });
-		}
-
-		static void Later(Action action)
-		{
-			UnityStandIn.Host.Tick -= Tick;
-			UnityStandIn.Host.Tick += Tick;
-			sLater.Add(new KeyValuePair<int, Action>(Time.frameCount, action));
-		}
-
-		static void Tick()
-		{
-			List<KeyValuePair<int, Action>> due = sLater.FindAll(a => a.Key != Time.frameCount);
-			sLater.RemoveAll(a => a.Key != Time.frameCount);
-			foreach (KeyValuePair<int, Action> a in due) a.Value();
 		}
 	}
 }

@@ -26,7 +26,7 @@ namespace RalraLia
 
 		public void SignIn(Action<bool> onDone)
 		{
-			Later(() =>
+			UnityStandIn.Host.Later(() =>
 			{
 				mAuthenticated = true;
 				Debug.Log("Play Games stand-in: signed in as the local player");
@@ -44,7 +44,7 @@ namespace RalraLia
 
 		public void LoadFromCloud(string fileName, Action<SavedGameRequestStatus, byte[]> onDone)
 		{
-			Later(() =>
+			UnityStandIn.Host.Later(() =>
 			{
 				if (!mAuthenticated)
 				{
@@ -59,7 +59,7 @@ namespace RalraLia
 		public void SaveToCloud(string fileName, byte[] data, Action<SavedGameRequestStatus, ISavedGameMetadata> onDone)
 		{
 			OnSaveToCloud = true;
-			Later(() =>
+			UnityStandIn.Host.Later(() =>
 			{
 				if (!mAuthenticated)
 				{
@@ -118,23 +118,6 @@ namespace RalraLia
 		private static string GetFolder()
 		{
 			return Path.Combine(Application.persistentDataPath, "CloudSave");
-		}
-
-		// Runs the action on the Host's tick of a later frame.
-		private static void Later(Action action)
-		{
-			int frame = Time.frameCount;
-			Action tick = null;
-			tick = () =>
-			{
-				if (Time.frameCount == frame)
-				{
-					return;
-				}
-				UnityStandIn.Host.Tick -= tick;
-				action();
-			};
-			UnityStandIn.Host.Tick += tick;
 		}
 	}
 }

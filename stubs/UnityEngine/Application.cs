@@ -7,8 +7,6 @@ namespace UnityEngine
 {
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
-
 	public static class Application
 	{
 		public static string persistentDataPath
@@ -22,7 +20,6 @@ namespace UnityEngine
 			}
 		}
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static string identifier { get { return "com.standin.game"; } }
 		public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
 		public static void Quit()

@@ -44,6 +44,5 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(IEnumerator routine) { return Coroutines.Start(this, routine); }
 		public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, routine); }
 		public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, routine); }
-		public void StopAllCoroutines() { Coroutines.StopAll(this); }
 	}
 }

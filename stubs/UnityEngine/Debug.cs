@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Debug (a plain stand-in): log lines go to standard error.
-// Debug.logger.logEnabled = false silences Log, LogFormat and LogWarning; errors and exceptions are still written
+// Debug.logger.logEnabled = false silences Log and LogWarning; errors and exceptions are still written
 // (the game turns logging off at start, and a stand-in run needs its errors).
 using System;
 
@@ -20,7 +20,6 @@ namespace UnityEngine
 		}
 
 		public static void Log(object message) { if (logger.logEnabled) Write("", message); }
-		public static void LogFormat(string format, params object[] args) { if (logger.logEnabled) Write("", string.Format(format, args)); }
 		public static void LogWarning(object message) { if (logger.logEnabled) Write("Warning: ", message); }
 		public static void LogError(object message) { Write("Error: ", message); }
 		public static void LogException(Exception exception) { Write("Exception: ", exception); }

@@ -44,12 +44,6 @@ namespace UnityEngine
 			if (string.IsNullOrEmpty(json)) return null;
 			return JsonConvert.DeserializeObject(json, type, sCompact);
 		}
-
-		public static void FromJsonOverwrite(string json, object objectToOverwrite)
-		{
-			if (string.IsNullOrEmpty(json)) return;
-			JsonConvert.PopulateObject(json, objectToOverwrite, sCompact);
-		}
 	}
 
 	internal class UnityContractResolver : DefaultContractResolver

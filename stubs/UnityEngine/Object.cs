@@ -6,20 +6,12 @@ using UnityStandIn;
 
 namespace UnityEngine
 {
-	[Flags]
-	public enum HideFlags
-	{
-		None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8,
-		DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61
-	}
-
 	public class Object
 	{
 		string mName;
 		internal bool mDestroyed;
 
 		public virtual string name { get { return mName; } set { mName = value; } }
-		public HideFlags hideFlags { get; set; }
 
 		internal static bool IsAlive(Object o)
 		{

@@ -24,8 +24,6 @@ namespace UnityEngine.SceneManagement
 		static List<LoadSceneMode> sPendingModes = new List<LoadSceneMode>();
 		static int sActive = -1;
 
-		public static int sceneCount { get { return sLoaded.Count; } }
-
 		public static Scene GetSceneByBuildIndex(int buildIndex) { return new Scene { mIndex = buildIndex }; }
 		public static Scene GetSceneAt(int index) { return new Scene { mIndex = sLoaded[index] }; }
 		public static bool SetActiveScene(Scene scene)

@@ -56,11 +56,6 @@ namespace UnityStandIn
 			return found;
 		}
 
-		internal static bool HasMessage(Component c, string name)
-		{
-			return c is MonoBehaviour && FindMethod(c.GetType(), name) != null;
-		}
-
 		internal static void Send(Component c, string name, object arg = null)
 		{
 			if (!(c is MonoBehaviour)) return;
@@ -394,7 +389,6 @@ namespace UnityStandIn
 			GameObject go = new GameObject(src.name);
 			go.mActiveSelf = src.mActiveSelf;
 			go.tag = src.tag;
-			go.hideFlags = src.hideFlags;
 			if (src.mTransform is RectTransform) EnsureRect(go);
 			go.mTransform.CopyLocalFrom(src.mTransform);
 			if (parent != null)

@@ -55,16 +55,25 @@ namespace UnityStandIn
 		public static void QueueTouch(Vector2 screenPoint) { Input.Queue(screenPoint); }
 		public static void QueueKey(KeyCode key) { Input.Queue(key); }
 
+		/// <summary>Runs the action on the Tick of a later frame, as the services answer.</summary>
+		public static void Later(Action action)
+		{
+			int frame = Time.frameCount;
+			Action tick = null;
+			tick = () =>
+			{
+				if (Time.frameCount == frame)
+					return;
+				Tick -= tick;
+				action();
+			};
+			Tick += tick;
+		}
+
 		public static void Quit() { HasQuit = true; Engine.Broadcast("OnApplicationQuit", null); }
 
 		/// <summary>True once the game has quit (Application.Quit or Quit): the host stops running frames.</summary>
 		public static bool HasQuit { get; private set; }
-
-		public static void Pause(bool paused)
-		{
-			Engine.Broadcast("OnApplicationFocus", !paused);
-			Engine.Broadcast("OnApplicationPause", paused);
-		}
 
 		public static void Reset()
 		{

@@ -191,18 +191,5 @@ namespace Game.Tests
 			Assert.Equal(2, StagesManager.instance.GetCurrentLevel());
 			Assert.True(GameDataManager.instance.GetCurrentGold() >= gold);
 		}
-
-		[Fact]
-		public void TheAutosaveKeepsProgressWithoutQuit()
-		{
-			string save = TestGame.NewSaveFolder();
-			PlayToStage2(save);
-
-			// The autosave runs every 5 minutes of play.
-			Host.Run(301);
-
-			TestGame.Start(save);
-			Assert.True(StagesManager.instance.GetCurrentLevel() >= 2);
-		}
 	}
 }

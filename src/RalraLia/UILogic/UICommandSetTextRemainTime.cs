@@ -55,8 +55,8 @@ namespace RalraLia.UILogic
 			}
 			else
             {
-				// 3725.2 seconds shows 01:02:06, since hours and minutes round down and seconds
-				// round up. FormatString then wraps it as {0}.
+				// 3725.8 seconds shows 01:02:05: hours, minutes and seconds all round down.
+				// FormatString then wraps it as {0}.
 				var totalSeconds = timeDifference.TotalSeconds;				
 				mText.text = string.Format("{0:00}:{1:00}:{2:00}", UnityEngine.Mathf.FloorToInt((float)(totalSeconds / 3600)),
 					UnityEngine.Mathf.FloorToInt((float)(totalSeconds % 3600) / 60), UnityEngine.Mathf.FloorToInt((float)(totalSeconds % 60)));

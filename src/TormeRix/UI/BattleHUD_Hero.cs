@@ -2,7 +2,6 @@ using System;
 using RalraLia;
 using DG.Tweening;
 using TormeRix.Gameplay;
-using TormeRix.Gameplay;
 using TormeRix.Manager;
 using TormeRix.TL;
 using TormeRix.UI;

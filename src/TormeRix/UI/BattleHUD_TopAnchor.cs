@@ -1,6 +1,5 @@
 using RalraLia;
 using TormeRix.Gameplay;
-using TormeRix.Gameplay;
 using TormeRix.Manager;
 using UnityEngine;
 using UnityEngine.UI;

@@ -143,7 +143,7 @@ namespace TormeRix.UI
                 && SingletonMono<TimeServer>.instance.IsServerTime)
             {
                 var time = (System.DateTime.Parse(SingletonMono<GameDataManager>.instance.NextFreeGacha) - SingletonMono<TimeServer>.instance.CurrentDateTime).TotalSeconds;
-                // Example: 3725 seconds shows as 01:02:05. The seconds part is rounded up.
+                // Example: 3725.8 seconds shows as 01:02:05. Each part is rounded down.
                 FreeTimeText.text = string.Format("Free after {0:00}:{1:00}:{2:00}", Mathf.FloorToInt((float)(time / 3600)), Mathf.FloorToInt((float)(time % 3600) / 60), Mathf.FloorToInt((float)(time % 60)));
             }
             else
