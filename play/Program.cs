@@ -82,7 +82,7 @@ namespace Play
 		/// <summary>Presses the topmost active button named NAME (or whose path ends with it).</summary>
 		public static bool Click(string name)
 		{
-			UnityEngine.UI.Button button = Active<UnityEngine.UI.Button>().LastOrDefault(b => b.gameObject.name == name || Path(b.transform).EndsWith("/" + name));
+			UnityEngine.UI.Button button = Named<UnityEngine.UI.Button>(name);
 			if (button == null || !button.interactable)
 			{
 				Console.WriteLine("no button " + name);
@@ -104,17 +104,19 @@ namespace Play
 		/// <summary>Sets the text of the topmost active field named NAME (or whose path ends with it).</summary>
 		static void Type(string name, string text)
 		{
-			UnityEngine.UI.Text field = Active<UnityEngine.UI.Text>().LastOrDefault(t => t.gameObject.name == name || Path(t.transform).EndsWith("/" + name));
+			UnityEngine.UI.Text field = Named<UnityEngine.UI.Text>(name);
 			if (field == null)
 				Console.WriteLine("no field " + name);
 			else
 				field.text = text;
 		}
 
-		static IEnumerable<T> Active<T>() where T : Component
+		/// <summary>The topmost active T whose object name (or path end) is NAME.</summary>
+		static T Named<T>(string name) where T : Component
 		{
 			return Host.AllObjects().Where(o => o.activeInHierarchy && o.transform.parent == null)
-				.SelectMany(o => o.GetComponentsInChildren<T>(false));
+				.SelectMany(o => o.GetComponentsInChildren<T>(false))
+				.LastOrDefault(c => c.gameObject.name == name || Path(c.transform).EndsWith("/" + name));
 		}
 
 		/// <summary>Prints the open menu and popups: each active Text as `path: text`, each Button's name.</summary>

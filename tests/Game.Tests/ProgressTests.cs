@@ -38,6 +38,16 @@ namespace Game.Tests
 			}, 120));
 		}
 
+		/// <summary>Kills what stands (the boss too) until the given stage is reached.</summary>
+		static void KillBossesUntilStage(int level)
+		{
+			Assert.True(TestGame.RunUntil(() =>
+			{
+				WavesManager.instance.InstantKill();
+				return StagesManager.instance.GetCurrentLevel() == level;
+			}, 30));
+		}
+
 		/// <summary>Starts on the save, past the first tutorials, and kills the boss of stage 1.</summary>
 		static void PlayToStage2(string save)
 		{
@@ -45,11 +55,7 @@ namespace Game.Tests
 			TapThroughFirstTutorial();
 			TutorialManager.instance.ForceDoneTutorial(1);
 			ClearWavesToBoss();
-			Assert.True(TestGame.RunUntil(() =>
-			{
-				WavesManager.instance.InstantKill();
-				return StagesManager.instance.GetCurrentLevel() == 2;
-			}, 30));
+			KillBossesUntilStage(2);
 		}
 
 		[Fact]
@@ -70,11 +76,7 @@ namespace Game.Tests
 
 			ClearWavesToBoss();
 			Assert.Equal(9, StagesManager.instance.GetCurrentWave());
-			Assert.True(TestGame.RunUntil(() =>
-			{
-				WavesManager.instance.InstantKill();
-				return StagesManager.instance.GetCurrentLevel() == 2;
-			}, 30));
+			KillBossesUntilStage(2);
 			Assert.Equal(0, StagesManager.instance.GetCurrentWave());
 		}
 
@@ -137,11 +139,7 @@ namespace Game.Tests
 			mode.Data.Level = 29;
 			StagesManager.instance.mDifficultLevel = 29;
 			ClearWavesToBoss();
-			Assert.True(TestGame.RunUntil(() =>
-			{
-				WavesManager.instance.InstantKill();
-				return StagesManager.instance.GetCurrentLevel() == 30;
-			}, 30));
+			KillBossesUntilStage(30);
 
 			ClearWavesToBoss();
 			EnemyLogic mirror = Assert.IsType<MirrorHeroLogic>(WavesManager.instance.mEnemies[0]);
@@ -149,11 +147,7 @@ namespace Game.Tests
 			FieldInfo hp = typeof(CharacterLogic).GetField("mCurrentHP", BindingFlags.NonPublic | BindingFlags.Instance);
 			Assert.True(TestGame.RunUntil(() => (BigInteger)hp.GetValue(mirror) < mirror.GetMaxHP(), 10));
 
-			Assert.True(TestGame.RunUntil(() =>
-			{
-				WavesManager.instance.InstantKill();
-				return StagesManager.instance.GetCurrentLevel() == 31;
-			}, 30));
+			KillBossesUntilStage(31);
 		}
 
 		[Fact]

@@ -1,7 +1,6 @@
 using RalraLia;
 using TormeRix.Manager;
 using UnityEngine;
-using UnityEngine.UI;
 using UnityStandIn;
 using Xunit;
 
@@ -56,9 +55,7 @@ namespace Game.Tests
 			Assert.True(TutorialManager.instance.IsOnTutorial(1));
 
 			string buttonName = TutorialManager.instance.mTutorialConfigs.GetConfig(1).steps[0].button;
-			Button button = FindButton(buttonName);
-			Assert.NotNull(button);
-			button.onClick.Invoke();
+			Assert.True(Play.Program.Click(buttonName));
 			Host.Run(0.2f);
 
 			Assert.True(done);
@@ -79,20 +76,6 @@ namespace Game.Tests
 			TutorialManager.instance.TriggerTutorial(TutorialManager.T10_UPGRADE_SUCCESS_RATE, () => PopUpManager.instance.PushPopup("PopupHeroInfo"));
 			Assert.True(Play.Program.Click("SkillUpTab"));
 			Assert.True(TutorialManager.instance.IsCompleteTutorialStep(TutorialManager.T10_UPGRADE_SUCCESS_RATE, 0));
-		}
-
-		/// <summary>The active button whose path ends with the given name, as play's click finds it.</summary>
-		static Button FindButton(string name)
-		{
-			foreach (Button button in Object.FindObjectsOfType<Button>())
-			{
-				string path = button.name;
-				for (Transform t = button.transform.parent; t != null; t = t.parent)
-					path = t.name + "/" + path;
-				if (button.gameObject.activeInHierarchy && (path == name || path.EndsWith("/" + name)))
-					return button;
-			}
-			return null;
 		}
 
 		[Fact]
