@@ -64,6 +64,9 @@ namespace Play
 					Host.QueueKey(KeyCode.Escape);
 					Host.Frame();
 					break;
+				case "pause":
+					Host.Pause();
+					break;
 				case "wait":
 					Host.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
 					break;

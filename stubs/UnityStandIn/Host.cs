@@ -72,6 +72,15 @@ namespace UnityStandIn
 
 		public static void Quit() { HasQuit = true; Engine.Broadcast("OnApplicationQuit", null); }
 
+		/// <summary>Sends the app to the background and back, as the home key and a return do.</summary>
+		public static void Pause()
+		{
+			Engine.Broadcast("OnApplicationFocus", false);
+			Engine.Broadcast("OnApplicationPause", true);
+			Engine.Broadcast("OnApplicationPause", false);
+			Engine.Broadcast("OnApplicationFocus", true);
+		}
+
 		/// <summary>True once the game has quit (Application.Quit or Quit): the host stops running frames.</summary>
 		public static bool HasQuit { get; private set; }
 

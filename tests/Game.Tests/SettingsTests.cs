@@ -63,6 +63,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void APauseSavesTheGame()
+		{
+			TestGame.Boot(5);
+			GameDataManager.instance.AddGold(500);
+			Assert.True(Play.Program.Run("pause"));
+			// The phone kills the paused app: no quit before the next start.
+			Restart(5);
+			Assert.True(GameDataManager.instance.GetCurrentGold() >= 500);
+		}
+
+		[Fact]
 		public void ACloudConflictAsksAndTheCloudGameIsLoaded()
 		{
 			TestGame.Boot(5);
