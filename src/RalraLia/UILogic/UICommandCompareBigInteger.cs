@@ -35,8 +35,9 @@ namespace RalraLia.UILogic
 			objectTemp = UICommand.GetDataByKeys(data, Variable2Key.Split('.'));
 			BigInteger var2 = objectTemp == null ? new BigInteger(0) : (BigInteger)objectTemp;
 
-			// ECO_NONE leaves this true, so the True branch runs.
-			bool bCorrect = true;
+			// ECO_NONE leaves this true, so the True branch runs. With the equal flag it starts false,
+			// so plain ECO_EQUAL is decided by the equality test below.
+			bool bCorrect = (CompareType & eBigIntegerCompare.ECO_EQUAL) != eBigIntegerCompare.ECO_EQUAL;
 			if ((CompareType & eBigIntegerCompare.ECO_GREATER) == eBigIntegerCompare.ECO_GREATER)
 			{
 				bCorrect = var1 > var2;

@@ -26,13 +26,13 @@ namespace RalraLia.UILogic
             object obj = GetDataByKeys(data, LastAngleKey.Split('.'));
             if (obj != null)
             {
-                q.z = (float)obj;
+                q = Quaternion.Euler(q.eulerAngles.x, q.eulerAngles.y, (float)obj);
                 target.transform.rotation = q;
             }
             
             // The target angle and the time must resolve to boxed floats. The casts throw on null
             // or on any other type.
-            DOTween.To(() => target.transform.rotation, x => target.transform.rotation = x, new Vector3(q.x, q.y, (float)GetDataByKeys(data, ToAngleKey.Split('.'))), (float)GetDataByKeys(data, TimeKey.Split('.'))).OnComplete(() =>
+            DOTween.To(() => target.transform.rotation, x => target.transform.rotation = x, new Vector3(q.eulerAngles.x, q.eulerAngles.y, (float)GetDataByKeys(data, ToAngleKey.Split('.'))), (float)GetDataByKeys(data, TimeKey.Split('.'))).OnComplete(() =>
             {
                 // The callback is looked up when the tween finishes, not when it starts.
                 obj = GetDataByKeys(data, CallbackKey.Split('.'));

@@ -174,8 +174,10 @@ namespace RalraLia.UILogic
             {
                 return;
             }
-            // For example, 7 items at 6 per page give 7 / 6 + 1 = 2 pages.
-            int maxPage = items.Count / mItemPerPage + 1;
+            // The "-1" entry for empty slots is no item. For example, 7 items at 6 per page give
+            // (7 - 1) / 6 + 1 = 2 pages, and 6 items give 1.
+            int itemCount = items.ContainsKey((-1).ToString()) ? items.Count - 1 : items.Count;
+            int maxPage = (itemCount - 1) / mItemPerPage + 1;
             // A stored page beyond the last page is pulled back here. This also bounds NextPage,
             // which has no upper check of its own.
             if (curPage > maxPage)
@@ -185,7 +187,7 @@ namespace RalraLia.UILogic
 
             // Slots with an index below this count bind to their own entry, and the rest bind to
             // ItemNull.
-            UpdateItemFilterName(items.Count - 1 - mItemPerPage * (curPage - 1));
+            UpdateItemFilterName(itemCount - mItemPerPage * (curPage - 1));
 
             // Written with UIDataGlobal.SetData straight into the private dictionary, so no second
             // refresh is raised.
