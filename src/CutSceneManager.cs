@@ -214,6 +214,9 @@ public class CutSceneManager : RalraLia.SingletonMono<CutSceneManager>
     }
     private IEnumerator CRIntro(GameObject obj, Vector3 startPos, Vector3 endPos)
     {
+        // StartIntro sets CurrentIntro to this intro's key right before starting it, and a
+        // coroutine runs at once up to its first yield, so this is the intro's own key.
+        int id = CurrentIntro;
         yield return new WaitForSeconds(0.5f);
         
         // z is forced to -999 so the object draws in front of the black FadeBG during the reveal.
@@ -240,8 +243,13 @@ public class CutSceneManager : RalraLia.SingletonMono<CutSceneManager>
 
 
         yield return new WaitForSeconds(0.5f);
-        OnCutScene = false;
-        RalraLia.SingletonMono<RalraLia.UIManager>.instance.mUIEventSystem.SetActive(true);
+        mIntroCache.Remove(id);
+        // The cutscene and the blocked input end only with the last intro still running.
+        if (mIntroCache.Count == 0)
+        {
+            OnCutScene = false;
+            RalraLia.SingletonMono<RalraLia.UIManager>.instance.mUIEventSystem.SetActive(true);
+        }
 
         if (obj != null)
         {
@@ -250,19 +258,11 @@ public class CutSceneManager : RalraLia.SingletonMono<CutSceneManager>
                 obj.GetComponent<TormeRix.Gameplay.CharacterLogic>().DoneInitCharacter();
             }
         }
-
-
-        // This removes CurrentIntro, which is the id of the most recent StartIntro call and not
-        // necessarily this coroutine's own id.
-        if (mIntroCache.ContainsKey(CurrentIntro))
-        {
-            mIntroCache.Remove(CurrentIntro);
-        }
     }
 
     /// <summary>
-    /// Stops an intro early and hides the fade. OnCutScene clears only when no cached intros
-    /// remain, but the UI event system is not re-enabled here.
+    /// Stops an intro early and hides the fade. OnCutScene clears and the UI event system is
+    /// re-enabled only when no cached intros remain.
     /// </summary>
     public void ForceStopCoroutine(int id)
     {
@@ -278,6 +278,7 @@ public class CutSceneManager : RalraLia.SingletonMono<CutSceneManager>
         if (mIntroCache.Count == 0)
         {
             OnCutScene = false;
+            RalraLia.SingletonMono<RalraLia.UIManager>.instance.mUIEventSystem.SetActive(true);
         }
     }
 

@@ -154,5 +154,37 @@ namespace Game.Tests
 			Host.Run(10f);
 			Assert.False(CutSceneManager.instance.OnCutScene);
 		}
+
+		[Fact]
+		public void HeroesUnlockedTogetherLeaveNoIntroThatBlocksALaterStop()
+		{
+			Boot();
+			// Stage 21 unlocks the second and the third hero at once: two intros run side by side.
+			HeroesManager.instance.BuyNextHero(new object[] { 21 });
+			Host.Run(4f);
+			Assert.False(CutSceneManager.instance.OnCutScene);
+
+			GameObject boss = WavesManager.instance.mEnemies[0].gameObject;
+			int id = CutSceneManager.instance.StartIntro(boss, new Vector3(0, -2), boss.transform.position);
+			Host.Run(1f);
+			CutSceneManager.instance.ForceStopCoroutine(id);
+
+			Assert.False(CutSceneManager.instance.OnCutScene);
+		}
+
+		[Fact]
+		public void AnIntroStoppedEarlyGivesTheInputBack()
+		{
+			Boot();
+			GameObject boss = WavesManager.instance.mEnemies[0].gameObject;
+			int id = CutSceneManager.instance.StartIntro(boss, new Vector3(0, -2), boss.transform.position);
+			Host.Run(1f);
+			Assert.False(SingletonMono<UIManager>.instance.mUIEventSystem.activeSelf);
+
+			// A wave ended early stops its boss intro.
+			CutSceneManager.instance.ForceStopCoroutine(id);
+
+			Assert.True(SingletonMono<UIManager>.instance.mUIEventSystem.activeSelf);
+		}
 	}
 }
