@@ -150,6 +150,7 @@ namespace Game.Tests
 			BigInteger gold = Gold();
 			BigInteger gem = Gem();
 			int pieces = SantaPieces();
+			int princePieces = (HeroesManager.instance.GetHero(0).CharacterStat as HeroStat).EvolutionPieceCollected;
 			Press("FreeButton");
 			int rewardId = (int)typeof(CasinoManager).GetField("mRewardId", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(CasinoManager.instance);
 			CasinoManager.eCasinoReward reward = CasinoManager.instance.RewardList[rewardId];
@@ -165,8 +166,10 @@ namespace Game.Tests
 				Assert.True(Gold() >= gold + amount);
 			else if (reward == CasinoManager.eCasinoReward.DIAMOND)
 				Assert.True(Gem() == gem + amount);
-			else
+			else if (reward == CasinoManager.eCasinoReward.SANTA_PIECE)
 				Assert.Equal(pieces + 1, SantaPieces());
+			else
+				Assert.Equal(princePieces + 1, (HeroesManager.instance.GetHero(0).CharacterStat as HeroStat).EvolutionPieceCollected);
 
 			// Once the time has passed the free spin is back.
 			GameDataManager.instance.NextFreeCasino = TimeServer.instance.CurrentDateTime.AddSeconds(-1).ToString();
@@ -253,6 +256,22 @@ namespace Game.Tests
 			Assert.True(Gold() == gold + OfflineGold.GetOfflineGoldNumber(120));
 			Assert.True(OfflineGold.GetOfflineGoldNumber(120) > 0);
 			Assert.False(Program.Click("OfflineGoldObj"));
+		}
+
+		[Fact]
+		public void OutsideTheChristmasEventTheSecondSectorPaysAHeroPiece()
+		{
+			TestGame.StartPastTutorials();
+			// Without the server's date the event is off, as on any day outside it.
+			typeof(TimeServer).GetProperty("IsServerTime").SetValue(TimeServer.instance, false);
+			HeroStat prince = HeroesManager.instance.GetHero(0).CharacterStat as HeroStat;
+			int pieces = prince.EvolutionPieceCollected;
+			int santa = SantaPieces();
+
+			CasinoManager.instance.GetReward(1, true);
+
+			Assert.Equal(pieces + 1, prince.EvolutionPieceCollected);
+			Assert.Equal(santa, SantaPieces());
 		}
 	}
 }

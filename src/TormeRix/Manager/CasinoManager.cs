@@ -23,7 +23,7 @@ namespace TormeRix.Manager
         /// Index-aligned with mRate and mRewardMultiplier; all three arrays must keep the same
         /// length and order.
         /// </summary>
-        eCasinoReward[] mRewardList = { eCasinoReward.GOLD, eCasinoReward.SANTA_PIECE, eCasinoReward.GOLD, eCasinoReward.DIAMOND, eCasinoReward.GOLD, eCasinoReward.DIAMOND };
+        eCasinoReward[] mRewardList = { eCasinoReward.GOLD, eCasinoReward.PIECE, eCasinoReward.GOLD, eCasinoReward.DIAMOND, eCasinoReward.GOLD, eCasinoReward.DIAMOND };
         eCasinoReward[] mNoelRewardList = { eCasinoReward.GOLD, eCasinoReward.SANTA_PIECE, eCasinoReward.GOLD, eCasinoReward.DIAMOND, eCasinoReward.GOLD, eCasinoReward.DIAMOND };
         /// <summary>
         /// Cumulative thresholds over 0 to 99. Example: 55 to 57 hits index 1 (3%) and 93 to 99
