@@ -121,5 +121,20 @@ namespace Game.Tests
 			Assert.False(InventoryManager.instance.GetEquipmentList().ContainsKey(key));
 			Assert.Empty(hero.CharacterStat.EquipedItems);
 		}
+
+		[Fact]
+		public void AnItemWithoutAGivenRarityCanComeRare()
+		{
+			Boot();
+			HashSet<int> rarities = new HashSet<int>();
+			for (int i = 0; i < 1000; i++)
+			{
+				EquipmentData item = InventoryManager.instance.GenerateEquipment();
+				rarities.Add(TormeRix.Config.ConfigManager.instance.mConfigEquipmentTemplate.GetConfig(item.TemplateId).Type);
+			}
+
+			// Rarity 2 comes one time in ten.
+			Assert.Contains(2, rarities);
+		}
 	}
 }

@@ -185,14 +185,14 @@ namespace TormeRix.Manager
         {
             if (itemRarity < 0)
             {
-                // 0-599 gives rarity 0 (60%) and 600-999 rarity 1 (40%); every roll is below 1000,
-                // so the branches for 2 and 3 are never reached.
+                // 0-599 gives rarity 0 (60%), 600-899 rarity 1 (30%), 900-998 rarity 2 (9.9%) and
+                // 999 rarity 3 (0.1%).
                 var roll = Random.Range(0, 1000);
                 if (roll < 600)
                 {
                     itemRarity = 0;
                 }
-                else if (roll < 1000)
+                else if (roll < 900)
                 {
                     itemRarity = 1;
                 }
@@ -288,9 +288,9 @@ namespace TormeRix.Manager
                         }
                         if (conf.Duration != null)
                         {
-                            // Float Range includes its top, so the +1f widens the range by a full
-                            // unit.
-                            data.Duration = Random.Range(conf.Duration[0], conf.Duration[1] + 1f);
+                            // Float Range includes its top, so the configured maximum is reachable
+                            // as it is.
+                            data.Duration = Random.Range(conf.Duration[0], conf.Duration[1]);
                         }
 
                         item.Effects.Add(data);
