@@ -473,6 +473,7 @@ namespace TormeRix.Config
             {
                 ConfigLoader.LoadDataConfig(ref mConfigChapterEnemyBalance, new string[] { "Assets/Resources_Asset/Common/Config/ConfigChapterEnemyBalance.json" });
             }
+			mIsInited = true;
 		}
 
         public bool LoadDownloadedFakeConfig()

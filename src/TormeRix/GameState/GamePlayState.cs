@@ -32,9 +32,9 @@ namespace TormeRix.GameState
             Screen.sleepTimeout = SleepTimeout.NeverSleep;
             int threshold = EventSystem.current.pixelDragThreshold;
             // Scales the drag threshold to screen density: at 320 dpi the factor rounds to 3, so
-            // 10 pixels becomes 30. Below 50 dpi the factor rounds to 0 and dragging needs no
-            // movement.
-            threshold = threshold * Mathf.RoundToInt(Screen.dpi / 100.0f);
+            // 10 pixels becomes 30. Below 50 dpi, or with an unknown density (0), the factor is
+            // kept at 1.
+            threshold = threshold * Mathf.Max(1, Mathf.RoundToInt(Screen.dpi / 100.0f));
             EventSystem.current.pixelDragThreshold = threshold;
 
 

@@ -119,6 +119,8 @@ namespace TormeRix.Manager
             // Matches the 0.5 second tween, so the flag clears when the tween ends.
             yield return new WaitForSeconds(0.5f);
 
+            // Writes the last alpha, in case the tween ended after this frame's Update.
+            EffectMaterial.SetFloat("_Alpha", Alpha);
             mOnFadeEffect = false;
         }
 

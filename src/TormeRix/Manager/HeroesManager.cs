@@ -445,7 +445,7 @@ namespace TormeRix.Manager
 
             foreach (KeyValuePair<int, HeroLogic> kvp in mHeroes)
             {
-                if (kvp.Value != null && kvp.Value.CanBeAttacked())
+                if (kvp.Value != null && kvp.Value.CanBeAttacked() && !(withoutLeader && kvp.Value.IsLeader()))
                 {
                     candidate.Add(kvp.Value);
                 }

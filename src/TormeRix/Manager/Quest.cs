@@ -44,7 +44,8 @@ namespace TormeRix.Manager
 			ConfigManager config = ConfigManager.instance;
 				
 			var quest = config.mConfigQuests.GetConfig(mId).quest;
-			foreach(var objective in mObjectives.Keys)
+			// Walks a copy of the keys, since capping or zeroing a count writes to the dictionary.
+			foreach(var objective in new List<string>(mObjectives.Keys))
 			{
 				if (quest.ContainsKey(objective)) {
 					if (quest[objective] < mObjectives[objective]) {

@@ -174,10 +174,10 @@ namespace TormeRix.Manager
 
 		public GameSetting.HeroNoticesDictionary GetHeroNoticeInfo(int heroId)
 		{
-			// Regrows the array when it is shorter than the hero count; this drops the notices
-			// already stored.
+			// Grows the array when it is shorter than the hero count, keeping the notices already
+			// stored.
 			if (mData.HeroNotices == null || mData.HeroNotices.Length == 0 || mData.HeroNotices.Length < (int)HeroType.MAX)
-				mData.HeroNotices = new GameSetting.HeroNoticesDictionary[(int)HeroType.MAX];
+				Array.Resize(ref mData.HeroNotices, (int)HeroType.MAX);
 			
 			if (mData.HeroNotices[heroId] == null)
 				mData.HeroNotices[heroId] = new GameSetting.HeroNoticesDictionary();
