@@ -160,5 +160,49 @@ namespace Game.Tests
 			skill.DeActiveSkill();
 			Assert.Equal(interval, hero.GetNormalAttackSpeed(1.5f));
 		}
+
+		[Fact]
+		public void RefreshingTheInfoFillsHPToTheBuffedMax()
+		{
+			BootToFight();
+			EnemyLogic enemy = SpawnDummy(eCharacterElement.ECE_NONE, 0);
+			enemy.OnBuffHPEvent += (ref float p) => { p += 0.5f; };
+
+			enemy.UpdateCurrentInfo();
+
+			Assert.Equal((BigInteger)1500000, enemy.GetMaxHP());
+			Assert.Equal(enemy.GetMaxHP(), Hp(enemy));
+		}
+
+		[Fact]
+		public void AGraphicWithoutASkeletonPausesAndUnpauses()
+		{
+			BootToFight();
+			CharacterGraphic graphic = SpawnDummy(eCharacterElement.ECE_NONE, 0).mCharacterGraphic;
+			Object.DestroyImmediate(graphic.SkeletonAnimation);
+			graphic.Init();
+
+			graphic.Pause();
+			graphic.Unpause();
+
+			Assert.Null(graphic.SkeletonAnimation);
+		}
+
+		[Fact]
+		public void AMeleeLeaderStartsAnAttackWithNothingLeftToHit()
+		{
+			BootToFight();
+			HeroLogic leader = HeroesManager.instance.GetLeaderHero();
+			Assert.False(leader.CharacterInfo.RangeAttack);
+			foreach (EnemyLogic enemy in WavesManager.instance.mEnemies.ToArray())
+			{
+				enemy.ApplyDamage(new Damage(enemy.GetMaxHP() * 10, Damage.eDamageType.EDT_Normal, eCharacterElement.ECE_NONE));
+			}
+			Assert.True(TestGame.RunUntil(() => leader.AttackTarget == null && leader.mCharacterGraphic.SkeletonAnimation.AnimationName == "idle", 5));
+
+			leader.mCharacterGraphic.NormalAttack();
+
+			Assert.StartsWith("attack", leader.mCharacterGraphic.SkeletonAnimation.AnimationName);
+		}
 	}
 }

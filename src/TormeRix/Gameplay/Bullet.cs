@@ -112,11 +112,12 @@ namespace TormeRix.Gameplay
             {
                 mSkeletonAnimation.gameObject.SetActive(true);
                 mSkeletonAnimation.timeScale = 1;
-                // With a hit animation, the object lives until the animation finishes; the damage
-                // coroutine then leaves destruction to this handler.
+                // With a hit animation, the object lives until the animation finishes and then for
+                // DelayTime more, so a delay longer than the animation still applies the damage; the
+                // damage coroutine leaves destruction to this handler.
                 mSkeletonAnimation.state.Complete += track_entry =>
                 {
-                    Destroy(this.gameObject);
+                    Destroy(this.gameObject, DelayTime);
                 };
             }
         }

@@ -215,7 +215,7 @@ namespace TormeRix.Gameplay
             if (mCharacterLogic.HPBar != null)
             {
                 Vector3 pos = mCharacterLogic.HPBar.transform.localPosition;
-                if (mSkeletonAnimation.GetComponent<MeshFilter>().sharedMesh != null)
+                if (mSkeletonAnimation != null && mSkeletonAnimation.GetComponent<MeshFilter>().sharedMesh != null)
                 {
                     // Keeps the health bar 0.2 units above the current mesh top, so it follows the
                     // pose from frame to frame.
@@ -229,7 +229,7 @@ namespace TormeRix.Gameplay
         {
             // A time scale of 0 means the character is already paused, so the earlier saved scale
             // is kept and a second Pause cannot make Unpause restore 0.
-            fSaveTimeScale = mSkeletonAnimation.timeScale == 0 ? fSaveTimeScale : mSkeletonAnimation.timeScale;
+            fSaveTimeScale = mSkeletonAnimation == null || mSkeletonAnimation.timeScale == 0 ? fSaveTimeScale : mSkeletonAnimation.timeScale;
             if (mSkeletonAnimation != null)
             {
                 mSkeletonAnimation.timeScale = 0f;

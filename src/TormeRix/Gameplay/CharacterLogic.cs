@@ -713,7 +713,7 @@ namespace TormeRix.Gameplay
             BigInteger dam = new BigInteger( mCharacterStat.Damage );
             mCurrentDamage = dam; 
 
-            mCurrentHP = mCharacterStat.Hp;
+            mCurrentHP = GetMaxHp(mCharacterStat.Hp);
         }
 
         public void ResetCooldownSkill()

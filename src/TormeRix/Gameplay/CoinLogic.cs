@@ -152,6 +152,7 @@ namespace TormeRix.Gameplay
                     {
                         GameObject target = SingletonMono<BattleHUD_TopRight>.instance.GetFreeChestTarget();
                         Vector3 destPos = UnityEngine.Camera.main.ScreenToWorldPoint(target.transform.position);
+                        destPos.z = transform.position.z;
                         Vector3 distance = transform.position - destPos;
                         float flyDuration = distance.magnitude / 10;
                         DOTween.Kill(transform, false);

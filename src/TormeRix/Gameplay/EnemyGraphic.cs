@@ -77,14 +77,14 @@ namespace TormeRix.Gameplay
             if (!string.IsNullOrEmpty(mMeleePrepareAttackEvent) && e.Data.Name == mMeleePrepareAttackEvent && mCharacterLogic.AttackTarget != null)
             {
                 // An attack whose target died mid-animation has no one to leap at.
-                // pos is computed but the tween moves to the target's own position and back to
-                // mStandPos, taking 0.1 seconds each way.
+                // The tween moves to pos, half the target's collider width right of the target at
+                // this enemy's own depth, and back to mStandPos, taking 0.1 seconds each way.
                 Vector3 pos = mCharacterLogic.AttackTarget.transform.position;
                 pos.x += mCharacterLogic.AttackTarget.mBoxCollider.size.x / 2;
                 pos.z = mCharacterLogic.mStandPos.z;
 
                 Sequence mySequence = DOTween.Sequence();
-                mySequence.Append(transform.DOMove(mCharacterLogic.AttackTarget.transform.position, 0.1f)).Append(transform.DOMove(mCharacterLogic.mStandPos, 0.1f));
+                mySequence.Append(transform.DOMove(pos, 0.1f)).Append(transform.DOMove(mCharacterLogic.mStandPos, 0.1f));
 
             }
         }

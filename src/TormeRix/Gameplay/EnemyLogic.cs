@@ -205,7 +205,7 @@ namespace TormeRix.Gameplay
                         StartCoroutine(CRLeaveBossStage());
                     }
 
-                    if (!StagesManager.instance.BossAttackStage)
+                    if (StagesManager.instance.BossAttackStage)
                     {
                         //Analytics
                         HeroLogic leaderHero = HeroesManager.instance.GetHero(HeroesManager.instance.LeaderId);

@@ -35,7 +35,7 @@ namespace TormeRix.Gameplay
 
         void Update()
         {
-            if (mTimer <= 0)
+            if (mTimer <= 0 && mAwayShow)
                 return;
 
             mTimer -= Time.deltaTime;

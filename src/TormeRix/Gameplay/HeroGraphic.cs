@@ -33,7 +33,7 @@ namespace TormeRix.Gameplay
         }
 
         /// <summary>
-        /// A queued attack keeps the 3x speed for the rest of the current animation; otherwise the
+        /// A queued attack keeps the 3x speed through the next animation as well; otherwise the
         /// speed is reset to normal.
         /// </summary>
         protected override void OnAnimationComplete(Spine.TrackEntry entry)
@@ -88,7 +88,7 @@ namespace TormeRix.Gameplay
 
             if (Array.FindIndex(mAttackAniName, w => w.Equals(mSkeletonAnimation.AnimationName)) >= 0)
             {
-                if (!mCharacterInfo.RangeAttack)
+                if (!mCharacterInfo.RangeAttack && mCharacterLogic.AttackTarget != null)
                 {
                     if ((mCharacterLogic.CharacterStat as HeroStat).IsLeader || mCharacterLogic.CurrentSkill != null)
                     {

@@ -168,7 +168,7 @@ namespace TormeRix.Gameplay
 
             mCharacterStat = stat;
             // Avatar files are numbered from 1, so evolution 0 loads "...1.png". The sprite is
-            // cached here, while GetHeroAvatar loads it again on each call.
+            // cached here and in Evolve, while GetHeroAvatar loads it again on each call.
             mHeroAvatar = ResourceManager.Load<Sprite>(info.HeroAvatarPath + (stat.EvolutionLevel + 1) + ".png");
             // The graphic index follows the evolution level, and Evolve increments it.
             mGraphicIndex = stat.EvolutionLevel;
@@ -558,6 +558,7 @@ namespace TormeRix.Gameplay
 				return;
 			}
 			(mCharacterStat as HeroStat).Evolution(mCharacterInfo, EvolveCost);
+			mHeroAvatar = GetHeroAvatar();
 
 			mGraphicIndex++;
 			// The old graphic is destroyed first and its collider is replaced by the new one. The
