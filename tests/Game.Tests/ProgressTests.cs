@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using RalraLia;
 using TormeRix;
+using TormeRix.Config;
 using TormeRix.Gameplay;
 using TormeRix.Manager;
 using UnityEngine;
@@ -184,6 +186,21 @@ namespace Game.Tests
 
 			Assert.Equal(2, StagesManager.instance.GetCurrentLevel());
 			Assert.True(GameDataManager.instance.GetCurrentGold() >= gold);
+		}
+
+		[Fact]
+		public void AStageChangeTo20PreloadsItsOwnBoss()
+		{
+			TestGame.StartPastTutorials();
+			// Stage 20 ends the second chapter; the stage change loads the enemies before it runs.
+			StagesManager.instance.ChangeStage(20);
+			Assert.True(TestGame.RunUntil(() => !LoadingState.IsInLoadingState(), 20));
+			Host.Run(1.1f);
+			Assert.Equal(20, StagesManager.instance.GetCurrentLevel());
+			var preload = (List<string>)typeof(StagesManager)
+				.GetField("mCurrentPrefabList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(StagesManager.instance);
+			int boss = StagesManager.instance.GetCurrentLevelBossList()[0];
+			Assert.Contains(ConfigManager.instance.mConfigEnemies.GetConfig(boss).PrefabPath, preload);
 		}
 	}
 }

@@ -812,8 +812,8 @@ namespace TormeRix.Manager
         void UpdateLevelStat()
         {
             if (Singleton<ConfigManager>.instance.FakeConfigAvailable) {
-                // When the fake config is available, it fills in the stats first, but the chapter
-                // balance values below always overwrite them.
+                // When the fake config is available, it fills in the stats instead of the chapter
+                // balance values below.
                 var data = Singleton<ConfigManager>.instance.mFakeConfigLevel.GetConfig(Singleton<StagesManager>.instance.mDifficultLevel);
                 mBossDamage = data.BOSS_DMG;
                 mEnemyDamage = data.EN_DMG;
@@ -824,7 +824,7 @@ namespace TormeRix.Manager
                 mEnemyNum = data.WAVE_EN;
                 mBossSpeed = data.BOSS_SPD;
                 mEnemySpeed = data.EN_SPD;
-
+                return;
             }
 
             // Speeds come from the -1 entry of the normal-mode level config. HP, damage, gold and
@@ -960,7 +960,7 @@ namespace TormeRix.Manager
         
         void UpdateDataCacheList(int level) {
             // Display 20 session
-            int levelGroup = level / LEVEL_CACHE_SESSION * LEVEL_CACHE_SESSION;
+            int levelGroup = (level - 1) / LEVEL_CACHE_SESSION * LEVEL_CACHE_SESSION;
 
             for (int i = 1; i <= LEVEL_CACHE_SESSION; i++) {
                 var info = GetLevelInfo(GameModeType.NORMAL, levelGroup + i);
