@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -253,6 +254,30 @@ namespace Game.Tests
 			Assert.True(Gold() == gold + OfflineGold.GetOfflineGoldNumber(120));
 			Assert.True(OfflineGold.GetOfflineGoldNumber(120) > 0);
 			Assert.False(Program.Click("OfflineGoldObj"));
+		}
+
+		[Fact]
+		public void TheDailyRewardWaitsForTheNextDayAfterTheLanguageChanges()
+		{
+			string save = TestGame.NewSaveFolder();
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			try
+			{
+				CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+				TestGame.StartPastTutorials(save);
+				Assert.True(Program.Click("DailyRewardBtn"));
+				Press("ClaimButton");
+				Host.Quit();
+
+				CultureInfo.CurrentCulture = new CultureInfo("en-US");
+				TestGame.StartPastTutorials(save);
+				Assert.False(DailyRewardManager.instance.HaveRewardToClaim());
+				Assert.InRange(DailyRewardManager.instance.GetRemainTime(), 0, 86400);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 	}
 }
