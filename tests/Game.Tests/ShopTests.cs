@@ -208,5 +208,22 @@ namespace Game.Tests
 			Assert.Equal(0, Data.GetCurrentGem().ToFloat());
 			Assert.Null(PopUpManager.instance.GetCurrentPopup());
 		}
+
+		[Fact]
+		public void AFreeGoldenChestLeavesTheWoodenChestCountdownAlone()
+		{
+			StartGame();
+			Click("GachaBtn");
+			Click("FreeChest0");
+			// Ten minutes are left of the wooden chest's countdown.
+			Data.NextFreeGacha = TimeServer.instance.CurrentDateTime.AddMinutes(10).ToString();
+			string next = Data.NextFreeGacha;
+
+			Data.AddFreeChest(1, 1);
+			Click("FreeChest1");
+			Assert.Equal(0, Data.GetFreeChest(1));
+			Assert.Equal(0, Data.GetFreeChest(0));
+			Assert.Equal(next, Data.NextFreeGacha);
+		}
 	}
 }

@@ -743,8 +743,8 @@ namespace TormeRix.Manager
             int ind = horizontal * vertical;
 
             // Worked example: EnemyGold 50 and difficulty 3 give 503 × 20 = 10060 gold. Divided
-            // over 40 coins, that is 251 each, with the remainder dropped. Each coin below is
-            // created with 252, and the message reports 251 × 40 = 10040.
+            // over 40 coins, that is 251.5 each. Each coin below is created with 252.5, and the
+            // message reports 251.5 × 40 = 10060.
             BigInteger gold = Singleton<StagesManager>.instance.EnemyGold * 10 + Singleton<StagesManager>.instance.mDifficultLevel;
             gold = gold * GoldRain_Price;
             
@@ -782,7 +782,7 @@ namespace TormeRix.Manager
             Dictionary<string, object> items = new Dictionary<string, object>();
             items["Map_Level"] = Singleton<StagesManager>.instance.GetCurrentLevel();
             items["Count"] = this.GoldRainClickCount;
-            SingletonMono<TrackingManager>.instance.TrackEvent("USE_CONVERT_GOLD");
+            SingletonMono<TrackingManager>.instance.TrackEvent("USE_CONVERT_GOLD", items);
             this.GoldRainClickCount++;
         }
 
@@ -1138,7 +1138,7 @@ namespace TormeRix.Manager
             mData.FreeChest[chestId]--;
             // When slot 0 reaches zero it becomes -1. Update then treats it as "used, countdown
             // not yet scheduled" and sets NextFreeGacha once server time is known.
-            if (mData.FreeChest[0] == 0)
+            if (chestId == 0 && mData.FreeChest[0] == 0)
             {
                 mData.FreeChest[0] = -1;
             }

@@ -252,8 +252,8 @@ namespace TormeRix.Manager
             float buffValue = 1.0f;
             if(CharacterLogic.OnBuffEnemyGoldEvent != null)
                 CharacterLogic.OnBuffEnemyGoldEvent(ref buffValue);
-            // Unlike SpawnEnemyReward, the bonus percent is added before the cast; e.g. buff 1,
-            // bonus 50 gives 2.5, then cast to 2.
+            // Unlike SpawnEnemyReward, the factor is folded into the buff; e.g. buff 1, bonus 50
+            // gives 2.5, which the cast keeps.
             if (SingletonMono<GameDataManager>.instance.IsDoubleGoldBuff())
                 buffValue *= 2.0f + BoosterUpgradeTemplate.GetBoosterGoldBonus(SingletonMono<GameDataManager>.instance.GetBoosterGoldLevel()) / 100f;
             SpawnReward("Assets/Resources_Asset/Common/Image/Item/coin_drop.png",
