@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using OnePF;
 using RalraLia;
@@ -224,6 +225,31 @@ namespace Game.Tests
 			Assert.Equal(0, Data.GetFreeChest(1));
 			Assert.Equal(0, Data.GetFreeChest(0));
 			Assert.Equal(next, Data.NextFreeGacha);
+		}
+
+		[Fact]
+		public void TheFreeChestCountdownGoesOnAfterTheLanguageChanges()
+		{
+			string save = TestGame.NewSaveFolder();
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			try
+			{
+				CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+				PopupOpenChest.rewardItemList.Clear();
+				TestGame.StartPastTutorials(save);
+				Click("GachaBtn");
+				Click("FreeChest0");
+				Host.Quit();
+
+				CultureInfo.CurrentCulture = new CultureInfo("en-US");
+				TestGame.StartPastTutorials(save);
+				Assert.Equal(0, Data.GetFreeChest(0));
+				Assert.InRange((DateTime.Parse(Data.NextFreeGacha) - TimeServer.instance.CurrentDateTime).TotalMinutes, 238, 240);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 	}
 }

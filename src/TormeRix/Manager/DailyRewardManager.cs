@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using RalraLia;
 using System;
-using System.Globalization;
 
 namespace TormeRix.Manager
 {
@@ -13,8 +12,8 @@ namespace TormeRix.Manager
     public class DailyRewardManager : Singleton<DailyRewardManager>, RalraLia.ISaveData
     {
         /// <summary>
-        /// NextTime is stored as a round-trip ("o") DateTime string in the invariant culture and read
-        /// back with ParseNextTime, so a change of the device's language or region keeps it readable.
+        /// NextTime is stored as a sortable ("s") DateTime string, the same in every culture, and read
+        /// back with DateTime.Parse, which also reads the current culture's text of older saves.
         /// </summary>
         private class DailyRewardSaveData
         {
@@ -24,7 +23,7 @@ namespace TormeRix.Manager
             public DailyRewardSaveData()
             {
                 // Defaults to today's UTC midnight, so a new player can claim immediately.
-                NextTime = DateTime.UtcNow.Date.ToString("o", CultureInfo.InvariantCulture);
+                NextTime = DateTime.UtcNow.Date.ToString("s");
                 ClaimedDay = 0;
             }
         }
@@ -87,7 +86,7 @@ namespace TormeRix.Manager
         public bool HaveRewardToClaim()
         {
             // A claim is possible once the current UTC time is past NextTime.
-            if ((DateTime.UtcNow - ParseNextTime(mData.NextTime)).TotalSeconds > 0)
+            if ((DateTime.UtcNow - DateTime.Parse(mData.NextTime)).TotalSeconds > 0)
                 return true;
 
             return false;
@@ -96,18 +95,7 @@ namespace TormeRix.Manager
         public double GetRemainTime()
         {
             // Seconds until NextTime, when the next claim opens.
-            return (ParseNextTime(mData.NextTime) - DateTime.UtcNow).TotalSeconds;
-        }
-
-        /// <summary>
-        /// Reads the round-trip form, or the current culture's text that saves from before it hold.
-        /// </summary>
-        static DateTime ParseNextTime(string time)
-        {
-            DateTime result;
-            if (DateTime.TryParseExact(time, "o", CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out result))
-                return result;
-            return DateTime.Parse(time);
+            return (DateTime.Parse(mData.NextTime) - DateTime.UtcNow).TotalSeconds;
         }
 
         public int GetClaimedDay()
@@ -135,7 +123,7 @@ namespace TormeRix.Manager
 
             // The next claim opens at the following UTC midnight, however late in the day this
             // claim was made.
-            mData.NextTime = DateTime.UtcNow.Date.AddDays(1).ToString("o", CultureInfo.InvariantCulture);
+            mData.NextTime = DateTime.UtcNow.Date.AddDays(1).ToString("s");
             mData.ClaimedDay += 1;
             int multiply = 1;
             if (x2Reward)

@@ -135,8 +135,9 @@ namespace TormeRix.Manager
             {
                 mData.FreeChest[0] = 0;
                 // The time is stored as text and parsed back with DateTime.Parse in the branch
-                // below. Whatever is written here has to stay parseable.
-                mData.NextFreeGacha = TimeServer.instance.CurrentDateTime.AddMinutes(TapGlobalConfig.NEXT_FREE_GACHA).ToString();
+                // below. Whatever is written here has to stay parseable: the sortable form reads
+                // the same in every culture.
+                mData.NextFreeGacha = TimeServer.instance.CurrentDateTime.AddMinutes(TapGlobalConfig.NEXT_FREE_GACHA).ToString("s");
                 if (OnFreeGacha != null)
                     OnFreeGacha();
             }
