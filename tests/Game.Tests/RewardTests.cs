@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -272,6 +273,30 @@ namespace Game.Tests
 
 			Assert.Equal(pieces + 1, prince.EvolutionPieceCollected);
 			Assert.Equal(santa, SantaPieces());
+		}
+
+		[Fact]
+		public void TheDailyRewardWaitsForTheNextDayAfterTheLanguageChanges()
+		{
+			string save = TestGame.NewSaveFolder();
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			try
+			{
+				CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+				TestGame.StartPastTutorials(save);
+				Assert.True(Program.Click("DailyRewardBtn"));
+				Press("ClaimButton");
+				Host.Quit();
+
+				CultureInfo.CurrentCulture = new CultureInfo("en-US");
+				TestGame.StartPastTutorials(save);
+				Assert.False(DailyRewardManager.instance.HaveRewardToClaim());
+				Assert.InRange(DailyRewardManager.instance.GetRemainTime(), 0, 86400);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using OnePF;
 using RalraLia;
@@ -207,6 +208,48 @@ namespace Game.Tests
 			Assert.True(Data.IsDoubleGoldBuff());
 			Assert.Equal(0, Data.GetCurrentGem().ToFloat());
 			Assert.Null(PopUpManager.instance.GetCurrentPopup());
+		}
+
+		[Fact]
+		public void AFreeGoldenChestLeavesTheWoodenChestCountdownAlone()
+		{
+			StartGame();
+			Click("GachaBtn");
+			Click("FreeChest0");
+			// Ten minutes are left of the wooden chest's countdown.
+			Data.NextFreeGacha = TimeServer.instance.CurrentDateTime.AddMinutes(10).ToString();
+			string next = Data.NextFreeGacha;
+
+			Data.AddFreeChest(1, 1);
+			Click("FreeChest1");
+			Assert.Equal(0, Data.GetFreeChest(1));
+			Assert.Equal(0, Data.GetFreeChest(0));
+			Assert.Equal(next, Data.NextFreeGacha);
+		}
+
+		[Fact]
+		public void TheFreeChestCountdownGoesOnAfterTheLanguageChanges()
+		{
+			string save = TestGame.NewSaveFolder();
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			try
+			{
+				CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+				PopupOpenChest.rewardItemList.Clear();
+				TestGame.StartPastTutorials(save);
+				Click("GachaBtn");
+				Click("FreeChest0");
+				Host.Quit();
+
+				CultureInfo.CurrentCulture = new CultureInfo("en-US");
+				TestGame.StartPastTutorials(save);
+				Assert.Equal(0, Data.GetFreeChest(0));
+				Assert.InRange((DateTime.Parse(Data.NextFreeGacha) - TimeServer.instance.CurrentDateTime).TotalMinutes, 238, 240);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 	}
 }

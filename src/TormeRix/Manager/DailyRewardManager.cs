@@ -12,8 +12,8 @@ namespace TormeRix.Manager
     public class DailyRewardManager : Singleton<DailyRewardManager>, RalraLia.ISaveData
     {
         /// <summary>
-        /// NextTime is stored as a DateTime string in the current culture format and read back with
-        /// DateTime.Parse.
+        /// NextTime is stored as a sortable ("s") DateTime string, the same in every culture, and read
+        /// back with DateTime.Parse, which also reads the current culture's text of older saves.
         /// </summary>
         private class DailyRewardSaveData
         {
@@ -23,7 +23,7 @@ namespace TormeRix.Manager
             public DailyRewardSaveData()
             {
                 // Defaults to today's UTC midnight, so a new player can claim immediately.
-                NextTime = DateTime.UtcNow.Date.ToString();
+                NextTime = DateTime.UtcNow.Date.ToString("s");
                 ClaimedDay = 0;
             }
         }
@@ -123,7 +123,7 @@ namespace TormeRix.Manager
 
             // The next claim opens at the following UTC midnight, however late in the day this
             // claim was made.
-            mData.NextTime = DateTime.UtcNow.Date.AddDays(1).ToString();
+            mData.NextTime = DateTime.UtcNow.Date.AddDays(1).ToString("s");
             mData.ClaimedDay += 1;
             int multiply = 1;
             if (x2Reward)
