@@ -153,6 +153,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void WithEveryHeroUnlockedTheMirrorBossIsTheHeroItsLevelPicks()
+		{
+			TestGame.StartPastTutorials();
+			HeroesManager.instance.BuyNextHero(new object[] { int.MaxValue }, true);
+			StagesManager.instance.ChangeStage(30);
+			Assert.True(TestGame.RunUntil(() => !LoadingState.IsInLoadingState(), 20));
+			Host.Run(1.1f);
+
+			// 30 modulo the hero count picks hero 0, whose evolution 0 gives the mirror's form 2.
+			int boss = StagesManager.instance.GetCurrentLevelBossList()[0];
+			Assert.Equal("EVIL BEAST 2", ConfigManager.instance.mConfigEnemies.GetConfig(boss).Name);
+		}
+
+		[Fact]
 		public void TheGoldEnemyDropsCoinsWhenHit()
 		{
 			TestGame.Start();

@@ -276,7 +276,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheDailyRewardWaitsForTheNextDayAfterTheLanguageChanges()
+		public void TheDailyRewardAndTheFreeSpinWaitAfterTheLanguageChanges()
 		{
 			string save = TestGame.NewSaveFolder();
 			CultureInfo culture = CultureInfo.CurrentCulture;
@@ -286,12 +286,14 @@ namespace Game.Tests
 				TestGame.StartPastTutorials(save);
 				Assert.True(Program.Click("DailyRewardBtn"));
 				Press("ClaimButton");
+				CasinoManager.instance.UseFreeSpin();
 				Host.Quit();
 
 				CultureInfo.CurrentCulture = new CultureInfo("en-US");
 				TestGame.StartPastTutorials(save);
 				Assert.False(DailyRewardManager.instance.HaveRewardToClaim());
 				Assert.InRange(DailyRewardManager.instance.GetRemainTime(), 0, 86400);
+				Assert.InRange((CasinoManager.instance.GetNextFreeTime() - TimeServer.instance.CurrentDateTime).TotalMinutes, 4, 5);
 			}
 			finally
 			{

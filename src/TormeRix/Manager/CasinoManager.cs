@@ -130,7 +130,7 @@ namespace TormeRix.Manager
         {
             mIsFreeSpin = false;
             // The next free time is taken from server time, not device time.
-            GameDataManager.instance.NextFreeCasino = TimeServer.instance.CurrentDateTime.AddMinutes(FREE_SPIN_TIME).ToString();
+            GameDataManager.instance.NextFreeCasino = TimeServer.instance.CurrentDateTime.AddMinutes(FREE_SPIN_TIME).ToString("s");
             if (OnNoticeUpdated != null)
             {
                 OnNoticeUpdated();

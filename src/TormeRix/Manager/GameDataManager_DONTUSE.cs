@@ -181,8 +181,8 @@ namespace TormeRix.Manager
             FreeChest = new int[3];
 
             // Set 99 days in the past so the free gacha and casino are available on a fresh save.
-            NextFreeGacha = DateTime.UtcNow.AddDays(-99).ToString();
-            NextFreeCasino = DateTime.UtcNow.AddDays(-99).ToString();
+            NextFreeGacha = DateTime.UtcNow.AddDays(-99).ToString("s");
+            NextFreeCasino = DateTime.UtcNow.AddDays(-99).ToString("s");
             StarterPack1Time = string.Empty;
 
             // Starts the diamond buff clock at creation time, measured in UTC ticks.

@@ -719,11 +719,11 @@ namespace TormeRix.Manager
                                     case 4: name = "EVIL ALADIN"; break;
                                     case 5:
                                         {
-                                            var totalName = new[] { "EVIL ALADIN",
+                                            var totalName = new[] { "EVIL BEAST",
                                                                     "EVIL MERMAID",
                                                                     "EVIL JACK",
                                                                     "EVIL CAT",
-                                                                    "EVIL BEAST" };
+                                                                    "EVIL ALADIN" };
 
                                             // When all heroes are unlocked, the mirror boss is
                                             // chosen by level modulo the hero count, and its
