@@ -102,12 +102,24 @@ namespace DG.Tweening
 				() => start = getter(), p => setter(start + (endValue - start) * p));
 		}
 
-		// the end value is Euler angles, tweened from the start rotation's Euler angles
+		// the end value is Euler angles, tweened from the start rotation's Euler angles the shortest way round,
+		// or the whole way (full circles included) once SetOptions(false) sets RotateMode.FastBeyond360
 		public static TweenerCore<Quaternion, Vector3, QuaternionOptions> To(DOGetter<Quaternion> getter, DOSetter<Quaternion> setter, Vector3 endValue, float duration)
 		{
-			Vector3 start = Vector3.zero;
-			return Add(new TweenerCore<Quaternion, Vector3, QuaternionOptions>(), null, duration,
-				() => start = getter().eulerAngles, p => setter(Quaternion.Euler(start + (endValue - start) * p)));
+			Vector3 start = Vector3.zero, change = Vector3.zero;
+			TweenerCore<Quaternion, Vector3, QuaternionOptions> t = new TweenerCore<Quaternion, Vector3, QuaternionOptions>();
+			return Add(t, null, duration, () =>
+			{
+				start = getter().eulerAngles;
+				change = endValue - start;
+				if (t.plugOptions.rotateMode == RotateMode.Fast)
+					change = new Vector3(Shortest(change.x), Shortest(change.y), Shortest(change.z));
+			}, p => setter(Quaternion.Euler(start + change * p)));
+		}
+
+		static float Shortest(float angle)
+		{
+			return (angle % 360f + 540f) % 360f - 180f;
 		}
 	}
 
@@ -146,6 +158,12 @@ namespace DG.Tweening
 		// alphaOnly false: the whole colour is tweened, as it is already
 		public static Tweener SetOptions(this TweenerCore<Color, Color, ColorOptions> t, bool alphaOnly)
 		{
+			return t;
+		}
+
+		public static Tweener SetOptions(this TweenerCore<Quaternion, Vector3, QuaternionOptions> t, bool useShortest360Route = true)
+		{
+			t.plugOptions.rotateMode = useShortest360Route ? RotateMode.Fast : RotateMode.FastBeyond360;
 			return t;
 		}
 	}

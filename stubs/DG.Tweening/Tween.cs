@@ -31,6 +31,12 @@ namespace DG.Tweening
 		Full3D
 	}
 
+	public enum RotateMode
+	{
+		Fast,
+		FastBeyond360
+	}
+
 	public abstract class Tween
 	{
 		internal object target;
@@ -210,6 +216,7 @@ namespace DG.Tweening.Core
 
 	public class TweenerCore<T1, T2, TPlugOptions> : Tweener where TPlugOptions : struct
 	{
+		public TPlugOptions plugOptions;
 	}
 }
 
@@ -229,5 +236,6 @@ namespace DG.Tweening.Plugins.Options
 
 	public struct QuaternionOptions
 	{
+		public RotateMode rotateMode;
 	}
 }

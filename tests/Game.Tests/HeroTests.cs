@@ -154,5 +154,33 @@ namespace Game.Tests
 			Host.Run(10f);
 			Assert.False(CutSceneManager.instance.OnCutScene);
 		}
+
+		[Fact]
+		public void TheLevelUpTextShowsTheLevelReachedAndItsGain()
+		{
+			HeroLogic hero = Boot();
+			GameDataManager.instance.AddGold(1000);
+			BigInteger gain = hero.GetNextLevelBonusDPSDisplay();
+
+			Assert.True(Play.Program.Click("Hero0/UpgradeButton"));
+
+			Assert.Equal(2, hero.CharacterStat.Level);
+			Assert.Equal("LV 2: +" + gain.ToDisplayString(), Text("MenuManager/BattleHUD(Clone)/HeroBar/Hero0/UpgradeButton/LevelUpText(Clone)"));
+		}
+
+		[Fact]
+		public void ADestroyedHeroInfoPopupLeavesNoHandlerOnTheHeroOrTheInventory()
+		{
+			HeroLogic hero = Boot();
+			Assert.True(Play.Program.Click("CharacterInfoBtn"));
+			SingletonMono<PopUpManager>.instance.PopPopup(true);
+			Host.Frame();
+
+			// Handlers of the popup's destroyed components would still run on the next update.
+			System.Delegate heroUpdate = (System.Delegate)typeof(HeroLogic).GetField("OnHeroUpdate", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(hero);
+			System.Delegate equipmentUpdate = (System.Delegate)typeof(InventoryManager).GetField("OnEquipmentUpdated", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(SingletonMono<InventoryManager>.instance);
+			Assert.DoesNotContain(heroUpdate.GetInvocationList(), d => d.Target is Object o && o == null);
+			Assert.DoesNotContain(equipmentUpdate.GetInvocationList(), d => d.Target is Object o && o == null);
+		}
 	}
 }

@@ -68,6 +68,8 @@ namespace Game.Tests
 			BigInteger gold = Gold();
 			Assert.True(Program.Click("DailyRewardBtn"));
 			Press("VideoButton");
+			// The reward comes when the video ends, on a later frame.
+			Host.Frame();
 			Assert.True(Gold() == gold + 400);
 		}
 
@@ -253,6 +255,52 @@ namespace Game.Tests
 			Assert.True(Gold() == gold + OfflineGold.GetOfflineGoldNumber(120));
 			Assert.True(OfflineGold.GetOfflineGoldNumber(120) > 0);
 			Assert.False(Program.Click("OfflineGoldObj"));
+		}
+
+		[Fact]
+		public void TheWheelTurnsItsFullCirclesBeforeStopping()
+		{
+			TestGame.StartPastTutorials();
+			Assert.True(Program.Click("CasinoBtn"));
+			Assert.True(TestGame.RunUntil(() => CasinoManager.instance.IsFreeSpinAvailable(), 2));
+			Transform wheel = PopUpManager.instance.GetCurrentPopup().GetComponent<PopupCasino>().SpinGroup.transform;
+			Press("FreeButton");
+
+			// The 5 s spin, summed frame by frame; a frame turns less than half a circle.
+			float turned = 0f;
+			float last = wheel.eulerAngles.z;
+			for (int i = 0; i < 5.5f * 30; i++)
+			{
+				Host.Frame();
+				float step = (wheel.eulerAngles.z - last) % 360f;
+				turned += Mathf.Abs((step + 540f) % 360f - 180f);
+				last = wheel.eulerAngles.z;
+			}
+			// At least 11 full circles.
+			Assert.True(turned > 11 * 360f, "turned " + turned);
+		}
+
+		[Fact]
+		public void TheClaimButtonOpensWhenTheCountdownEndsWithThePopupOpen()
+		{
+			TestGame.StartPastTutorials();
+			DailyRewardManager.instance.ClaimReward();
+			// The next reward a second or two away, not at midnight.
+			object data = typeof(DailyRewardManager).GetField("mData", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(DailyRewardManager.instance);
+			data.GetType().GetField("NextTime").SetValue(data, DateTime.UtcNow.AddSeconds(2).ToString());
+			Assert.True(Program.Click("DailyRewardBtn"));
+			PopupDailyReward popup = PopUpManager.instance.GetCurrentPopup().GetComponent<PopupDailyReward>();
+			Assert.False(popup.ClaimButton.interactable);
+
+			while (DailyRewardManager.instance.GetRemainTime() > 0)
+			{
+				System.Threading.Thread.Sleep(50);
+			}
+			Host.Run(2.5f);
+
+			Assert.True(popup.ClaimButton.interactable);
+			Assert.True(Program.Click("ClaimButton"));
+			Assert.Equal(2, DailyRewardManager.instance.GetClaimedDay());
 		}
 	}
 }

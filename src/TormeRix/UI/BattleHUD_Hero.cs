@@ -234,8 +234,8 @@ namespace TormeRix.UI
 
             UpgradeButton.onClick.AddListener(() =>
             {
-                mHero.LevelUp();
                 SpawnLevelUpText();
+                mHero.LevelUp();
 
                 var skillList = this.mHero.CharacterInfo.EvolutionLevelInfos[0].PassiveSkills;
                 // Index 0 is skipped, so the first passive skill never raises a notify; the level
@@ -384,7 +384,7 @@ namespace TormeRix.UI
             obj.transform.SetParent(UpgradeButton.transform, false);
             obj.transform.position = UpgradeButton.transform.position + offset;
             Vector3 targetPosition = obj.transform.position + offset2;
-            // The shown level is Level + 1 because the text is built from the stat after LevelUp.
+            // The shown level is Level + 1 because the text is built from the stat before LevelUp.
             obj.GetComponent<Text>().text = "LV " + (mHero.CharacterStat.Level + 1) + ": +" +
                                             mHero.GetNextLevelBonusDPSDisplay().ToDisplayString();
             SingletonMono<SoundManager>.instance.PlaySFX("Assets/Resources_Asset/Common/Sound/SFX/Upgrade.mp3");

@@ -193,7 +193,7 @@ namespace TormeRix.UI
             }
 
             Quaternion startEulerAngles = SpinGroup.transform.rotation;
-            DOTween.To(() => SpinGroup.transform.rotation, (x) => SpinGroup.transform.rotation = x, new Vector3(startEulerAngles.x, startEulerAngles.y, mTargetAngle), mSpinTime).
+            DOTween.To(() => SpinGroup.transform.rotation, (x) => SpinGroup.transform.rotation = x, new Vector3(startEulerAngles.x, startEulerAngles.y, mTargetAngle), mSpinTime).SetOptions(false).
                     OnComplete(() =>
                     {
                         SingletonMono<CasinoManager>.instance.GiveRewward();

@@ -129,13 +129,15 @@ namespace TormeRix.UI
 
 			VideoButton.onClick.AddListener(() => {
 				if(AdsManager.instance.IsVideoAvaiable()) {
-					// The reward is granted as soon as the video is requested, not when it ends,
-					// since no end callback is given.
-					AdsManager.instance.ShowVideo(null);
+					// The reward is granted when the video ends watched, not when it is requested.
+					AdsManager.instance.ShowVideo((error) => {
+						if(error == AdsManager.AdsVideoEndError.None) {
+							DailyRewardManager.instance.ClaimReward(true);
+						}
+						UpdateUI();
+					});
 					// Disabled at once so a second tap cannot claim twice before UpdateUI runs.
 					VideoButton.interactable = false;
-					DailyRewardManager.instance.ClaimReward(true);
-					UpdateUI();
 				} else {
 					// The "PopupOk" popup is cast to PopupYesNo, so its prefab must carry that
 					// component.
@@ -169,6 +171,8 @@ namespace TormeRix.UI
                     // Only today's cell keeps the countdown text; null means there is no live
                     // countdown.
                     mRemainTimeText = itemUI.RemainTimeText;
+                    itemUI.FadeObject.SetActive(false);
+                    itemUI.ClaimedIcon.gameObject.SetActive(false);
                     itemUI.RemainTimeText.gameObject.SetActive(true);
                     itemUI.FX.gameObject.SetActive(true);
 
@@ -216,12 +220,9 @@ namespace TormeRix.UI
 
 			mRemainTime -= Time.deltaTime;
 
-			// When the timer runs out the text is hidden and the countdown ends; the buttons are
-			// not refreshed here.
+			// When the timer runs out UpdateUI shows the claim hint and refreshes the buttons.
 			if(mRemainTime < 0) {
-				mRemainTimeText.gameObject.SetActive(false);
-				mRemainTimeText.text = "Can claim!!";
-				mRemainTimeText = null;
+				UpdateUI();
 				return;
 			}
 

@@ -151,6 +151,11 @@ namespace TormeRix.UI
 			SingletonMono<InventoryManager>.instance.OnEquipmentUpdated += OnEquipmentUpdated;
 		}
 
+		void OnDestroy()
+		{
+			SingletonMono<InventoryManager>.instance.OnEquipmentUpdated -= OnEquipmentUpdated;
+		}
+
         public override void OnTabInteract(bool enable)
 		{
 			TabButton.interactable = !enable;

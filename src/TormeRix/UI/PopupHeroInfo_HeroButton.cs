@@ -56,6 +56,11 @@ namespace TormeRix.UI
             mHero.OnNoticeUpdated -= OnNoticeUpdated;
         }
 
+        void OnDestroy()
+        {
+            mHero.OnHeroUpdate -= OnHeroUpdate;
+        }
+
         private void OnHeroUpdate()
 		{
             // Updates are ignored while hidden. OnEnable calls this again, so the button is
