@@ -61,6 +61,11 @@ namespace TormeRix.UI
 			});
 		}
 
+		private void OnDestroy()
+		{
+			FairyController.OnFairyEvent -= OnNoticeEvent;
+		}
+
 		/// <summary>
 		/// Only acts when the internet state changes, so the two objects are toggled once per
 		/// transition rather than every frame.

@@ -87,8 +87,7 @@ namespace TormeRix.UI
 
 		public void AddDiamondGoldCollectEffect(int numObj, Vector3 startPos, float duration, bool isDiamond)
 		{
-			// The loop runs numObj + 1 times, e.g. numObj 3 spawns 4 pickups.
-			for (int i = 0; i <= numObj; i++)
+			for (int i = 0; i < numObj; i++)
 			{
 				StartCoroutine(CRAddDiamondGoldCollectEffect(startPos, duration, isDiamond));
 			}

@@ -76,7 +76,7 @@ namespace TormeRix.UI
 						remainText = string.Format ("{0:00}", (int)((remainTime % 3600) / 60)) + ":" + remainText;
 					}
 					if (remainTime >= 3600) {
-						remainText = string.Format ("{0:00}", (remainTime / 3600)) + ":" + remainText;
+						remainText = string.Format ("{0:00}", (int)(remainTime / 3600)) + ":" + remainText;
 					}	
 					BuffRemainTime.text = remainText;
 				}

@@ -156,6 +156,13 @@ namespace TormeRix.UI
             UpdateUI();
         }
 
+        void OnDestroy()
+        {
+            SingletonMono<GameDataManager>.instance.OnNewDay -= OnCurrencyUpdated;
+            SingletonMono<GameDataManager>.instance.OnGoldUpdated -= OnCurrencyUpdated;
+            SingletonMono<GameDataManager>.instance.OnDiamondUpdated -= OnCurrencyUpdated;
+        }
+
         /// <summary>
         /// Slot 0 is always rank D, slot 2 always rank S, and slots 1, 3 and 4 are weighted draws
         /// that skip the lowest 0, 1 and 2 ranks.
@@ -344,6 +351,7 @@ namespace TormeRix.UI
             if (ret.Type == eDailyType.Equipment)
             {
                 ret.Equipment = SingletonMono<InventoryManager>.instance.GenerateEquipment(1);
+                ret.DiamondPrice = 0;
                 ret.GoldPrice = 1000;
             }
             
@@ -396,6 +404,7 @@ namespace TormeRix.UI
             if (ret.Type == eDailyType.Equipment)
             {
                 ret.Equipment = SingletonMono<InventoryManager>.instance.GenerateEquipment(3);
+                ret.DiamondPrice = 0;
                 ret.GoldPrice = 5000;
             }
             
@@ -423,6 +432,7 @@ namespace TormeRix.UI
             {
                 // Rank S equipment uses the same tier and gold price as rank A.
                 ret.Equipment = SingletonMono<InventoryManager>.instance.GenerateEquipment(3);
+                ret.DiamondPrice = 0;
                 ret.GoldPrice = 5000;
             }
             

@@ -40,7 +40,7 @@ namespace TormeRix.UI
         /// </summary>
         private static string[] ChestTypeList =
         {
-            "Wooden_Chest", "Gold_Chest", " Legendary_Chest ",
+            "Wooden_Chest", "Gold_Chest", "Legendary_Chest",
         };
         /// <summary>
         /// Number of rewards each chest rolls.
@@ -234,7 +234,7 @@ namespace TormeRix.UI
                     }
                 }
                 mRewardList.Add(GenerateItem(type, chestType));
-                if (type == GachaType.Equipment)
+                if (mRewardList[i].Type == GachaType.Equipment)
                 {
                     // A rolled equipment item of a rarity counts toward that rarity's guarantee.
                     // The count can go below zero, and the > 0 check later ignores that.

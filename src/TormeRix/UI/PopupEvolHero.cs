@@ -41,7 +41,7 @@ namespace TormeRix.UI
                 else
                 {
                     UpgradeTxts[i].color = Color.gray;
-                    HeroGraphics[i].color = Color.white;
+                    HeroGraphics[i].color = Color.gray;
                 }
 
                 // The first three stages omit the equipment slot line; stages from index 3 add one

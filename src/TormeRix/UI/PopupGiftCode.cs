@@ -89,7 +89,7 @@ namespace TormeRix.UI
 					if (json.data.GoldBoss > 0)
 					{
 						SingletonMono<GameDataManager>.instance.EarnReward("gold_multiplier", json.data.GoldBoss);
-                        PopupCasino.AddRewardEffect(CasinoManager.eCasinoReward.DIAMOND, ClaimButton.transform.position);
+                        PopupCasino.AddRewardEffect(CasinoManager.eCasinoReward.GOLD, ClaimButton.transform.position);
                     }
 					if (json.data.Diamond > 0)
 					{

@@ -253,7 +253,7 @@ namespace TormeRix.UI
 			string newName = newData.mIdleAniName;
 			// Skips the rebuild when the data asset, skin name and current skin already match. A
 			// null skin on either side always forces a rebuild.
-			if(currentAni.SkeletonDataAsset == newAni.SkeletonDataAsset && currentAni.initialSkinName == newName)
+			if(currentAni.SkeletonDataAsset == newAni.SkeletonDataAsset && currentAni.initialSkinName == newAni.initialSkinName)
 			{
 				if (currentAni.Skeleton.Skin != null && newAni.Skeleton.Skin != null)
 				{

@@ -120,7 +120,7 @@ namespace TormeRix.UI
                             // Gold is granted here, before its card exists, so the reward counts
                             // even if the popup closes mid-animation.
                             SingletonMono<GameDataManager>.instance.AddGold((BigInteger)item.Data);
-                            GenerateRewardUI(PopupAllShop_GachaTab.GachaType.Gold, item.Rariry, "Bag of Gold", (item.Data as BigInteger).ToFloat(), "Assets/Resources_Asset/Common/Image/Item/coin.png");
+                            GenerateRewardUI(PopupAllShop_GachaTab.GachaType.Gold, item.Rariry, "Bag of Gold", (BigInteger)item.Data, "Assets/Resources_Asset/Common/Image/Item/coin.png");
                         }
                         break;
 

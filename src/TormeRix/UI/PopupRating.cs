@@ -95,9 +95,9 @@ namespace TormeRix.UI
                 .Append("Id: ").Append(Utility.GetUDID());
 
             _url.Append("mailto:").Append("feedback@studio.example");
-            _url.Append("?subject=").Append("[Legacy Grimm] Feedback User");
-            // The body goes into the mailto URL as raw text, newlines included, without escaping.
-            _url.Append("&body=").Append(_body.ToString());
+            _url.Append("?subject=").Append(System.Uri.EscapeDataString("[Legacy Grimm] Feedback User"));
+            // The body goes into the mailto URL escaped, newlines included.
+            _url.Append("&body=").Append(System.Uri.EscapeDataString(_body.ToString()));
 
             Application.OpenURL(_url.ToString());
         }
