@@ -285,9 +285,9 @@ namespace Game.Tests
 		{
 			TestGame.StartPastTutorials();
 			DailyRewardManager.instance.ClaimReward();
-			// The next reward a second or two away, not at midnight.
+			// The next reward a few seconds away, not at midnight.
 			object data = typeof(DailyRewardManager).GetField("mData", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(DailyRewardManager.instance);
-			data.GetType().GetField("NextTime").SetValue(data, DateTime.UtcNow.AddSeconds(2).ToString());
+			data.GetType().GetField("NextTime").SetValue(data, DateTime.UtcNow.AddSeconds(4).ToString());
 			Assert.True(Program.Click("DailyRewardBtn"));
 			PopupDailyReward popup = PopUpManager.instance.GetCurrentPopup().GetComponent<PopupDailyReward>();
 			Assert.False(popup.ClaimButton.interactable);
@@ -296,7 +296,7 @@ namespace Game.Tests
 			{
 				System.Threading.Thread.Sleep(50);
 			}
-			Host.Run(2.5f);
+			Host.Run(4.5f);
 
 			Assert.True(popup.ClaimButton.interactable);
 			Assert.True(Program.Click("ClaimButton"));
