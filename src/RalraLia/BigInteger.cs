@@ -58,7 +58,6 @@ namespace RalraLia
 			return Parse(s);
 		}
 
-		// Implicit as well: PopupOpenChest passes a float where a BigInteger is taken.
 		public static implicit operator BigInteger(float v)
 		{
 			return FromDouble(v);
