@@ -322,8 +322,8 @@ namespace Game.Tests
 				turned += Mathf.Abs((step + 540f) % 360f - 180f);
 				last = wheel.eulerAngles.z;
 			}
-			// At least 11 full circles.
-			Assert.True(turned > 11 * 360f, "turned " + turned);
+			// At least 11 full circles, less the sector's offset of up to 29 degrees.
+			Assert.True(turned > 11 * 360f - 30f, "turned " + turned);
 		}
 
 		[Fact]
