@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -280,27 +279,17 @@ namespace Game.Tests
 		[Fact]
 		public void TheDailyRewardAndTheFreeSpinWaitAfterTheLanguageChanges()
 		{
-			string save = TestGame.NewSaveFolder();
-			CultureInfo culture = CultureInfo.CurrentCulture;
-			try
+			TestGame.PlayThenRestartInAnotherLanguage(() =>
 			{
-				CultureInfo.CurrentCulture = new CultureInfo("th-TH");
-				TestGame.StartPastTutorials(save);
 				Assert.True(Program.Click("DailyRewardBtn"));
 				Press("ClaimButton");
 				CasinoManager.instance.UseFreeSpin();
-				Host.Quit();
-
-				CultureInfo.CurrentCulture = new CultureInfo("en-US");
-				TestGame.StartPastTutorials(save);
+			}, () =>
+			{
 				Assert.False(DailyRewardManager.instance.HaveRewardToClaim());
 				Assert.InRange(DailyRewardManager.instance.GetRemainTime(), 0, 86400);
 				Assert.InRange((CasinoManager.instance.GetNextFreeTime() - TimeServer.instance.CurrentDateTime).TotalMinutes, 4, 5);
-			}
-			finally
-			{
-				CultureInfo.CurrentCulture = culture;
-			}
+			});
 		}
 
 		[Fact]

@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using OnePF;
 using RalraLia;
@@ -230,26 +229,17 @@ namespace Game.Tests
 		[Fact]
 		public void TheFreeChestCountdownGoesOnAfterTheLanguageChanges()
 		{
-			string save = TestGame.NewSaveFolder();
-			CultureInfo culture = CultureInfo.CurrentCulture;
-			try
+			TestGame.PlayThenRestartInAnotherLanguage(() =>
 			{
-				CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+				// The reward cards of an earlier game are kept in the popup's static list.
 				PopupOpenChest.rewardItemList.Clear();
-				TestGame.StartPastTutorials(save);
 				Click("GachaBtn");
 				Click("FreeChest0");
-				Host.Quit();
-
-				CultureInfo.CurrentCulture = new CultureInfo("en-US");
-				TestGame.StartPastTutorials(save);
+			}, () =>
+			{
 				Assert.Equal(0, Data.GetFreeChest(0));
 				Assert.InRange((DateTime.Parse(Data.NextFreeGacha) - TimeServer.instance.CurrentDateTime).TotalMinutes, 238, 240);
-			}
-			finally
-			{
-				CultureInfo.CurrentCulture = culture;
-			}
+			});
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using RalraLia;
@@ -50,6 +51,31 @@ namespace Game.Tests
 		public static string NewSaveFolder()
 		{
 			return Path.Combine(Path.GetTempPath(), "game-tests", Path.GetRandomFileName());
+		}
+
+		/// <summary>
+		/// Plays a new save past the tutorials in Thai, quits, and starts it again in English, as after a
+		/// change of the phone's language; the culture is put back afterwards.
+		/// </summary>
+		public static void PlayThenRestartInAnotherLanguage(Action play, Action afterRestart)
+		{
+			string save = NewSaveFolder();
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			try
+			{
+				CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+				StartPastTutorials(save);
+				play();
+				Host.Quit();
+
+				CultureInfo.CurrentCulture = new CultureInfo("en-US");
+				StartPastTutorials(save);
+				afterRestart();
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 
 		/// <summary>Runs frames until the condition holds; false when the time ran out first.</summary>
