@@ -11,8 +11,8 @@ namespace RalraLia.UILogic
 
 		public override void Execute(UINode target, List<UICommand> debugStack = null)
 		{
-			var obj = Resources.Load<GameObject>(GameObjectPrefabPath);
-			var newObj = GameObject.Instantiate(obj);
+			var prefab = Resources.Load<GameObject>(GameObjectPrefabPath);
+			var newObj = GameObject.Instantiate(prefab);
 			if (newObj != null)
 			{
 				// With false, the prefab keeps its local values, and the position and scale set

@@ -28,12 +28,12 @@ namespace RalraLia.UILogic
 		{
 			var data = target.GetData();
 
-			object objectTemp = UICommand.GetDataByKeys(data, Variable1Key.Split('.'));
+			object value = UICommand.GetDataByKeys(data, Variable1Key.Split('.'));
 			// A missing value counts as zero.
-			BigInteger var1 = objectTemp == null ? new BigInteger(0) : (BigInteger)objectTemp;
+			BigInteger var1 = value == null ? new BigInteger(0) : (BigInteger)value;
 
-			objectTemp = UICommand.GetDataByKeys(data, Variable2Key.Split('.'));
-			BigInteger var2 = objectTemp == null ? new BigInteger(0) : (BigInteger)objectTemp;
+			value = UICommand.GetDataByKeys(data, Variable2Key.Split('.'));
+			BigInteger var2 = value == null ? new BigInteger(0) : (BigInteger)value;
 
 			// ECO_NONE leaves this true, so the True branch runs. With the equal flag it starts false,
 			// so plain ECO_EQUAL is decided by the equality test below.

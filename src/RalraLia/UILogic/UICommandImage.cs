@@ -14,35 +14,35 @@ namespace RalraLia.UILogic
 		public override void Execute(UINode target, List<UICommand> debugStack = null)
 		{
 			var data = target.GetData();
-			object obj;
+			object value;
 			if (SpriteKey.Length > 0)
 			{
-				obj = UICommand.GetDataByKeys(data, SpriteKey.Split('.'));
+				value = UICommand.GetDataByKeys(data, SpriteKey.Split('.'));
 				// A missing value, or one that is not a Sprite, clears the sprite.
-				target.GetComponent<Image>().sprite = obj == null ? null : obj as Sprite;
+				target.GetComponent<Image>().sprite = value == null ? null : value as Sprite;
 			}
 			if (ColorKey.Length > 0)
 			{
-				obj = UICommand.GetDataByKeys(data, ColorKey.Split('.'));
+				value = UICommand.GetDataByKeys(data, ColorKey.Split('.'));
 				// Null keeps the current colour or fill. A non-null value must unbox exactly as
 				// Color or float.
-				if (obj != null)
+				if (value != null)
 				{
-					target.GetComponent<Image>().color = (Color)obj;
+					target.GetComponent<Image>().color = (Color)value;
 				}
 			}
 			if (FillAmountKey.Length > 0)
 			{
-				obj = UICommand.GetDataByKeys(data, FillAmountKey.Split('.'));
-				if (obj != null)
+				value = UICommand.GetDataByKeys(data, FillAmountKey.Split('.'));
+				if (value != null)
 				{
-					target.GetComponent<Image>().fillAmount = (float)obj;
+					target.GetComponent<Image>().fillAmount = (float)value;
 				}
 			}
 			if (MaterialKey.Length > 0)
 			{
-				obj = UICommand.GetDataByKeys(data, MaterialKey.Split('.'));
-				target.GetComponent<Image>().material = obj == null ? null : obj as Material;
+				value = UICommand.GetDataByKeys(data, MaterialKey.Split('.'));
+				target.GetComponent<Image>().material = value == null ? null : value as Material;
 			}            
 		}
 	}

@@ -24,10 +24,10 @@ namespace RalraLia.UILogic
 
 			// A non-empty key overrides PropertyValue. Its value is parsed from text, so it must
 			// be non-null and numeric.
-			var tmpValue = PropertyValueKey != string.Empty ?
+			var value = PropertyValueKey != string.Empty ?
 				float.Parse(UICommand.GetDataByKeys(data, PropertyValueKey.Split('.')).ToString()) : PropertyValue;
 			
-			target.GetComponent<Image>().material.SetFloat(PropertyName, tmpValue);
+			target.GetComponent<Image>().material.SetFloat(PropertyName, value);
 		}
 	}
 }

@@ -24,10 +24,10 @@ namespace RalraLia.UILogic
 				string[] dataString = new string[ListDataKey.Count];
 				for (int i = 0; i < ListDataKey.Count; ++i)
 				{
-					var obj = UICommand.GetDataByKeys(data, ListDataKey[i].Split('.'));
+					var value = UICommand.GetDataByKeys(data, ListDataKey[i].Split('.'));
 					// Missing values format as empty text. Placeholders follow ListDataKey order,
 					// so {0} is the first key.
-					dataString[i] = obj == null ? string.Empty : obj.ToString();
+					dataString[i] = value == null ? string.Empty : value.ToString();
 				}
 				target.FilterDataName = string.Format(FormatString, dataString);
 			}

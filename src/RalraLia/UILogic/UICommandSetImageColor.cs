@@ -17,10 +17,10 @@ namespace RalraLia.UILogic
 			// is empty.
 			if (ColorKey.Length > 0)
 			{
-				var obj = UICommand.GetDataByKeys(data, ColorKey.Split('.'));
-				if (obj != null)
+				var value = UICommand.GetDataByKeys(data, ColorKey.Split('.'));
+				if (value != null)
 				{
-					target.GetComponent<Image>().color = (Color)obj;
+					target.GetComponent<Image>().color = (Color)value;
 				}
 			}
 			else

@@ -17,10 +17,10 @@ namespace RalraLia.UILogic
 			// key is empty.
 			if (MaterialKey.Length > 0)
 			{
-				var obj = UICommand.GetDataByKeys(data, MaterialKey.Split('.'));
-				if (obj != null)
+				var value = UICommand.GetDataByKeys(data, MaterialKey.Split('.'));
+				if (value != null)
 				{
-					target.GetComponent<Image>().material = (Material)obj;
+					target.GetComponent<Image>().material = (Material)value;
 				}
 			}
 			else

@@ -16,10 +16,10 @@ namespace RalraLia.UILogic
 			// is empty.
 			if (ColorKey.Length > 0)
 			{
-				var obj = UICommand.GetDataByKeys(data, ColorKey.Split('.'));
-				if (obj != null)
+				var value = UICommand.GetDataByKeys(data, ColorKey.Split('.'));
+				if (value != null)
 				{
-					target.GetComponent<Text>().color = (Color)obj;
+					target.GetComponent<Text>().color = (Color)value;
 				}
 			}
 			else

@@ -25,8 +25,8 @@ namespace RalraLia.UILogic
 				string[] dataString = new string[ListDataKey.Count];
 				for (int i = 0; i < ListDataKey.Count; ++i)
 				{	
-					var obj = UICommand.GetDataByKeys(data, ListDataKey[i].Split('.'));
-					dataString[i] = obj == null ? string.Empty : obj.ToString();
+					var value = UICommand.GetDataByKeys(data, ListDataKey[i].Split('.'));
+					dataString[i] = value == null ? string.Empty : value.ToString();
 				}
 				target.GetComponent<Text>().text = string.Format(FormatString, dataString);
 			}

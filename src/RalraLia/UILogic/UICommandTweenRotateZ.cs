@@ -23,10 +23,10 @@ namespace RalraLia.UILogic
             Dictionary<string, object> data = target.GetData();
             Quaternion q = target.transform.rotation;
             // The start angle is optional. A null result skips the snap.
-            object obj = GetDataByKeys(data, LastAngleKey.Split('.'));
-            if (obj != null)
+            object value = GetDataByKeys(data, LastAngleKey.Split('.'));
+            if (value != null)
             {
-                q = Quaternion.Euler(q.eulerAngles.x, q.eulerAngles.y, (float)obj);
+                q = Quaternion.Euler(q.eulerAngles.x, q.eulerAngles.y, (float)value);
                 target.transform.rotation = q;
             }
             
@@ -35,10 +35,10 @@ namespace RalraLia.UILogic
             DOTween.To(() => target.transform.rotation, x => target.transform.rotation = x, new Vector3(q.eulerAngles.x, q.eulerAngles.y, (float)GetDataByKeys(data, ToAngleKey.Split('.'))), (float)GetDataByKeys(data, TimeKey.Split('.'))).OnComplete(() =>
             {
                 // The callback is looked up when the tween finishes, not when it starts.
-                obj = GetDataByKeys(data, CallbackKey.Split('.'));
-                if (obj != null)
+                value = GetDataByKeys(data, CallbackKey.Split('.'));
+                if (value != null)
                 {
-                    void_UICallbackDelegate callback = obj as void_UICallbackDelegate;
+                    void_UICallbackDelegate callback = value as void_UICallbackDelegate;
                     callback(target.gameObject);
                 }
             });
