@@ -15,16 +15,16 @@ namespace RalraLia.UILogic
 			var privateComponent = UICommand.GetDataPrivateComponent(target);
 			if (privateComponent != null)
 			{
-				var tempData = (object)DataValue;
+				object value = DataValue;
 				var data = target.GetData();
 				// A non-empty DataValueKey overrides DataValue. The resolved value must be
 				// non-null and is stored as its string form.
 				if (DataValueKey != string.Empty)
 				{
-					tempData = UICommand.GetDataByKeys(data, DataValueKey.Split('.')).ToString();
+					value = UICommand.GetDataByKeys(data, DataValueKey.Split('.')).ToString();
 				}
 
-				privateComponent.SetData(DataKey, tempData, UpdateNode);
+				privateComponent.SetData(DataKey, value, UpdateNode);
 			}
 			else
 			{

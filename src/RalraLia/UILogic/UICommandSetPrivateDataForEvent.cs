@@ -22,21 +22,21 @@ namespace RalraLia.UILogic
 			var inputData = target.GetData();
 			// One single-entry dictionary is shared by every receiver. A null lookup is stored as
 			// null under DataKey.
-			var tmpData = new Dictionary<string, object>();
-			tmpData[DataKey] = UICommand.GetDataByKeys(inputData, DataValueKey.Split('.'));
+			var sharedData = new Dictionary<string, object>();
+			sharedData[DataKey] = UICommand.GetDataByKeys(inputData, DataValueKey.Split('.'));
 
 			foreach (var item in receiverList)
 			{
-				var gameobject = item.GetReceiverGameOject();
-				if (gameobject == null)
+				var receiverObject = item.GetReceiverGameOject();
+				if (receiverObject == null)
 					continue;
 
 				// Receivers without UIDataPrivate are skipped.
-				var dataPrivate = gameobject.GetComponent<UIDataPrivate>();
+				var dataPrivate = receiverObject.GetComponent<UIDataPrivate>();
 				if (dataPrivate == null)
 					continue;
 
-				dataPrivate.SetData(tmpData, UpdateNode);
+				dataPrivate.SetData(sharedData, UpdateNode);
 			}
 		}
 	}

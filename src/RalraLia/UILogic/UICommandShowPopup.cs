@@ -11,36 +11,36 @@ namespace RalraLia.UILogic
 		public override void Execute(UINode target, List<UICommand> debugStack = null)
         {
 			// Without a filter, the popup receives null data.
-			object[] tempData = null;
+			object[] popupData = null;
 			if (DataFilterForPopup.Length > 0)
 			{
 				var data = target.GetData();
-				tempData = new object[2];
-				var tempString = string.Empty;
+				popupData = new object[2];
+				var filterText = string.Empty;
 
 				// Each {key} becomes its data value, with missing values as empty text. "Lv
 				// {hero.level}" with level 5 gives "Lv 5". Every '{' needs a closing '}'.
-				var str = DataFilterForPopup;
-				var startIndex = str.IndexOf('{');
+				var format = DataFilterForPopup;
+				var startIndex = format.IndexOf('{');
 				while (startIndex >= 0)
 				{
-					tempString += str.Substring(0, startIndex);
-					str = str.Substring(startIndex + 1);
-					startIndex = str.IndexOf('}');
-					var key = str.Substring(0, startIndex);
-					str = str.Substring(startIndex + 1);
+					filterText += format.Substring(0, startIndex);
+					format = format.Substring(startIndex + 1);
+					startIndex = format.IndexOf('}');
+					var key = format.Substring(0, startIndex);
+					format = format.Substring(startIndex + 1);
 
-					var obj = UICommand.GetDataByKeys(data, key.Split('.'));
-					tempString += (obj == null) ? string.Empty : obj.ToString();
-					startIndex = str.IndexOf('{');
+					var value = UICommand.GetDataByKeys(data, key.Split('.'));
+					filterText += (value == null) ? string.Empty : value.ToString();
+					startIndex = format.IndexOf('{');
 				}
-				tempString += str;
+				filterText += format;
 
-				tempData[0] = target.gameObject;
-				tempData[1] = tempString;
+				popupData[0] = target.gameObject;
+				popupData[1] = filterText;
 			}
 
-			SingletonMono<PopUpManager>.instance.PushPopup(PopupName, tempData);
+			SingletonMono<PopUpManager>.instance.PushPopup(PopupName, popupData);
 		}
 	}
 }
