@@ -179,9 +179,9 @@ namespace RalraLia.UILogic
             }
 
             // find parent node
-            for (Transform trans2 = transform.parent; ParentNode == null && trans2 != null; trans2 = trans2.parent)
+            for (Transform ancestor = transform.parent; ParentNode == null && ancestor != null; ancestor = ancestor.parent)
             {
-                ParentNode = trans2.GetComponent<UINode>();
+                ParentNode = ancestor.GetComponent<UINode>();
             }
             if (ParentNode != null)
             {
@@ -309,8 +309,8 @@ namespace RalraLia.UILogic
                 index = format.IndexOf('}');
                 string varName = format.Substring(0, index);
                 format = format.Substring(index + 1);
-                object obj = UICommand.GetDataByKeys(data, varName.Split('.'));
-                name += obj == null ? string.Empty : obj.ToString();
+                object value = UICommand.GetDataByKeys(data, varName.Split('.'));
+                name += value == null ? string.Empty : value.ToString();
                 index = format.IndexOf('{');
             }
             name += format;

@@ -92,15 +92,15 @@ namespace RalraLia.UILogic
                     {
                         // For example, 3725.2 seconds rounds up to 3726 and shows "1h:2m:6s" with
                         // TimePrefix, or "1:2:6" without it.
-                        int iValue = (int) Mathf.Ceil(mCurrentCooldownTime);
-                        text += string.Format("{0:0}", iValue % 60) + (TimePrefix ? "s" : string.Empty);
-                        if (iValue >= 60)
+                        int seconds = (int) Mathf.Ceil(mCurrentCooldownTime);
+                        text += string.Format("{0:0}", seconds % 60) + (TimePrefix ? "s" : string.Empty);
+                        if (seconds >= 60)
                         {
-                            text = string.Format("{0:0}", (iValue % 3600) / 60) + (TimePrefix ? "m:" : ":") + text;
+                            text = string.Format("{0:0}", (seconds % 3600) / 60) + (TimePrefix ? "m:" : ":") + text;
                         }
-                        if (iValue >= 3600)
+                        if (seconds >= 3600)
                         {
-                            text = string.Format("{0:0}", iValue / 3600) + (TimePrefix ? "h:" : ":") + text;
+                            text = string.Format("{0:0}", seconds / 3600) + (TimePrefix ? "h:" : ":") + text;
                         }
                     }
                     CooldownText.text = text;

@@ -38,25 +38,25 @@ namespace RalraLia.UILogic
                 return;
             }
             Dictionary<string, object> data = GetData();
-            object obj = UICommand.GetDataByKeys(data, ValueKey.Split('.'));
-            if (obj == null)
+            object rawValue = UICommand.GetDataByKeys(data, ValueKey.Split('.'));
+            if (rawValue == null)
             {
                 return;
             }
 
             // The value is parsed as a float and then truncated. For example, "2.7" becomes 2,
             // which is at least a threshold of 2.
-            int val = (int) float.Parse(obj.ToString());
+            int value = (int) float.Parse(rawValue.ToString());
             for (int i = 0; i < ImageList.Count; i++)
             {
                 // With NONE, the images are left unchanged.
                 if (EffectType == eImageArrayEffectType.SPRITE)
                 {
-                    ImageList[i].sprite = val >= ValueList[i] ? TrueSprite : FalseSprite;
+                    ImageList[i].sprite = value >= ValueList[i] ? TrueSprite : FalseSprite;
                 }
                 else if (EffectType == eImageArrayEffectType.MATERIAL)
                 {
-                    ImageList[i].material = val >= ValueList[i] ? TrueMaterial : FalseMaterial;
+                    ImageList[i].material = value >= ValueList[i] ? TrueMaterial : FalseMaterial;
                 }
             }
         }

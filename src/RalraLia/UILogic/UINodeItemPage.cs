@@ -141,10 +141,10 @@ namespace RalraLia.UILogic
                     {
                         // List keys must be integer strings. For example, on page 2 with 6 per
                         // page, key "8" becomes slot 2.
-                        int key = int.Parse(kvp.Key.ToString()) - (curPage - 1) * mItemPerPage;
-                        if (key >= 0 && key < mItemPerPage)
+                        int slot = int.Parse(kvp.Key.ToString()) - (curPage - 1) * mItemPerPage;
+                        if (slot >= 0 && slot < mItemPerPage)
                         {
-                            filterData[mItemFilterName + key] = kvp.Value;
+                            filterData[mItemFilterName + slot] = kvp.Value;
                         }
                     }
                     // An entry under "-1" supplies the data for empty slots.
@@ -167,8 +167,8 @@ namespace RalraLia.UILogic
 
             // 更新分页数据
             Dictionary<string, object> privateData = mDataPrivate.GetData();
-            object obj = UICommand.GetDataByKeys(privateData, mCurrentPageKey.Split('.'));
-            int curPage = obj == null ? 1 : int.Parse(obj.ToString());
+            object storedPage = UICommand.GetDataByKeys(privateData, mCurrentPageKey.Split('.'));
+            int curPage = storedPage == null ? 1 : int.Parse(storedPage.ToString());
             Dictionary<string, object> items = UICommand.GetDataByKeys(GetData(), FilterDataName.Split('.')) as Dictionary<string, object>;
             if (items == null)
             {
@@ -228,8 +228,8 @@ namespace RalraLia.UILogic
         public void PreviousPage()
         {
             Dictionary<string, object> privateData = mDataPrivate.GetData();
-            object obj = UICommand.GetDataByKeys(privateData, mCurrentPageKey.Split('.'));
-            int curPage = obj == null ? 1 : int.Parse(obj.ToString());
+            object storedPage = UICommand.GetDataByKeys(privateData, mCurrentPageKey.Split('.'));
+            int curPage = storedPage == null ? 1 : int.Parse(storedPage.ToString());
             if (curPage <= 1)
             {
                 return;
@@ -241,8 +241,8 @@ namespace RalraLia.UILogic
         public void NextPage()
         {
             Dictionary<string, object> privateData = mDataPrivate.GetData();
-            object obj = UICommand.GetDataByKeys(privateData, mCurrentPageKey.Split('.'));
-            int curPage = obj == null ? 1 : int.Parse(obj.ToString());
+            object storedPage = UICommand.GetDataByKeys(privateData, mCurrentPageKey.Split('.'));
+            int curPage = storedPage == null ? 1 : int.Parse(storedPage.ToString());
             if (curPage < 1)
             {
                 return;
