@@ -8,11 +8,11 @@ namespace RalraLia.UILogic
 
         public static Dictionary<string, object> GlobalData = new Dictionary<string, object>();
 
-        public static object GetGlobalData(string eventName)
+        public static object GetGlobalData(string key)
         {
             // Walks a dotted path from GlobalData. For example, "a.b.c" returns
             // GlobalData["a"]["b"]["c"], or null if a key is missing.
-            string[] keys = eventName.Split('.');
+            string[] keys = key.Split('.');
             if (keys == null || keys.Length <= 0)
             {
                 return null;
@@ -30,18 +30,18 @@ namespace RalraLia.UILogic
             return data.ContainsKey(keys[keyLength - 1]) ? data[keys[keyLength - 1]] : null;
         }
 
-        public static void SetGlobalData(string eventName, object data)
+        public static void SetGlobalData(string key, object data)
         {
-            SetData(GlobalData, eventName, data);
+            SetData(GlobalData, key, data);
         }
 
         /// <summary>
         /// Writes a value at a dotted path under head. Missing intermediate levels are created as
         /// new dictionaries, and the last key is overwritten.
         /// </summary>
-        public static void SetData(Dictionary<string, object> head, string eventName, object data)
+        public static void SetData(Dictionary<string, object> head, string key, object data)
         {
-            string[] keys = eventName.Split('.');
+            string[] keys = key.Split('.');
             if (keys == null || keys.Length <= 0)
             {
                 return;
