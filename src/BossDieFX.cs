@@ -48,18 +48,18 @@ public class BossDieFX : MonoBehaviour
     {
         yield return new WaitForSeconds(0.5f);
         Camera.main.GetComponent<CameraScale>().ShakeCamera(0.3f, 1.7f);
-        GameObject fx = Instantiate(DieFXPrefab) as GameObject;
+        GameObject fx = Instantiate(DieFXPrefab);
         fx.transform.position = transform.position + new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), -0.2f);
 
-        fx = Instantiate(DieFXPrefab) as GameObject;
-        fx.transform.position = transform.position + new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), -0.2f);
-
-        yield return new WaitForSeconds(0.2f);
-        fx = Instantiate(DieFXPrefab) as GameObject;
+        fx = Instantiate(DieFXPrefab);
         fx.transform.position = transform.position + new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), -0.2f);
 
         yield return new WaitForSeconds(0.2f);
-        fx = Instantiate(DieFXPrefab) as GameObject;
+        fx = Instantiate(DieFXPrefab);
+        fx.transform.position = transform.position + new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), -0.2f);
+
+        yield return new WaitForSeconds(0.2f);
+        fx = Instantiate(DieFXPrefab);
         fx.transform.position = transform.position + new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), -0.2f);
     }
 

@@ -27,7 +27,7 @@ public class MiniBossAppearFX : MonoBehaviour
     {
         mEffectStarted = true;
 
-        var effect = Instantiate(ResourceManager.Load<GameObject>("Assets/Resources_Asset/Common/Prefabs/Effects/Smoke.prefab"), transform.position, Quaternion.identity) as GameObject;
+        var effect = Instantiate(ResourceManager.Load<GameObject>("Assets/Resources_Asset/Common/Prefabs/Effects/Smoke.prefab"), transform.position, Quaternion.identity);
         effect.transform.SetParent(transform, false);
         effect.transform.localPosition = new Vector3(0, 0, -0.2f);
 
