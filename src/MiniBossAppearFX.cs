@@ -38,9 +38,9 @@ public class MiniBossAppearFX : MonoBehaviour
         }
 
         mAlpha = .5f;
-        Color mColor = mSkeletonAnimation.Skeleton.GetColor();
-        mColor.a = mAlpha;
-        mSkeletonAnimation.Skeleton.SetColor(mColor);
+        Color color = mSkeletonAnimation.Skeleton.GetColor();
+        color.a = mAlpha;
+        mSkeletonAnimation.Skeleton.SetColor(color);
 
         DOTween.To(() => mAlpha, x => mAlpha = x, 1f, TimeLife);
 
@@ -54,9 +54,9 @@ public class MiniBossAppearFX : MonoBehaviour
         // Does nothing until StartEffect is called; after that, alpha is reapplied each frame,
         // since the tween only changes the field.
         if (!mEffectStarted) return;
-        Color mColor = mSkeletonAnimation.Skeleton.GetColor();
-        mColor.a = mAlpha;
-        mSkeletonAnimation.Skeleton.SetColor(mColor);
+        Color color = mSkeletonAnimation.Skeleton.GetColor();
+        color.a = mAlpha;
+        mSkeletonAnimation.Skeleton.SetColor(color);
 
         fTime += Time.deltaTime / TimeLife;
 
