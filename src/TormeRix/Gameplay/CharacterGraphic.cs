@@ -154,7 +154,7 @@ namespace TormeRix.Gameplay
                 }
                 else if (!string.IsNullOrEmpty(mTrailEvent) && e.Data.Name == mTrailEvent && mTrailPrefab != null)
                 {
-                    AttackTrail trail = Instantiate(mTrailPrefab) as AttackTrail;
+                    AttackTrail trail = Instantiate(mTrailPrefab);
                     trail.transform.SetParent(transform, false);
                     trail.transform.localPosition = new Vector3(0, 0, -0.1f);
                     trail.transform.localScale = Vector3.one;

@@ -73,7 +73,7 @@ namespace TormeRix.Gameplay
 
                 Dictionary<string, object> _skillActiveData = EvolutionLevelInfos[evolutionLevel].ActiveSkill.GetUIData();
                 //active skill
-				var skillLevel = ((HeroStat)_hero.CharacterStat).SkillLevel[0];
+				var skillLevel = _hero.CharacterStat.SkillLevel[0];
                 if (ConfigManager.instance.FakeConfigAvailable)
                 {
                     var config = ConfigManager.instance.mFakeConfigHeroLevel[this.id].GetConfig(skillLevel);
@@ -83,7 +83,7 @@ namespace TormeRix.Gameplay
                 }
                 else
                 {
-                    BigInteger priceSkillUpgrade = ((HeroStat)_hero.CharacterStat).GetCurrentSkillPrice();
+                    BigInteger priceSkillUpgrade = _hero.CharacterStat.GetCurrentSkillPrice();
                     _skillActiveData["SkillUpgradePrice"] = priceSkillUpgrade;
                     _skillActiveData["SkillUpgradeDisplayPrice"] = priceSkillUpgrade.ToDisplayString();
                 }

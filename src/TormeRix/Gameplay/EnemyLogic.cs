@@ -141,7 +141,7 @@ namespace TormeRix.Gameplay
                             currentMenu.ShowHeroUpgradeButton(true);
                         }
                         var hero = HeroesManager.instance.GetHero(0);
-                        var damageUpgradePrice = ((HeroStat)hero.CharacterStat).DamageUpgradePrice;
+                        var damageUpgradePrice = hero.CharacterStat.DamageUpgradePrice;
                         var notEnoughGold = GameDataManager.instance.GetCurrentGold() < damageUpgradePrice;
                         if (notEnoughGold)
                         {

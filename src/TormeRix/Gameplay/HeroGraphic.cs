@@ -24,7 +24,7 @@ namespace TormeRix.Gameplay
             base.Init();
             if (!string.IsNullOrEmpty(mCharacterInfo.AuraPath))
             {
-                LeaderAuras = GameObject.Instantiate(ResourceManager.Load<GameObject>(mCharacterInfo.AuraPath)) as GameObject;
+                LeaderAuras = GameObject.Instantiate(ResourceManager.Load<GameObject>(mCharacterInfo.AuraPath));
                 LeaderAuras.transform.SetParent(transform, false);
                 LeaderAuras.transform.localPosition = new Vector3(0, 0, 0.1f);
             }

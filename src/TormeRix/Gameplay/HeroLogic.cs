@@ -112,12 +112,12 @@ namespace TormeRix.Gameplay
 		public bool IsDead()
         {
 			// The hero is dead while DeadTime stays above 0. CharacterUpdate counts it down.
-			return (CharacterStat as HeroStat).DeadTime > 0.0f;
+			return CharacterStat.DeadTime > 0.0f;
         }
 
 		public float GetDeadRemainTime()
         {
-			return (CharacterStat as HeroStat).DeadTime; 
+			return CharacterStat.DeadTime; 
         }
 
 		public float GetDeadFullTime()
@@ -201,7 +201,7 @@ namespace TormeRix.Gameplay
 
 			// Restores the cooldown from the saved value that CharacterUpdate writes back every
 			// frame.
-			mActiveSkill.CooldownTimer = (CharacterStat as HeroStat).SkillTime[0];
+			mActiveSkill.CooldownTimer = CharacterStat.SkillTime[0];
 
 			DeadFXPrefab = ResourceManager.Load<GameObject>("Assets/Resources_Asset/Common/Prefabs/Effects/HeroDieFX.prefab");
 			RebornFXPrefab = ResourceManager.Load<GameObject>("Assets/Resources_Asset/Common/Prefabs/Effects/Hero_Reborn.prefab");
@@ -244,9 +244,9 @@ namespace TormeRix.Gameplay
 
 			if (IsDead())
 			{
-				(CharacterStat as HeroStat).DeadTime -= dt;
+				CharacterStat.DeadTime -= dt;
 
-				if ((CharacterStat as HeroStat).DeadTime <= 0.0f)
+				if (CharacterStat.DeadTime <= 0.0f)
 				{
 					Reborn();
 				}
@@ -254,7 +254,7 @@ namespace TormeRix.Gameplay
 				return;
 			}
 
-			(CharacterStat as HeroStat).SkillTime[0] = mActiveSkill.CooldownTimer;
+			CharacterStat.SkillTime[0] = mActiveSkill.CooldownTimer;
 
 			if (!SingletonMono<TutorialManager>.instance.IsCompleteTutorial(0) && WavesManager.instance.GetRemainEnemy() > 0)
 			{
@@ -498,7 +498,7 @@ namespace TormeRix.Gameplay
 			// On the init path the saved remaining DeadTime is kept, so a hero that was dead when
 			// saved resumes its countdown instead of restarting it.
 			if (!onInitStep)
-			(CharacterStat as HeroStat).DeadTime = this.CharacterInfo.DeadTime;
+			CharacterStat.DeadTime = this.CharacterInfo.DeadTime;
 			ShadowObj.SetActive(false);
             StartCoroutine(CRGraveAppear());
             mCharacterGraphic.OnDead();
@@ -744,8 +744,8 @@ namespace TormeRix.Gameplay
 
 				// The skill cap comes from the evolution level, for example 5 at evolution 0 and
 				// 30 at evolution 4.
-				bool isMaxSkill = ((HeroStat)this.CharacterStat).SkillLevel[0] >= EvolMaxActiveSkill(
-							((HeroStat)this.CharacterStat).EvolutionLevel);
+				bool isMaxSkill = this.CharacterStat.SkillLevel[0] >= EvolMaxActiveSkill(
+							this.CharacterStat.EvolutionLevel);
 
 				// The skill notice is cleared when gold falls short or the skill is capped. It is
 				// raised only when neither holds.
