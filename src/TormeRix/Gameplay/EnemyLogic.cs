@@ -183,7 +183,7 @@ namespace TormeRix.Gameplay
                 {
                     mFightBossTimer += dt;
                     // The warning shows for the last 5 seconds of the 30 s limit.
-                    if (mFightBossTimer >= (30f - 5f))
+                    if (mFightBossTimer >= (BossDefaultTime - 5f))
                     {
                         ManualSingletonMono<UIBossWarning>.instance.ShowWarning(true);
                     }

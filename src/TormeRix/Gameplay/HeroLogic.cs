@@ -80,7 +80,7 @@ namespace TormeRix.Gameplay
         {
             //Update new evol boost for Santa 
             //Since Santa have start at Evol 2 so we need to boost the percent to reach the other evolution boost percent
-            if (mCharacterInfo.id == 5)
+            if (mCharacterInfo.id == (int)SpecialHeroes.Santa)
             {
                 // Santa's table is shifted by one slot, so evolLevel 0 reads index 1 (0%), 1 reads
                 // 120% and 4 reads index 5 (1200%). All six entries stay reachable for levels 0 to
@@ -96,7 +96,7 @@ namespace TormeRix.Gameplay
         public int EvolveCost
         {
             get {
-                if (mCharacterInfo.id == 5) {
+                if (mCharacterInfo.id == (int)SpecialHeroes.Santa) {
                     // Santa's cost table is shifted by one like its boost table: evolution 0 costs
                     // index 1 (10 pieces) and evolution 4 reads index 5 (270). The shift keeps the
                     // index in range up to sMaxEvolutionLevel.
@@ -419,7 +419,7 @@ namespace TormeRix.Gameplay
 			(mCharacterStat as HeroStat).LevelUp(mCharacterInfo);
 
 			UpdateCurrentInfo();
-			AchievementManager.instance.AchievementSet(0, (long)HeroesManager.instance.AllHeroesLevel());
+			AchievementManager.instance.AchievementSet(AchievementType.AT_HERO_LEVEL, HeroesManager.instance.AllHeroesLevel());
 			GameDataManager.instance.TriggerSave();
 			UpdatePassiveSkill();
 			UpdateUIHeroInfo();
@@ -565,8 +565,8 @@ namespace TormeRix.Gameplay
 			// new graphic is placed as the first child.
 			DestroyImmediate(mCharacterGraphic.gameObject);
 
-			AchievementManager.instance.AchievementSet(5, (long)(mCharacterStat.EvolutionLevel + 1));
-			AchievementManager.instance.AchievementSet(1, (long)HeroesManager.instance.GetAllHeroesEvolutionLevel());
+			AchievementManager.instance.AchievementSet(AchievementType.AT_HERO_EVOLVED, mCharacterStat.EvolutionLevel + 1);
+			AchievementManager.instance.AchievementSet(AchievementType.AT_BEROSE_COPIES, HeroesManager.instance.GetAllHeroesEvolutionLevel());
 
 			mCharacterGraphic =
 				Instantiate(ResourceManager.Load<GameObject>(TapGlobalConfig.AssetHeroPath + mCharacterInfo.EvolutionLevelInfos[mCharacterStat.EvolutionLevel].HeroGraphicPrefabPath)).GetComponent<HeroGraphic>();
