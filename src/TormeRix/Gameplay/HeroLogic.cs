@@ -34,7 +34,7 @@ namespace TormeRix.Gameplay
 		/// it.
 		/// </summary>
 		private static float mAutoTapTime = 0f;
-		private const float AUTO_TAP_PER_SECOND = 0.2f; // 0.2 second per tap = Tap 5 times per second
+		private const float AUTO_TAP_INTERVAL = 0.2f; // 0.2 second per tap = Tap 5 times per second
 		private static int sTapBonus = 0;
 
 		private const int MAX_TAP_BONUS = 40; // Tap up to 40% more damage
@@ -320,9 +320,9 @@ namespace TormeRix.Gameplay
 				// Time builds up across frames. Each time it passes 0.2 s, one tap fires and the
 				// remainder is kept. At most one auto tap fires per frame, so a 0.5 s frame fires
 				// once and keeps 0.1 s.
-				if (mAutoTapTime / AUTO_TAP_PER_SECOND >= 1)
+				if (mAutoTapTime / AUTO_TAP_INTERVAL >= 1)
 				{
-					mAutoTapTime %= AUTO_TAP_PER_SECOND;
+					mAutoTapTime %= AUTO_TAP_INTERVAL;
 					NormalAttack();
 					mAttackTimer = 0f;
 					TapEffect.CreateTapEffect(new Vector3(UnityEngine.Random.Range(Screen.width * 0.1f, Screen.width * 0.9f), UnityEngine.Random.Range(Screen.height * 0.1f, Screen.height * 0.9f)));
@@ -409,9 +409,9 @@ namespace TormeRix.Gameplay
             BigInteger flatDamage = new BigInteger(mCharacterStat.Damage);
             // Worked numbers: at evolution 2 a non-Santa hero gets (100 + 300) / 100 = 4, so
             // damage and HP are four times the stat values.
-            float mutiplyBonusDamage = (100f + EvolveStatBoost(mCharacterStat.EvolutionLevel)) / 100;
-            mCurrentDamage = flatDamage * (BigInteger)mutiplyBonusDamage;
-            mCurrentHP = mCharacterStat.Hp * (BigInteger)mutiplyBonusDamage;
+            float evolutionMultiplier = (100f + EvolveStatBoost(mCharacterStat.EvolutionLevel)) / 100;
+            mCurrentDamage = flatDamage * (BigInteger)evolutionMultiplier;
+            mCurrentHP = mCharacterStat.Hp * (BigInteger)evolutionMultiplier;
         }
 
 		public void LevelUp(params object[] args)
@@ -475,11 +475,11 @@ namespace TormeRix.Gameplay
 				// The grave starts 15 units above and drops to its rest position at the same z
 				// while growing from zero scale. This starts 0.7 s after death.
 				GraveSprite.transform.localPosition += new Vector3(0f, 15f);
-				Vector3 focus = GraveSprite.transform.localScale;
+				Vector3 fullScale = GraveSprite.transform.localScale;
 				GraveSprite.transform.localScale = Vector3.zero;
 
 				GraveSprite.transform.DOLocalMove(new Vector3(0f, 0f, GraveSprite.transform.localPosition.z), 0.5f, false).SetEase(Ease.InExpo);
-				GraveSprite.transform.DOScale(focus, 0.2f);
+				GraveSprite.transform.DOScale(fullScale, 0.2f);
 				GraveSprite.SetActive(true);
 			}
         }
