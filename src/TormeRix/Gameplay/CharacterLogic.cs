@@ -110,10 +110,10 @@ namespace TormeRix.Gameplay
 
 		public static float GetElementAttackPower( eCharacterElement from , eCharacterElement to )
         {
-            var WavesConfig = ConfigManager.instance.mConfigLevelNormalMode.GetConfig(-1);
+            var levelConfig = ConfigManager.instance.mConfigLevelNormalMode.GetConfig(-1);
             // Turns the table entry into a multiplier of 1 ± ELEMENT_FACTOR/100. With a factor of
             // 25, a strong hit gives 1.25, a weak one 0.75 and a neutral one exactly 1.
-            return 1 + ElementAttackPower[(int)from][(int)to] * WavesConfig.ELEMENT_FACTOR/ 100;
+            return 1 + ElementAttackPower[(int)from][(int)to] * levelConfig.ELEMENT_FACTOR/ 100;
         }
 
         [HideInInspector]
@@ -321,19 +321,19 @@ namespace TormeRix.Gameplay
         public virtual void OnDoneNormalAttackAni()
         {
             mCanBeHit = true;
-            List<CharacterLogic> cantBeHit = new List<CharacterLogic>();
+            List<CharacterLogic> targets = new List<CharacterLogic>();
             // A boss hits every hero that can currently be hit. Anyone else hits only its current
             // target.
             if(mCharacterInfo.Boss)
             {
-                cantBeHit = HeroesManager.instance.GetCanBeHitHeroes();
+                targets = HeroesManager.instance.GetCanBeHitHeroes();
             }
             else if(mTarget != null)
             {
-                cantBeHit.Add(mTarget);
+                targets.Add(mTarget);
             }
 
-            if( cantBeHit.Count == 0 ){
+            if( targets.Count == 0 ){
                 return;
             }
 
@@ -354,7 +354,7 @@ namespace TormeRix.Gameplay
                 LeaderTapDamageList.Add(new DameAndTime(dam.DamageValue, Time.time));
             }
 
-            foreach (var t in cantBeHit)
+            foreach (var t in targets)
             {
                 if(mCharacterInfo.RangeAttack)
                 {
@@ -367,8 +367,8 @@ namespace TormeRix.Gameplay
                             mCharacterInfo.EvolutionLevelInfos[mCharacterStat.EvolutionLevel].BulletSpawnPosEx[2]
                         );
                     }
-                    var obj = GameObject.Instantiate<GameObject>( mBulletPrefab, transform.position + bulletSpawnPos, Quaternion.identity);
-                    obj.GetComponent<Bullet>().Init(dam, t);
+                    var bullet = GameObject.Instantiate<GameObject>( mBulletPrefab, transform.position + bulletSpawnPos, Quaternion.identity);
+                    bullet.GetComponent<Bullet>().Init(dam, t);
 
 
                     // The total bullet count is mMultiBullet, counting the one above, and each
@@ -377,9 +377,9 @@ namespace TormeRix.Gameplay
                     {
                        for (int j = 0; j < mMultiBullet-1 ; j++)
                         {
-                            obj = GameObject.Instantiate(mBulletPrefab);
-                            obj.transform.position = transform.position + bulletSpawnPos;
-                            obj.GetComponent<Bullet>().Init(dam, t);
+                            bullet = GameObject.Instantiate(mBulletPrefab);
+                            bullet.transform.position = transform.position + bulletSpawnPos;
+                            bullet.GetComponent<Bullet>().Init(dam, t);
                         }
                     }    
 
@@ -477,16 +477,16 @@ namespace TormeRix.Gameplay
 
         public float GetCritDMGRate()
         {
-            float chance = mCharacterInfo.CritDamage; 
+            float rate = mCharacterInfo.CritDamage; 
             if( OnBuffCritDamEvent != null)
             {
-                OnBuffCritDamEvent(ref chance);
+                OnBuffCritDamEvent(ref rate);
             }
             if(mCharacterInfo.HeroAvatarPath != null && OnBuffAllCritDamEvent != null )
             {
-                OnBuffAllCritDamEvent(ref chance);
+                OnBuffAllCritDamEvent(ref rate);
             } 
-            return chance;
+            return rate;
         }
 
         protected BigInteger GetDPS(BigInteger baseDMG)
@@ -534,14 +534,14 @@ namespace TormeRix.Gameplay
 
                     if(this is EnemyLogic)
                     {
-                        var enemyGraphics = mCharacterGraphic.GetComponent<CharacterShakeEffect>();
-                        if( enemyGraphics == null )
+                        var shakeEffect = mCharacterGraphic.GetComponent<CharacterShakeEffect>();
+                        if( shakeEffect == null )
                         {
-                            enemyGraphics = mCharacterGraphic.gameObject.AddComponent(System.Type.GetType("TormeRix.Gameplay.CharacterShakeEffect")) as CharacterShakeEffect;
-                            mGraphicEffects.Add(enemyGraphics);
+                            shakeEffect = mCharacterGraphic.gameObject.AddComponent(System.Type.GetType("TormeRix.Gameplay.CharacterShakeEffect")) as CharacterShakeEffect;
+                            mGraphicEffects.Add(shakeEffect);
                         }
 
-                        enemyGraphics.AddShakeEffect( _damage.IsCrit || _damage.IsSkillDamage );
+                        shakeEffect.AddShakeEffect( _damage.IsCrit || _damage.IsSkillDamage );
 
                         if(mCanBeHit){
                             mCharacterGraphic.OnHit();
@@ -617,10 +617,10 @@ namespace TormeRix.Gameplay
 
             if(  _damage.mOnHitEffectPrefab != null  )
             {
-                var obj = Instantiate( _damage.mOnHitEffectPrefab );
+                var hitEffect = Instantiate( _damage.mOnHitEffectPrefab );
                 // Places the effect at this character, keeping the prefab's own height and putting
                 // it slightly in front.
-                obj.transform.position = this.transform.position + new Vector3( 0, obj.transform.position.y, -0.1f);
+                hitEffect.transform.position = this.transform.position + new Vector3( 0, hitEffect.transform.position.y, -0.1f);
             }
 
             if(mCharacterInfo.HeroAvatarPath != null){
@@ -710,8 +710,7 @@ namespace TormeRix.Gameplay
 
         public virtual void UpdateCurrentInfo()
         {
-            BigInteger dam = new BigInteger( mCharacterStat.Damage );
-            mCurrentDamage = dam; 
+            mCurrentDamage = new BigInteger( mCharacterStat.Damage );
 
             mCurrentHP = GetMaxHp(mCharacterStat.Hp);
         }
@@ -797,30 +796,30 @@ namespace TormeRix.Gameplay
                 return;    
             }
 
-            var obj = GameObject.Instantiate( prefab );
-            if( obj == null ){
+            var effect = GameObject.Instantiate( prefab );
+            if( effect == null ){
                 return;    
             }
             
             if(fxInfo.AddToObject){
-                obj.transform.SetParent( this.transform, false );   
+                effect.transform.SetParent( this.transform, false );   
 
                 // A non-empty Position or Scale list must hold at least three values, used as x, y
                 // and z.
                 if(fxInfo.Position != null && fxInfo.Position.Count > 0 ){
-                    obj.transform.localPosition = new Vector3(fxInfo.Position[0], fxInfo.Position[1], fxInfo.Position[2] );   
+                    effect.transform.localPosition = new Vector3(fxInfo.Position[0], fxInfo.Position[1], fxInfo.Position[2] );   
                 }else{
-                    obj.transform.localPosition = Vector3.zero;
+                    effect.transform.localPosition = Vector3.zero;
                 }
 
                 if(fxInfo.Scale != null && fxInfo.Scale.Count > 0 ){
-                    obj.transform.localScale = new Vector3(fxInfo.Scale[0], fxInfo.Scale[1], fxInfo.Scale[2] );   
+                    effect.transform.localScale = new Vector3(fxInfo.Scale[0], fxInfo.Scale[1], fxInfo.Scale[2] );   
                 }
             }else{
                 // Effects that are not attached are placed once in world space, offset from this
                 // character, and do not follow it afterwards.
                 if(fxInfo.Position != null && fxInfo.Position.Count > 0 ){
-                    obj.transform.position = this.transform.position +  new Vector3( fxInfo.Position[0], fxInfo.Position[1], fxInfo.Position[2] );   
+                    effect.transform.position = this.transform.position +  new Vector3( fxInfo.Position[0], fxInfo.Position[1], fxInfo.Position[2] );   
                 }
             }
         }
