@@ -84,7 +84,7 @@ namespace TormeRix.Gameplay
                 endPos.z = startPos.z;
                 // Cosine of the angle between the flight direction and +x; e.g. a target straight
                 // right gives 1 (0 degrees), straight up gives 0 (90 degrees).
-                float _angle = Vector3.Dot(endPos - startPos, new Vector3(1, 0, 0)) / Vector3.Distance(endPos, startPos);
+                float _cosAngle = Vector3.Dot(endPos - startPos, new Vector3(1, 0, 0)) / Vector3.Distance(endPos, startPos);
 
                 // Acos only returns 0 to 180 degrees, so the sign is flipped to rotate clockwise
                 // when the target is below.
@@ -93,7 +93,7 @@ namespace TormeRix.Gameplay
                 {
                     _angle_z_modifier = -1;
                 }
-                this.transform.Rotate(new Vector3(0, 0, _angle_z_modifier * Mathf.Acos(_angle) * Mathf.Rad2Deg));
+                this.transform.Rotate(new Vector3(0, 0, _angle_z_modifier * Mathf.Acos(_cosAngle) * Mathf.Rad2Deg));
             }
         }
 

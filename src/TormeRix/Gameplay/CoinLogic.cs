@@ -87,8 +87,8 @@ namespace TormeRix.Gameplay
                 {
                     // Distance is measured in 2D so camera depth does not count; a tap within 3.5
                     // world units collects the drop early.
-                    float collectRange = ((Vector2)(UnityEngine.Camera.main.ScreenToWorldPoint(Input.GetTouch(i).position) - gameObject.transform.position)).magnitude;
-                    if (collectRange <= CollectRange)
+                    float tapDistance = ((Vector2)(UnityEngine.Camera.main.ScreenToWorldPoint(Input.GetTouch(i).position) - gameObject.transform.position)).magnitude;
+                    if (tapDistance <= CollectRange)
                     {
                         mTime = -1f;
                         collected = true;
@@ -246,10 +246,10 @@ namespace TormeRix.Gameplay
 
 			// Path length over speed gives the flight time; the falling leg is weighted by 1.1 to
 			// match the bounce tween.
-			float xSpeed = ((Vector2)(midlePos - currentPos)).magnitude + ((Vector2)(targetPos - midlePos)).magnitude * 1.1f;
-			xSpeed = xSpeed / COIN_DROP_SPEED;
+			float flightTime = ((Vector2)(midlePos - currentPos)).magnitude + ((Vector2)(targetPos - midlePos)).magnitude * 1.1f;
+			flightTime = flightTime / COIN_DROP_SPEED;
 
-			float duration = xSpeed + 0.5f;
+			float duration = flightTime + 0.5f;
 			// The flight time plus 0.5 s is added to the live time, so collection never starts
 			// before the coin lands.
 			coin.mTime += duration;
