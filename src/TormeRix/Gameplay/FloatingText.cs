@@ -40,31 +40,31 @@ namespace TormeRix.Gameplay
 
                         Vector3 end_pos = transform.position + new Vector3(Random.Range(-0.8f, 0.8f), 0, 0);
 
-                        Sequence seqlike = DOTween.Sequence();
+                        Sequence bounce = DOTween.Sequence();
 
                         // Three shrinking hops (2.5, 1.25, 0.625) over 0.6s, then destroyed 0.1s
                         // later.
-                        seqlike.Append(transform.DOJump(end_pos, basic_jump_power, 1, 0.3f));
-                        seqlike.Append(transform.DOJump(end_pos, basic_jump_power / 2, 1, 0.2f));
-                        seqlike.Append(transform.DOJump(end_pos, basic_jump_power / 4, 1, 0.1f).OnComplete(() => { Destroy(this.gameObject , mFadeTime);}));
+                        bounce.Append(transform.DOJump(end_pos, basic_jump_power, 1, 0.3f));
+                        bounce.Append(transform.DOJump(end_pos, basic_jump_power / 2, 1, 0.2f));
+                        bounce.Append(transform.DOJump(end_pos, basic_jump_power / 4, 1, 0.1f).OnComplete(() => { Destroy(this.gameObject , mFadeTime);}));
                         
                         break;
                     }
             }
 
             // fontName is unused; the font prefab is always this one.
-            GameObject fontPrefab = Instantiate(ResourceManager.Load<GameObject>(TapGlobalConfig.AssetBundles_Prefix + "Common/Font/pre_CarterOne_SDF.prefab"));
+            GameObject fontObject = Instantiate(ResourceManager.Load<GameObject>(TapGlobalConfig.AssetBundles_Prefix + "Common/Font/pre_CarterOne_SDF.prefab"));
 
-            if (fontPrefab != null)
+            if (fontObject != null)
             {
-                TextMesh textMesh = fontPrefab.GetComponent<TextMesh>();
+                TextMesh textMesh = fontObject.GetComponent<TextMesh>();
                 textMesh.color = color;
                 textMesh.text = content;
                 textMesh.fontSize = 30;
                 // Attached as a child so it moves with the tween and is destroyed with this
                 // object.
-                fontPrefab.transform.SetParent(this.transform);
-                fontPrefab.transform.localPosition = Vector3.zero;
+                fontObject.transform.SetParent(this.transform);
+                fontObject.transform.localPosition = Vector3.zero;
             }
             else
             {
@@ -79,12 +79,11 @@ namespace TormeRix.Gameplay
 
         public static FloatingText CreateFloatingText(Vector3 beginPos , string fontName, string content, Color color, TextEffect effect = TextEffect.Float)
         {
-            GameObject floatingTextGameObject = null;
-            floatingTextGameObject = new GameObject("FloatingText");
+            GameObject floatingTextGameObject = new GameObject("FloatingText");
             floatingTextGameObject.transform.position = beginPos;
-            FloatingText textManager = floatingTextGameObject.AddComponent<FloatingText>();
-            textManager.Init(fontName, content, color, effect);
-            return textManager;
+            FloatingText floatingText = floatingTextGameObject.AddComponent<FloatingText>();
+            floatingText.Init(fontName, content, color, effect);
+            return floatingText;
         }
     }
 }

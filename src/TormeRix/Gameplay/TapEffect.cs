@@ -44,11 +44,11 @@ namespace TormeRix.Gameplay
             touchPos.z = -30;
             // Up to 0.1 of jitter so repeated taps on one spot don't stack exactly.
             touchPos = Camera.main.ScreenToWorldPoint(touchPos) + new Vector3(Random.Range(-0.1f, 0.1f) , Random.Range(-0.1f, 0.1f), 0);
-            TapEffect test = RalraLia.ObjectPool.GetPool(ResourceManager.Load<GameObject>("Assets/Resources_Asset/Common/Prefabs/Effects/Tap/CFXM3_Hit_Light_A_Air.prefab").GetComponent<RalraLia.PooledObject>())
+            TapEffect effect = RalraLia.ObjectPool.GetPool(ResourceManager.Load<GameObject>("Assets/Resources_Asset/Common/Prefabs/Effects/Tap/CFXM3_Hit_Light_A_Air.prefab").GetComponent<RalraLia.PooledObject>())
                                                             .GetObject() as TapEffect;
 
-            test.transform.position = touchPos;
-            test.OnStart();
+            effect.transform.position = touchPos;
+            effect.OnStart();
         }
     }
 }

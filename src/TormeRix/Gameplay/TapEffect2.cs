@@ -55,19 +55,19 @@ namespace TormeRix.Gameplay
         {
             touchPos.z = -30;
             touchPos = Camera.main.ScreenToWorldPoint(touchPos) + new Vector3(UnityEngine.Random.Range(-0.1f, 0.1f), UnityEngine.Random.Range(-0.1f, 0.1f), 0);
-            TapEffect2 test = RalraLia.ObjectPool.GetPool(ResourceManager.Load<GameObject>("Assets/Resources_Asset/Common/Prefabs/Effects/Tap2/CFXM3_LightBall_A.prefab").GetComponent<RalraLia.PooledObject>())
+            TapEffect2 effect = RalraLia.ObjectPool.GetPool(ResourceManager.Load<GameObject>("Assets/Resources_Asset/Common/Prefabs/Effects/Tap2/CFXM3_LightBall_A.prefab").GetComponent<RalraLia.PooledObject>())
                                                             .GetObject() as TapEffect2;
 
-            test.transform.position = touchPos;
-            test.OnStart();
+            effect.transform.position = touchPos;
+            effect.OnStart();
         }
 
         void MoveToLeader()
         {
-            Transform trans = Singleton<HeroesManager>.instance.GetLeaderHero().transform;
+            Transform leader = Singleton<HeroesManager>.instance.GetLeaderHero().transform;
             // Keeps the world position so the orb doesn't jump on reparenting; it follows the
             // leader afterwards.
-            this.transform.SetParent(trans, true);
+            this.transform.SetParent(leader, true);
 
             transform.DOLocalMove(new Vector3(UnityEngine.Random.Range(-2f, 2f), 5 + UnityEngine.Random.Range(-2f, 2f), -1), 0.2f);
         }
