@@ -29,7 +29,7 @@ namespace TormeRix.Gameplay
             mShakeList.Add(new ShakeData(isCrit , Time.timeSinceLevelLoad));
         }
 
-        const float mBeforeTime = 0.5f;
+        const float mShakeDuration = 0.5f;
         
         Vector3 mBackupLocalPostion;
         // Use this for initialization
@@ -43,9 +43,9 @@ namespace TormeRix.Gameplay
         // Update is called once per frame
         void Update()
         {
-            // Each shake lasts mBeforeTime (0.5s) from when it was added; expired entries drop
+            // Each shake lasts mShakeDuration (0.5s) from when it was added; expired entries drop
             // here before the offset is picked.
-            mShakeList.RemoveAll(x => Time.timeSinceLevelLoad - x.StartTime >= mBeforeTime);
+            mShakeList.RemoveAll(x => Time.timeSinceLevelLoad - x.StartTime >= mShakeDuration);
 
             // A crit anywhere in the list triples the range, e.g. x from 0.3 to 1.5 instead of 0.1
             // to 0.5.

@@ -7,13 +7,13 @@ namespace TormeRix.Gameplay
     /// </summary>
     public class HPBar : MonoBehaviour
     {
-        bool mAwayShow;
+        bool mAlwaysShow;
         Color mColor = Color.green;
         float mTimer = 3.0f;
 
         public SpriteRenderer mHPBar;
 
-        public bool AwayShow { set { mAwayShow = value; } }
+        public bool AlwaysShow { set { mAlwaysShow = value; } }
 
         public void SetColor(Color mycolor)
         {
@@ -29,19 +29,19 @@ namespace TormeRix.Gameplay
             bar_scale.x = hp;
             mHPBar.transform.localScale = bar_scale;
             mHPBar.color = mColor;
-            // At or below 20% the bar stays visible; this overrides any earlier AwayShow value.
-            mAwayShow = hp <= 0.2f;
+            // At or below 20% the bar stays visible; this overrides any earlier AlwaysShow value.
+            mAlwaysShow = hp <= 0.2f;
         }
 
         void Update()
         {
-            if (mTimer <= 0 && mAwayShow)
+            if (mTimer <= 0 && mAlwaysShow)
                 return;
 
             mTimer -= Time.deltaTime;
 
             // Hides only when the timer runs out; OnHit restarts it and shows the bar again.
-            if(mTimer <= 0 && !mAwayShow)
+            if(mTimer <= 0 && !mAlwaysShow)
             {
                 gameObject.SetActive(false);
             }
