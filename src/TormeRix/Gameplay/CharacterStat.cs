@@ -188,8 +188,7 @@ namespace TormeRix.Gameplay
             {
                 if (!inventories.ContainsKey(eID)) continue;
 
-                var eS = new Equipment(eID, inventories[eID], this);
-                mEquipment.Add(eS);
+                mEquipment.Add(new Equipment(eID, inventories[eID], this));
             }
         }
 
@@ -331,8 +330,7 @@ namespace TormeRix.Gameplay
             var inventories = InventoryManager.instance.GetEquipmentList();
             if (!inventories.ContainsKey(id)) return;
 
-            var eS = new Equipment(id, inventories[id], this);
-            mEquipment.Add(eS);
+            mEquipment.Add(new Equipment(id, inventories[id], this));
 
             EquipedItems.Add(id);
         }
