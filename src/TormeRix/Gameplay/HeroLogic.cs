@@ -34,7 +34,7 @@ namespace TormeRix.Gameplay
 		/// it.
 		/// </summary>
 		private static float mAutoTapTime = 0f;
-		private const float AUTO_TAP_PER_SECOND = 0.2f; // 0.2 second per tap = Tap 5 times per second
+		private const float AUTO_TAP_INTERVAL = 0.2f; // 0.2 second per tap = Tap 5 times per second
 		private static int sTapBonus = 0;
 
 		private const int MAX_TAP_BONUS = 40; // Tap up to 40% more damage
@@ -80,7 +80,7 @@ namespace TormeRix.Gameplay
         {
             //Update new evol boost for Santa 
             //Since Santa have start at Evol 2 so we need to boost the percent to reach the other evolution boost percent
-            if (mCharacterInfo.id == 5)
+            if (mCharacterInfo.id == (int)SpecialHeroes.Santa)
             {
                 // Santa's table is shifted by one slot, so evolLevel 0 reads index 1 (0%), 1 reads
                 // 120% and 4 reads index 5 (1200%). All six entries stay reachable for levels 0 to
@@ -96,7 +96,7 @@ namespace TormeRix.Gameplay
         public int EvolveCost
         {
             get {
-                if (mCharacterInfo.id == 5) {
+                if (mCharacterInfo.id == (int)SpecialHeroes.Santa) {
                     // Santa's cost table is shifted by one like its boost table: evolution 0 costs
                     // index 1 (10 pieces) and evolution 4 reads index 5 (270). The shift keeps the
                     // index in range up to sMaxEvolutionLevel.
@@ -112,12 +112,12 @@ namespace TormeRix.Gameplay
 		public bool IsDead()
         {
 			// The hero is dead while DeadTime stays above 0. CharacterUpdate counts it down.
-			return (CharacterStat as HeroStat).DeadTime > 0.0f;
+			return CharacterStat.DeadTime > 0.0f;
         }
 
 		public float GetDeadRemainTime()
         {
-			return (CharacterStat as HeroStat).DeadTime; 
+			return CharacterStat.DeadTime; 
         }
 
 		public float GetDeadFullTime()
@@ -201,7 +201,7 @@ namespace TormeRix.Gameplay
 
 			// Restores the cooldown from the saved value that CharacterUpdate writes back every
 			// frame.
-			mActiveSkill.CooldownTimer = (CharacterStat as HeroStat).SkillTime[0];
+			mActiveSkill.CooldownTimer = CharacterStat.SkillTime[0];
 
 			DeadFXPrefab = ResourceManager.Load<GameObject>("Assets/Resources_Asset/Common/Prefabs/Effects/HeroDieFX.prefab");
 			RebornFXPrefab = ResourceManager.Load<GameObject>("Assets/Resources_Asset/Common/Prefabs/Effects/Hero_Reborn.prefab");
@@ -244,9 +244,9 @@ namespace TormeRix.Gameplay
 
 			if (IsDead())
 			{
-				(CharacterStat as HeroStat).DeadTime -= dt;
+				CharacterStat.DeadTime -= dt;
 
-				if ((CharacterStat as HeroStat).DeadTime <= 0.0f)
+				if (CharacterStat.DeadTime <= 0.0f)
 				{
 					Reborn();
 				}
@@ -254,7 +254,7 @@ namespace TormeRix.Gameplay
 				return;
 			}
 
-			(CharacterStat as HeroStat).SkillTime[0] = mActiveSkill.CooldownTimer;
+			CharacterStat.SkillTime[0] = mActiveSkill.CooldownTimer;
 
 			if (!SingletonMono<TutorialManager>.instance.IsCompleteTutorial(0) && WavesManager.instance.GetRemainEnemy() > 0)
 			{
@@ -320,9 +320,9 @@ namespace TormeRix.Gameplay
 				// Time builds up across frames. Each time it passes 0.2 s, one tap fires and the
 				// remainder is kept. At most one auto tap fires per frame, so a 0.5 s frame fires
 				// once and keeps 0.1 s.
-				if (mAutoTapTime / AUTO_TAP_PER_SECOND >= 1)
+				if (mAutoTapTime / AUTO_TAP_INTERVAL >= 1)
 				{
-					mAutoTapTime %= AUTO_TAP_PER_SECOND;
+					mAutoTapTime %= AUTO_TAP_INTERVAL;
 					NormalAttack();
 					mAttackTimer = 0f;
 					TapEffect.CreateTapEffect(new Vector3(UnityEngine.Random.Range(Screen.width * 0.1f, Screen.width * 0.9f), UnityEngine.Random.Range(Screen.height * 0.1f, Screen.height * 0.9f)));
@@ -409,9 +409,9 @@ namespace TormeRix.Gameplay
             BigInteger flatDamage = new BigInteger(mCharacterStat.Damage);
             // Worked numbers: at evolution 2 a non-Santa hero gets (100 + 300) / 100 = 4, so
             // damage and HP are four times the stat values.
-            float mutiplyBonusDamage = (100f + EvolveStatBoost(mCharacterStat.EvolutionLevel)) / 100;
-            mCurrentDamage = flatDamage * (BigInteger)mutiplyBonusDamage;
-            mCurrentHP = mCharacterStat.Hp * (BigInteger)mutiplyBonusDamage;
+            float evolutionMultiplier = (100f + EvolveStatBoost(mCharacterStat.EvolutionLevel)) / 100;
+            mCurrentDamage = flatDamage * (BigInteger)evolutionMultiplier;
+            mCurrentHP = mCharacterStat.Hp * (BigInteger)evolutionMultiplier;
         }
 
 		public void LevelUp(params object[] args)
@@ -419,7 +419,7 @@ namespace TormeRix.Gameplay
 			(mCharacterStat as HeroStat).LevelUp(mCharacterInfo);
 
 			UpdateCurrentInfo();
-			AchievementManager.instance.AchievementSet(0, (long)HeroesManager.instance.AllHeroesLevel());
+			AchievementManager.instance.AchievementSet(AchievementType.AT_HERO_LEVEL, HeroesManager.instance.AllHeroesLevel());
 			GameDataManager.instance.TriggerSave();
 			UpdatePassiveSkill();
 			UpdateUIHeroInfo();
@@ -475,11 +475,11 @@ namespace TormeRix.Gameplay
 				// The grave starts 15 units above and drops to its rest position at the same z
 				// while growing from zero scale. This starts 0.7 s after death.
 				GraveSprite.transform.localPosition += new Vector3(0f, 15f);
-				Vector3 focus = GraveSprite.transform.localScale;
+				Vector3 fullScale = GraveSprite.transform.localScale;
 				GraveSprite.transform.localScale = Vector3.zero;
 
 				GraveSprite.transform.DOLocalMove(new Vector3(0f, 0f, GraveSprite.transform.localPosition.z), 0.5f, false).SetEase(Ease.InExpo);
-				GraveSprite.transform.DOScale(focus, 0.2f);
+				GraveSprite.transform.DOScale(fullScale, 0.2f);
 				GraveSprite.SetActive(true);
 			}
         }
@@ -498,7 +498,7 @@ namespace TormeRix.Gameplay
 			// On the init path the saved remaining DeadTime is kept, so a hero that was dead when
 			// saved resumes its countdown instead of restarting it.
 			if (!onInitStep)
-			(CharacterStat as HeroStat).DeadTime = this.CharacterInfo.DeadTime;
+			CharacterStat.DeadTime = this.CharacterInfo.DeadTime;
 			ShadowObj.SetActive(false);
             StartCoroutine(CRGraveAppear());
             mCharacterGraphic.OnDead();
@@ -565,8 +565,8 @@ namespace TormeRix.Gameplay
 			// new graphic is placed as the first child.
 			DestroyImmediate(mCharacterGraphic.gameObject);
 
-			AchievementManager.instance.AchievementSet(5, (long)(mCharacterStat.EvolutionLevel + 1));
-			AchievementManager.instance.AchievementSet(1, (long)HeroesManager.instance.GetAllHeroesEvolutionLevel());
+			AchievementManager.instance.AchievementSet(AchievementType.AT_HERO_EVOLVED, mCharacterStat.EvolutionLevel + 1);
+			AchievementManager.instance.AchievementSet(AchievementType.AT_BEROSE_COPIES, HeroesManager.instance.GetAllHeroesEvolutionLevel());
 
 			mCharacterGraphic =
 				Instantiate(ResourceManager.Load<GameObject>(TapGlobalConfig.AssetHeroPath + mCharacterInfo.EvolutionLevelInfos[mCharacterStat.EvolutionLevel].HeroGraphicPrefabPath)).GetComponent<HeroGraphic>();
@@ -744,8 +744,8 @@ namespace TormeRix.Gameplay
 
 				// The skill cap comes from the evolution level, for example 5 at evolution 0 and
 				// 30 at evolution 4.
-				bool isMaxSkill = ((HeroStat)this.CharacterStat).SkillLevel[0] >= EvolMaxActiveSkill(
-							((HeroStat)this.CharacterStat).EvolutionLevel);
+				bool isMaxSkill = this.CharacterStat.SkillLevel[0] >= EvolMaxActiveSkill(
+							this.CharacterStat.EvolutionLevel);
 
 				// The skill notice is cleared when gold falls short or the skill is capped. It is
 				// raised only when neither holds.
