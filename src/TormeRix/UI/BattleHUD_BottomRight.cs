@@ -79,8 +79,8 @@ namespace TormeRix.UI
             {
                 yield return wait;
 
-                var damre = Singleton<HeroesManager>.instance.AllHeroDPS();
-                CurrentDPS.text = damre.ToDisplayString();
+                var allHeroDPS = Singleton<HeroesManager>.instance.AllHeroDPS();
+                CurrentDPS.text = allHeroDPS.ToDisplayString();
                 
                 currentTime = Time.time;
             }

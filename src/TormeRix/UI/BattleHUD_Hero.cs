@@ -377,25 +377,25 @@ namespace TormeRix.UI
 
             // The text starts at the avatar's height above the button and travels 1.5 times the
             // avatar-to-button gap.
-            Vector3 offset = new Vector3(0, HeroAvatar.transform.position.y, 0);
-            Vector3 offset2 = new Vector3(0,
+            Vector3 startOffset = new Vector3(0, HeroAvatar.transform.position.y, 0);
+            Vector3 travelOffset = new Vector3(0,
                                  (HeroAvatar.transform.position.y - UpgradeButton.transform.position.y) * 1.5f, 0);
-            PooledObject obj = ObjectPool.GetPool(LevelUpTemplate).GetObject();
-            obj.transform.SetParent(UpgradeButton.transform, false);
-            obj.transform.position = UpgradeButton.transform.position + offset;
-            Vector3 targetPosition = obj.transform.position + offset2;
+            PooledObject levelUpText = ObjectPool.GetPool(LevelUpTemplate).GetObject();
+            levelUpText.transform.SetParent(UpgradeButton.transform, false);
+            levelUpText.transform.position = UpgradeButton.transform.position + startOffset;
+            Vector3 targetPosition = levelUpText.transform.position + travelOffset;
             // The shown level is Level + 1 because the text is built from the stat before LevelUp.
-            obj.GetComponent<Text>().text = "LV " + (mHero.CharacterStat.Level + 1) + ": +" +
+            levelUpText.GetComponent<Text>().text = "LV " + (mHero.CharacterStat.Level + 1) + ": +" +
                                             mHero.GetNextLevelBonusDPSDisplay().ToDisplayString();
             SingletonMono<SoundManager>.instance.PlaySFX("Assets/Resources_Asset/Common/Sound/SFX/Upgrade.mp3");
             // Decremented only when the tween finishes; a tween killed before then would leave the
             // count raised.
             sLevelUpTextEffectCount++;
-            DOTween.To(() => { return obj.transform.position; }, x => { obj.transform.position = x; }, targetPosition,
+            DOTween.To(() => { return levelUpText.transform.position; }, x => { levelUpText.transform.position = x; }, targetPosition,
                     duration)
                 .OnComplete(() =>
                 {
-                    obj.ReturnToPool();
+                    levelUpText.ReturnToPool();
                     sLevelUpTextEffectCount--;
                 });
         }

@@ -103,10 +103,10 @@ namespace TormeRix.UI
                     LevelIconInfos[i].Normal.SetActive(true);
                     LevelIconInfos[i].Complete.SetActive(false);
                     // The stage this slot stands for, e.g. at stage 23 slot 5 is stage 26.
-                    int curLevel = currentLevel + i - pointerIndex;
+                    int slotLevel = currentLevel + i - pointerIndex;
                     // Rewards fall on stages 10 and 20, and every 5th stage after 20; stages that
                     // are multiples of 50 use the other icon.
-                    if (curLevel == 10 || curLevel == 20 || (curLevel > 20 && curLevel % 5 == 0))
+                    if (slotLevel == 10 || slotLevel == 20 || (slotLevel > 20 && slotLevel % 5 == 0))
                     {
                         // Only the first upcoming reward slot's position is stored for
                         // GetRewardPos.
@@ -117,7 +117,7 @@ namespace TormeRix.UI
                         }
 
                         LevelIconInfos[i].Reward.sprite =
-                            ResourceManager.Load<Sprite>(curLevel % 50 == 0
+                            ResourceManager.Load<Sprite>(slotLevel % 50 == 0
                                 ? "Assets/Resources_Asset/Common/Image/Item/2.png"
                                 : "Assets/Resources_Asset/Common/Image/Item/1.png");
                         LevelIconInfos[i].Reward.gameObject.SetActive(true);

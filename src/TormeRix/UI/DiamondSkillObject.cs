@@ -174,14 +174,14 @@ namespace TormeRix.UI
             bool isUnlocked = IsSkillUnlocked();
             SkillInfoObject.SetActive(isUnlocked);
 
-            int hasFree = mSkillFreeTime();
+            int freeUses = mSkillFreeTime();
             float remainTime = mSkillRemainTime();
 
             // Price / Free Object
-            if(hasFree > 0) {
+            if(freeUses > 0) {
                 FreeObject.SetActive(true);
                 PriceObject.SetActive(false);
-                FreeCount.text = isUnlocked ? "x" + hasFree : string.Empty;
+                FreeCount.text = isUnlocked ? "x" + freeUses : string.Empty;
 
             }else {
                 FreeObject.SetActive(false);

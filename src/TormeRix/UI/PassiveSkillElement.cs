@@ -58,8 +58,8 @@ namespace TormeRix.UI
                 popup.SkillLockText.gameObject.SetActive(!unlocked);
 
                 // Set position 
-                var delta = gameObject.GetComponent<RectTransform>().position;
-                popup.GetComponent<RectTransform>().position = delta;
+                var elementPosition = gameObject.GetComponent<RectTransform>().position;
+                popup.GetComponent<RectTransform>().position = elementPosition;
             });
         }
         #endregion
