@@ -30,8 +30,8 @@ namespace TormeRix.UI
                 // Copy the index so each listener captures its own row id, not the shared loop
                 // variable.
                 int id = i;
-                GameObject obj = Instantiate<GameObject>(UIAchievementTemplate, ScrollContent);
-                mUIAchievements.Add(obj.GetComponent<UIAchievementElement>());
+                GameObject rowObject = Instantiate<GameObject>(UIAchievementTemplate, ScrollContent);
+                mUIAchievements.Add(rowObject.GetComponent<UIAchievementElement>());
                 // Rows are indexed by config position, so the achievement id used by the managers
                 // must equal the config list index.
                 mUIAchievements[i].BtnClaim.onClick.AddListener(() =>

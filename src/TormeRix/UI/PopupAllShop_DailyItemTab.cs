@@ -180,8 +180,8 @@ namespace TormeRix.UI
                         break;
                     case 1:
                     {
-                        int col = 0, sum = 0;
-                        for (int j = col; j < DailyPowers.Length; j++)
+                        int lowestRank = 0, sum = 0;
+                        for (int j = lowestRank; j < DailyPowers.Length; j++)
                         {
                             sum += DailyPowers[j];
                         }
@@ -190,7 +190,7 @@ namespace TormeRix.UI
                         // subtracted until the roll is below one; e.g. 50 skips D (40) and lands
                         // in C (30).
                         int rand = UnityEngine.Random.Range(0, sum);
-                        for (int j = col; j < DailyPowers.Length; j++)
+                        for (int j = lowestRank; j < DailyPowers.Length; j++)
                         {
                             if (rand < DailyPowers[j])
                             {
@@ -208,14 +208,14 @@ namespace TormeRix.UI
                     case 3:
                     {
                         // Starting at C gives weights 30, 15, 10, 5, summing to 60.
-                        int col = 1, sum = 0;
-                        for (int j = col; j < DailyPowers.Length; j++)
+                        int lowestRank = 1, sum = 0;
+                        for (int j = lowestRank; j < DailyPowers.Length; j++)
                         {
                             sum += DailyPowers[j];
                         }
 
                         int rand = UnityEngine.Random.Range(0, sum);
-                        for (int j = col; j < DailyPowers.Length; j++)
+                        for (int j = lowestRank; j < DailyPowers.Length; j++)
                         {
                             if (rand < DailyPowers[j])
                             {
@@ -230,14 +230,14 @@ namespace TormeRix.UI
                     case 4:
                     {
                         // Starting at B gives weights 15, 10, 5, summing to 30.
-                        int col = 2, sum = 0;
-                        for (int j = col; j < DailyPowers.Length; j++)
+                        int lowestRank = 2, sum = 0;
+                        for (int j = lowestRank; j < DailyPowers.Length; j++)
                         {
                             sum += DailyPowers[j];
                         }
 
                         int rand = UnityEngine.Random.Range(0, sum);
-                        for (int j = col; j < DailyPowers.Length; j++)
+                        for (int j = lowestRank; j < DailyPowers.Length; j++)
                         {
                             if (rand < DailyPowers[j])
                             {

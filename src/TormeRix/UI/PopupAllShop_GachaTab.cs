@@ -191,7 +191,7 @@ namespace TormeRix.UI
         {
             // Reward generation runs before payment below. Nothing is charged if rolling or the
             // popup throws first.
-            int num = ChestItemNum[chestType];
+            int itemCount = ChestItemNum[chestType];
             // A player with no equipment at all gets Equipment forced for the first roll of this
             // chest only. The flag is cleared after one use.
             bool mustSpawnEquipment = SingletonMono<InventoryManager>.instance.GetEquipmentList().Count <= 0;
@@ -204,7 +204,7 @@ namespace TormeRix.UI
                 needEquipments[i] = GuaranteedEquipments[chestType][i];
                 totalNeed += GuaranteedEquipments[chestType][i];
             }
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < itemCount; i++)
             {
                 GachaType type = GachaType.Gold;
                 // Gives 0..99, because the int overload of Random.Range excludes the upper bound.

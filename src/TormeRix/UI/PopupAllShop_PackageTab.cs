@@ -245,7 +245,7 @@ namespace TormeRix.UI
             mItemWidth = BundleTemplate.GetComponent<RectTransform>().rect.width;
             // Children are captured before the clones are created, so only previously existing
             // objects get moved below.
-            var tlist = ScrollContent.GetComponentsInChildren<Transform>();
+            var existingChildren = ScrollContent.GetComponentsInChildren<Transform>();
             // Exactly one clone per bundle. UpdateUI pairs clone i with the i-th dictionary entry.
             mItemList = new BundleItemTemplate[BundlePacks.Count];
             for (int i = 0; i < mItemList.Length; i++)
@@ -254,11 +254,11 @@ namespace TormeRix.UI
             }
             // Pre-existing active children are moved to the end, so the bundle clones come first
             // in the horizontal row.
-            for (int i = 0; i < tlist.Length; i++)
+            for (int i = 0; i < existingChildren.Length; i++)
             {
-                if (tlist[i].gameObject.activeSelf && tlist[i] != this.transform)
+                if (existingChildren[i].gameObject.activeSelf && existingChildren[i] != this.transform)
                 {
-                    tlist[i].SetAsLastSibling();
+                    existingChildren[i].SetAsLastSibling();
                 }
             }
             // The template is hidden only after cloning, so the clones start active.

@@ -173,28 +173,28 @@ namespace TormeRix.UI
             {
                 // The template is cloned under its own parent, so it must stay inactive in the
                 // layout; SetActive(true) shows only the copy.
-                GameObject tmp = GameObject.Instantiate(rewardTemplate, rewardTemplate.transform.parent);
-                var _reward = tmp.GetComponent<UIGachaRewardElement>();
-                rewardItemList.Add(_reward);
-                tmp.SetActive(true);
-                _reward.Init(type, rewardRarity, rewardName, amount, rewardImagePath);
+                GameObject rewardObject = GameObject.Instantiate(rewardTemplate, rewardTemplate.transform.parent);
+                var rewardElement = rewardObject.GetComponent<UIGachaRewardElement>();
+                rewardItemList.Add(rewardElement);
+                rewardObject.SetActive(true);
+                rewardElement.Init(type, rewardRarity, rewardName, amount, rewardImagePath);
                 var originalWidth = content.transform.parent.GetComponent<RectTransform>().rect.width;
                 // Up to 3 cards fit inside the viewport with 50 padding. Beyond that,
                 // half-viewport padding lets the first and last card reach the centre.
                 if (rewardItemList.Count > 3)
                 {
-                    var component = content.GetComponent<HorizontalLayoutGroup>();
-                    component.padding.left = (int)(originalWidth - itemSize) / 2;
-                    component.padding.right = (int)(originalWidth - itemSize) / 2;
+                    var layout = content.GetComponent<HorizontalLayoutGroup>();
+                    layout.padding.left = (int)(originalWidth - itemSize) / 2;
+                    layout.padding.right = (int)(originalWidth - itemSize) / 2;
                     // Example: with a 1000 viewport and 5 cards, the width is 1000 + 5*340 - 340 =
                     // 2360.
                     content.sizeDelta = new Vector2(originalWidth + rewardItemList.Count * itemSize - itemSize, content.sizeDelta.y);
                 }
                 else
                 {
-                    var component = content.GetComponent<HorizontalLayoutGroup>();
-                    component.padding.left = 50;
-                    component.padding.right = 50;
+                    var layout = content.GetComponent<HorizontalLayoutGroup>();
+                    layout.padding.left = 50;
+                    layout.padding.right = 50;
                     content.sizeDelta = new Vector2(originalWidth, content.sizeDelta.y);
                 }
             }
