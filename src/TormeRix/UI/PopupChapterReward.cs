@@ -20,8 +20,8 @@ namespace TormeRix.UI
         {
             ElementInfoButton.onClick.RemoveAllListeners();
             ElementInfoButton.onClick.AddListener(() => {
-                var p = SingletonMono<PopUpManager>.instance.PushPopup("PopupElementInfo2");
-                p.GetComponent<RectTransform>().position = ElementInfoButton.GetComponent<RectTransform>().position;
+                var popup = SingletonMono<PopUpManager>.instance.PushPopup("PopupElementInfo2");
+                popup.GetComponent<RectTransform>().position = ElementInfoButton.GetComponent<RectTransform>().position;
             });
         }
 

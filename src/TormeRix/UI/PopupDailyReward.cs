@@ -141,8 +141,8 @@ namespace TormeRix.UI
 				} else {
 					// The "PopupOk" popup is cast to PopupYesNo, so its prefab must carry that
 					// component.
-					PopupYesNo ad = (PopupYesNo)SingletonMono<PopUpManager>.instance.PushPopup("PopupOk");
-					ad.Init("Dont have Video! Please check your internet connection.", null);
+					PopupYesNo popup = (PopupYesNo)SingletonMono<PopUpManager>.instance.PushPopup("PopupOk");
+					popup.Init("Dont have Video! Please check your internet connection.", null);
 				}
             });
 
@@ -228,9 +228,9 @@ namespace TormeRix.UI
 
 			// Splits seconds into h:m:s, e.g. 3725.4 gives 01:02:05.
 			int hour = (int)(mRemainTime / 3600);
-			int minus = (int)(mRemainTime / 60) % 60;
-			int seconds = (int)(mRemainTime - hour * 3600 - minus * 60);
-			mRemainTimeText.text = string.Format("{0:00}:{1:00}:{2:00}", hour, minus, seconds);
+			int minutes = (int)(mRemainTime / 60) % 60;
+			int seconds = (int)(mRemainTime - hour * 3600 - minutes * 60);
+			mRemainTimeText.text = string.Format("{0:00}:{1:00}:{2:00}", hour, minutes, seconds);
 		}
     }
 }

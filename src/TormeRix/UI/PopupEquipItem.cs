@@ -48,9 +48,9 @@ namespace TormeRix.UI
 
             //Show item effect
             var effectText = string.Empty;
-            foreach (var e in mItem.Effects)
+            foreach (var effect in mItem.Effects)
             {
-                effectText += GetEffectDes(e);
+                effectText += GetEffectDes(effect);
                 effectText += "\n";
             }
             ItemDescription.text = effectText;
@@ -109,9 +109,9 @@ namespace TormeRix.UI
             }
         }
 
-        private static string GetEffectDes(ItemEffectData item)
+        private static string GetEffectDes(ItemEffectData effect)
         {
-            return GameDataManager.GetRewardText(item.Name, item.Percentage);
+            return GameDataManager.GetRewardText(effect.Name, effect.Percentage);
         }
     }
 }

@@ -165,8 +165,8 @@ namespace TormeRix.UI
 			TabButton.GetComponent<Image>().material = TabButton.interactable ? SingletonMono<UIGlobalInfo>.instance.GreyMaterial : null;
 			TabText.color = enable ? new Color(0.563f, 0.73f, 0.82f, 1) : new Color(0.512f, 0.555f, 0.539f, 1);
 
-			foreach (var obj in DisplayObjs)
-				obj.SetActive(enable);
+			foreach (var displayObj in DisplayObjs)
+				displayObj.SetActive(enable);
 
 			UpdateData();
 			OnNoticeUpdated();
@@ -231,7 +231,7 @@ namespace TormeRix.UI
 
 				bool isEquiped = heroStat.IsEquiped(itemId);
 
-				int itemIdTemp = itemId;
+				int capturedItemId = itemId;
 
 				//Equiped items
 				if (isEquiped)
@@ -245,7 +245,7 @@ namespace TormeRix.UI
 					EquipedItems[currentElements].ItemButton.onClick.RemoveAllListeners();
 					EquipedItems[currentElements].ItemButton.onClick.AddListener(() =>
 					{
-						SingletonMono<PopUpManager>.instance.PushPopup("PopupEquipItem", itemIdTemp, data);
+						SingletonMono<PopUpManager>.instance.PushPopup("PopupEquipItem", capturedItemId, data);
 						if (!SingletonMono<TutorialManager>.instance.OnTutorial)
 							SingletonMono<TutorialManager>.instance.ForceDoneTutorial(7);
 					});
@@ -279,7 +279,7 @@ namespace TormeRix.UI
 				mItems[visibleElements].ItemButton.onClick.AddListener(() =>
 				{
 					data.View();
-					SingletonMono<PopUpManager>.instance.PushPopup("PopupEquipItem", itemIdTemp, data);
+					SingletonMono<PopUpManager>.instance.PushPopup("PopupEquipItem", capturedItemId, data);
 
 					if (!SingletonMono<TutorialManager>.instance.OnTutorial)
 						SingletonMono<TutorialManager>.instance.ForceDoneTutorial(7);

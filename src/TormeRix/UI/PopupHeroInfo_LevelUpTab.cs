@@ -218,11 +218,11 @@ namespace TormeRix.UI
             HeroDeltaHPRightText.text = "LV UP +"  + heroLogic.GetNextLevelBonusHP().ToDisplayString();
 
             var price = heroLogic.CharacterStat.DamageUpgradePrice;
-            // Despite the name, this is true when current gold covers the price; it enables the
-            // button and removes the grey.
-            var freeUpgrade = SingletonMono<GameDataManager>.instance.GetCurrentGold() >= price;
-            LevelUpButton.interactable = freeUpgrade;
-            LevelUpButtonImage.material = freeUpgrade ? null : SingletonMono<UIGlobalInfo>.instance.GreyMaterial;
+            // True when current gold covers the price; it enables the button and removes the
+            // grey.
+            var canAfford = SingletonMono<GameDataManager>.instance.GetCurrentGold() >= price;
+            LevelUpButton.interactable = canAfford;
+            LevelUpButtonImage.material = canAfford ? null : SingletonMono<UIGlobalInfo>.instance.GreyMaterial;
 
             LevelUpPriceText.text = price.ToDisplayString();
         }

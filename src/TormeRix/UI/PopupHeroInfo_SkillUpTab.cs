@@ -110,9 +110,9 @@ namespace TormeRix.UI
             }
 
             var price = heroLogic.CharacterStat.GetCurrentSkillPrice();
-            var freeUpgrade = SingletonMono<GameDataManager>.instance.GetCurrentGold() >= price;
-            SkillUpButton.interactable = freeUpgrade;
-            SkillUpButtonImage.material = freeUpgrade ? null : SingletonMono<UIGlobalInfo>.instance.GreyMaterial;
+            var canAfford = SingletonMono<GameDataManager>.instance.GetCurrentGold() >= price;
+            SkillUpButton.interactable = canAfford;
+            SkillUpButtonImage.material = canAfford ? null : SingletonMono<UIGlobalInfo>.instance.GreyMaterial;
             SkillUpPriceText.text = price.ToDisplayString();
         }
 
