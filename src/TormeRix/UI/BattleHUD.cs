@@ -23,7 +23,7 @@ namespace TormeRix.UI
         bool mIsShowUpgradeButtons = true;
         private Vector3 BottomLeftPos;
 
-        public static BattleHUD_Hero[] HeroButtons = new BattleHUD_Hero[6];
+        public static BattleHUD_Hero[] HeroButtons = new BattleHUD_Hero[HeroType.MAX];
 
         void Start()
         {

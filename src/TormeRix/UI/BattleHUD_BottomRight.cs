@@ -59,7 +59,7 @@ namespace TormeRix.UI
                 var slot5 = hero.HasNewNotice("Slot5Notice");
 
                 var skilllMax = hero.CharacterStat.SkillLevel
-                    [0] >= HeroLogic.EvolMaxActiveSkill(hero.CharacterStat.EvolutionLevel);
+                    [(int)ECharacterSkill.ActiveSkill1] >= HeroLogic.EvolMaxActiveSkill(hero.CharacterStat.EvolutionLevel);
                 bShowNotice |= (evolNotice 
                 				|| (changedSkillNotice && !skilllMax) 
                 				|| unlock || equipment || slot4 || slot5);

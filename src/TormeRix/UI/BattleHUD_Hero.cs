@@ -358,7 +358,7 @@ namespace TormeRix.UI
                                  mHero.GetLevelUpPrice() && !mHero.IsDead());
             // The red notice only shows while the player's level is 10 or below; past that the
             // button still lights up but the notice stays hidden.
-            if (isAffordable && SingletonMono<GameDataManager>.instance.GetModeData(0)[-1].Level <= 10)
+            if (isAffordable && SingletonMono<GameDataManager>.instance.GetModeData(GameMode.CLASSIC)[HeroType.Main].Level <= 10)
                 UpgradeNotice.SetActive(true);
             else UpgradeNotice.SetActive(false);
             UpgradeImage.material = isAffordable ? null : GreyMaterial;

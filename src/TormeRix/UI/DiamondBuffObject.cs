@@ -33,7 +33,7 @@ namespace TormeRix.UI
 				// The time in this text is only display; the real duration comes from
 				// GameDataManager.
 				mDescriptionText = "Double all gold drop for " + 10 + " mins";
-				mPrice = 50;
+				mPrice = GameDataManager.DoubleGoldBuff_Price;
 				mSkillRemainTime = SingletonMono<GameDataManager>.instance.GetDiamondBuff_DoubleGoldRemainTime;
 				mBuffTrigger = SingletonMono<GameDataManager>.instance.DiamondBuff_DoubleGold;
 				break;
@@ -41,7 +41,7 @@ namespace TormeRix.UI
 			case 1:
 				mTitleText = "Do you want to active Auto buff?";
 				mDescriptionText = "The game will be auto tap for you in " + 3 + " mins";
-				mPrice = 30;
+				mPrice = GameDataManager.AutoBuff_Price;
 				mSkillRemainTime = SingletonMono<GameDataManager>.instance.GetDiamondBuff_AutoRemainTime;
 				mBuffTrigger = SingletonMono<GameDataManager>.instance.DiamondBuff_Auto;
 				break;

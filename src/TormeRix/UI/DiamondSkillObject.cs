@@ -59,30 +59,30 @@ namespace TormeRix.UI
             switch (SkillId)
             {
                 case 0: // Gold Rain
-                    mPrice = 20;
+                    mPrice = GameDataManager.GoldRain_Price;
                     mSkillRemainTime = SingletonMono<GameDataManager>.instance.GetDiamondSkill_GoldRainRemainTime;
                     mSkillFullTime   = SingletonMono<GameDataManager>.instance.GetDiamondSkill_GoldRainFullTime;
                     mSkillFreeTime   = SingletonMono<GameDataManager>.instance.GetDiamondSkill_GoldRainFreeTime;
                     mSkillTrigger    = SingletonMono<GameDataManager>.instance.DiamondSkill_GoldRain;
                     break;
                 case 1: // Auto
-                    mPrice = 30;
-                    mUnlockLevel = 0;
+                    mPrice = GameDataManager.Auto_Price;
+                    mUnlockLevel = GameDataManager.Auto_UnlockLevel;
                     mSkillRemainTime = SingletonMono<GameDataManager>.instance.GetDiamondSkill_AutoRemainTime;
                     mSkillFullTime   = SingletonMono<GameDataManager>.instance.GetDiamondSkill_AutoFullTime;
                     mSkillFreeTime   = SingletonMono<GameDataManager>.instance.GetDiamondSkill_AutoFreeTime;
                     mSkillTrigger    = SingletonMono<GameDataManager>.instance.DiamondSkill_Auto;
                     break;
                 case 2: // Instant Kill
-                    mPrice = 40;
+                    mPrice = GameDataManager.InstantKill_Price;
                     mSkillRemainTime  = SingletonMono<GameDataManager>.instance.GetDiamondSkill_InstantKillRemainTime;
                     mSkillFullTime    = SingletonMono<GameDataManager>.instance.GetDiamondSkill_InstantKillFullTime;
                     mSkillFreeTime    = SingletonMono<GameDataManager>.instance.GetDiamondSkill_InstantKillFreeTime;
                     mSkillTrigger     = SingletonMono<GameDataManager>.instance.DiamondSkill_InstantKill;
                     break;
                 case 3: // God Speed
-                    mPrice = 50;
-                    mUnlockLevel = 0;
+                    mPrice = GameDataManager.GodSpeed_Price;
+                    mUnlockLevel = GameDataManager.GodSpeed_UnlockLevel;
                     mSkillRemainTime   = SingletonMono<GameDataManager>.instance.GetDiamondSkill_GodSpeedRemainTime;
                     mSkillFullTime     = SingletonMono<GameDataManager>.instance.GetDiamondSkill_GodSpeedFullTime;
                     mSkillFreeTime     = SingletonMono<GameDataManager>.instance.GetDiamondSkill_GodSpeedFreeTime;
@@ -164,9 +164,9 @@ namespace TormeRix.UI
         #region Local Instance Function
         private bool IsSkillUnlocked()
         {
-            // Index -1 is passed to the indexer of mode 0's data; the unlock test compares its
-            // Level with mUnlockLevel.
-            return SingletonMono<GameDataManager>.instance.GetModeData(0)[-1].Level >= mUnlockLevel;
+            // The unlock test compares the Level of the classic mode's main entry with
+            // mUnlockLevel.
+            return SingletonMono<GameDataManager>.instance.GetModeData(GameMode.CLASSIC)[HeroType.Main].Level >= mUnlockLevel;
         }
 
         private void UpdateDiamondSkillUI()

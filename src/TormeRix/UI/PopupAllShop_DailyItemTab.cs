@@ -169,7 +169,7 @@ namespace TormeRix.UI
         /// </summary>
         public static DailyItem[] GenerateNewItems()
         {
-            DailyItem[] newItems = new DailyItem[5];
+            DailyItem[] newItems = new DailyItem[ItemSlot];
 
             for (int i = 0; i < ItemSlot; i++)
             {

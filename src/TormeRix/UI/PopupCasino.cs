@@ -147,7 +147,7 @@ namespace TormeRix.UI
                 int rewardIndex = (int)SingletonMono<CasinoManager>.instance.RewardList[i];
                 if (rewardIndex == (int)CasinoManager.eCasinoReward.SANTA_PIECE)
                 {
-                    rewardIndex = 2;
+                    rewardIndex = (int)CasinoManager.eCasinoReward.PIECE;
                     mRewardObjs[i].RewardObjs[rewardIndex].GetComponent<Image>().color = Color.white;
                     mRewardObjs[i].RewardObjs[rewardIndex].GetComponent<Image>().sprite = ResourceManager.Load<Sprite>("Assets/Resources_Asset/Common/Image/HeroAvatar/Santa/1_Piece.png");
                 }

@@ -20,7 +20,7 @@ namespace TormeRix.UI
 			mUIDailyQuests.Clear();
 			// Exactly three rows are built once; UpdateUI indexes them in order, so more than
 			// three daily quests would run past the end of this list.
-			for(int i = 0; i < 3; i++) {
+			for(int i = 0; i < QuestManager.MAX_QUEST; i++) {
 				mUIDailyQuests.Add(Instantiate<GameObject>(UIDailyQuestTemplate, ScrollContent).GetComponent<UIDailyQuestElement>());
 			}
 			// The template is only a source for the copies and stays hidden.

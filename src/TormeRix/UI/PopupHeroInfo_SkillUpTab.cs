@@ -82,7 +82,7 @@ namespace TormeRix.UI
             HeroDescription.text = heroLogic.CharacterInfo.HeroDescription;
             ActiveSkillName.text = heroLogic.CharacterInfo.EvolutionLevelInfos[evolLevel].ActiveSkill.Name;
             ActiveSkillImage.sprite = ResourceManager.Load<Sprite>(heroLogic.CharacterInfo.EvolutionLevelInfos[evolLevel].ActiveSkill.AvatarPath);
-            ActiveSkillLevel.text = "Level " + heroLogic.CharacterStat.SkillLevel[0];
+            ActiveSkillLevel.text = "Level " + heroLogic.CharacterStat.SkillLevel[(int)ECharacterSkill.ActiveSkill1];
             ActiveSkillDescription.text = string.Format(heroLogic.CharacterInfo.EvolutionLevelInfos[evolLevel].ActiveSkill.Description, heroLogic.CharacterInfo.EvolutionLevelInfos[evolLevel].ActiveSkill.Damage.ToDisplayString()) + "\n";
 
             UpdateFastData();
@@ -97,7 +97,7 @@ namespace TormeRix.UI
 
             // At the cap the button gives way to the max-level text, and the price is never
             // computed.
-            if (heroLogic.CharacterStat.SkillLevel[0] >= HeroLogic.EvolMaxActiveSkill(heroLogic.CharacterStat.EvolutionLevel))
+            if (heroLogic.CharacterStat.SkillLevel[(int)ECharacterSkill.ActiveSkill1] >= HeroLogic.EvolMaxActiveSkill(heroLogic.CharacterStat.EvolutionLevel))
             {
                 SkillUpButton.gameObject.SetActive(false);
                 MaxSkillLevelText.gameObject.SetActive(true);
@@ -119,7 +119,7 @@ namespace TormeRix.UI
         public override void OnNoticeUpdated()
         {
             var heroLogic = mParent.GetCurrentFocusHero();
-            var isMaxSkillLevel = heroLogic.CharacterStat.SkillLevel[0] >= HeroLogic.EvolMaxActiveSkill(heroLogic.CharacterStat.EvolutionLevel);
+            var isMaxSkillLevel = heroLogic.CharacterStat.SkillLevel[(int)ECharacterSkill.ActiveSkill1] >= HeroLogic.EvolMaxActiveSkill(heroLogic.CharacterStat.EvolutionLevel);
             // The badge is suppressed at max skill level even while a notice is pending.
             TabNotice.SetActive(TabButton.interactable && heroLogic.HasNewNotice("UpgradeSkillNotice") && !isMaxSkillLevel);
             NoticeUpgradeSkill.SetActive(heroLogic.HasNewNotice("UpgradeSkillNotice") && !isMaxSkillLevel);
