@@ -107,7 +107,7 @@ namespace TormeRix.UI
 			}
 
 			Vector3[] path = new Vector3[] {startPos, mediatePos, endPos};
-			GameObject go = Instantiate (isDiamond ? DiamondPrefab : GoldPrefab) as GameObject;
+			GameObject go = Instantiate (isDiamond ? DiamondPrefab : GoldPrefab);
 
 			go.transform.SetParent(gameObject.transform, true);
 			go.transform.position = startPos;

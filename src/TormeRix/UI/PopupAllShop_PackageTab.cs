@@ -250,7 +250,7 @@ namespace TormeRix.UI
             mItemList = new BundleItemTemplate[BundlePacks.Count];
             for (int i = 0; i < mItemList.Length; i++)
             {
-                mItemList[i] = (Instantiate(BundleTemplate, ScrollContent) as GameObject).GetComponent<BundleItemTemplate>();
+                mItemList[i] = Instantiate(BundleTemplate, ScrollContent).GetComponent<BundleItemTemplate>();
             }
             // Pre-existing active children are moved to the end, so the bundle clones come first
             // in the horizontal row.

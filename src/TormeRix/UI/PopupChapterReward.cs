@@ -27,9 +27,7 @@ namespace TormeRix.UI
 
         public void Init(int currentChapter, Dictionary<string, int> rewardEarneds, Gameplay.eCharacterElement nextBossElement)
         {
-            string text;
-            text = string.Format("Your reward after finish chapter {0}", currentChapter);
-            CurrentChapterText.text = text;
+            CurrentChapterText.text = string.Format("Your reward after finish chapter {0}", currentChapter);
             BossElementImage.sprite = ResourceManager.Load<Sprite>(string.Format("Assets/Resources_Asset/Common/Image/Elements/{0}.png", ((int)nextBossElement)));
 
             foreach (var reward in rewardEarneds)

@@ -26,8 +26,7 @@ namespace TormeRix.UI
 			// Thirty slots for a 30-day calendar; InitUI indexes them by reward position, so a
 			// reward list longer than 30 would overflow.
 			for(int i = 0; i < 30; i++) {
-				var item = Instantiate<GameObject>(UIDailyRewardTemplate, ScrollContent).GetComponent<DailyRewardItem>();
-				mItemsList.Add(item);
+				mItemsList.Add(Instantiate<GameObject>(UIDailyRewardTemplate, ScrollContent).GetComponent<DailyRewardItem>());
 			}
             UIDailyRewardTemplate.SetActive(false);
 			// Listeners are added here, and Start runs once, so each button gets one handler.

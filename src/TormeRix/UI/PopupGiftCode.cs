@@ -39,9 +39,7 @@ namespace TormeRix.UI
 
 			FacebookButton.onClick.AddListener(() =>
 			{
-				var settingMan = SingletonMono<SettingManager>.instance;
-
-				settingMan.GoToFacebookPage();
+				SingletonMono<SettingManager>.instance.GoToFacebookPage();
 			});
 
 			ClaimButton.onClick.AddListener(() =>

@@ -240,9 +240,8 @@ namespace TormeRix.UI
 			OnCurrencyUpdated();
 		}
 
-		public static void UpdateUIHeroAnimation(SkeletonGraphic obj, HeroGraphic newData)
+		public static void UpdateUIHeroAnimation(SkeletonGraphic currentAni, HeroGraphic newData)
 		{
-			SkeletonGraphic currentAni = obj;
 			if (currentAni == null)
 				return;
 
@@ -272,8 +271,8 @@ namespace TormeRix.UI
 
 			currentAni.AnimationState.SetAnimation(0, newName, true);
 			// Toggling the object off and on makes the graphic refresh with the new skeleton.
-			obj.gameObject.SetActive(false);
-			obj.gameObject.SetActive(true);
+			currentAni.gameObject.SetActive(false);
+			currentAni.gameObject.SetActive(true);
 		}
 
 		private void OnHeroLevelUp()
