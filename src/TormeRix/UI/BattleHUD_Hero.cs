@@ -66,9 +66,9 @@ namespace TormeRix.UI
             //reset last level bonus fx
             if (TapBonusEffect != null)
             {
-                var tempColor = TapBonusEffect.color;
-                tempColor.a = 0f;
-                TapBonusEffect.color = tempColor;
+                var effectColor = TapBonusEffect.color;
+                effectColor.a = 0f;
+                TapBonusEffect.color = effectColor;
             }
             SingletonMono<GameDataManager>.instance.OnGoldUpdated += OnCurrencyUpdated;
             // Registers this slot under HeroId in the shared table; two slots with the same HeroId
@@ -266,17 +266,17 @@ namespace TormeRix.UI
             TapBonusImage.fillAmount = mHero.GetTapBonusValue() / mHero.GetTapBonusFullValue();
             if (mHero.GetTapBonusValue() == 0 && TapBonusEffect != null)
             {
-                var tempColor = TapBonusEffect.color;
-                tempColor.a = 0f;
-                TapBonusEffect.color = tempColor;
+                var effectColor = TapBonusEffect.color;
+                effectColor.a = 0f;
+                TapBonusEffect.color = effectColor;
                 TapBonusEffect.DOFade(1f, 0.35f);
                 TapBonusEffect.transform.localScale = Vector3.one * 0.01f;
                 TapBonusEffect.transform.DOScale(new Vector3(1.3f, 1.3f, 1.3f),
                     0.4f).OnComplete(() =>
                 {
-                    var tempColor1 = TapBonusEffect.color;
-                    tempColor1.a = 0f;
-                    TapBonusEffect.color = tempColor1;
+                    var fadedColor = TapBonusEffect.color;
+                    fadedColor.a = 0f;
+                    TapBonusEffect.color = fadedColor;
                 }); //1/3s
                 TriggerScaleEffect();
             }
