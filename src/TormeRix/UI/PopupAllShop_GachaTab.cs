@@ -318,8 +318,8 @@ namespace TormeRix.UI
                     {
                         item.Data = ids[Random.Range(0, ids.Count)];
                         item.Rariry = GachaRarity.Rare;
-                        // Hero id 5 is tagged Legend rarity. Other hero pieces are Rare.
-                        if ((int)item.Data == 5)
+                        // The Christmas hero (id 5) is tagged Legend rarity. Other hero pieces are Rare.
+                        if ((int)item.Data == eHeroId.CHRISTMAS)
                         {
                             item.Rariry = GachaRarity.Legend;
                         }
