@@ -66,9 +66,9 @@ namespace TormeRix.UI
             //reset last level bonus fx
             if (TapBonusEffect != null)
             {
-                var tempColor = TapBonusEffect.color;
-                tempColor.a = 0f;
-                TapBonusEffect.color = tempColor;
+                var effectColor = TapBonusEffect.color;
+                effectColor.a = 0f;
+                TapBonusEffect.color = effectColor;
             }
             SingletonMono<GameDataManager>.instance.OnGoldUpdated += OnCurrencyUpdated;
             // Registers this slot under HeroId in the shared table; two slots with the same HeroId
@@ -266,17 +266,17 @@ namespace TormeRix.UI
             TapBonusImage.fillAmount = mHero.GetTapBonusValue() / mHero.GetTapBonusFullValue();
             if (mHero.GetTapBonusValue() == 0 && TapBonusEffect != null)
             {
-                var tempColor = TapBonusEffect.color;
-                tempColor.a = 0f;
-                TapBonusEffect.color = tempColor;
+                var effectColor = TapBonusEffect.color;
+                effectColor.a = 0f;
+                TapBonusEffect.color = effectColor;
                 TapBonusEffect.DOFade(1f, 0.35f);
                 TapBonusEffect.transform.localScale = Vector3.one * 0.01f;
                 TapBonusEffect.transform.DOScale(new Vector3(1.3f, 1.3f, 1.3f),
                     0.4f).OnComplete(() =>
                 {
-                    var tempColor1 = TapBonusEffect.color;
-                    tempColor1.a = 0f;
-                    TapBonusEffect.color = tempColor1;
+                    var fadedColor = TapBonusEffect.color;
+                    fadedColor.a = 0f;
+                    TapBonusEffect.color = fadedColor;
                 }); //1/3s
                 TriggerScaleEffect();
             }
@@ -358,7 +358,7 @@ namespace TormeRix.UI
                                  mHero.GetLevelUpPrice() && !mHero.IsDead());
             // The red notice only shows while the player's level is 10 or below; past that the
             // button still lights up but the notice stays hidden.
-            if (isAffordable && SingletonMono<GameDataManager>.instance.GetModeData(0)[-1].Level <= 10)
+            if (isAffordable && SingletonMono<GameDataManager>.instance.GetModeData(GameMode.CLASSIC)[HeroType.Main].Level <= 10)
                 UpgradeNotice.SetActive(true);
             else UpgradeNotice.SetActive(false);
             UpgradeImage.material = isAffordable ? null : GreyMaterial;
@@ -377,25 +377,25 @@ namespace TormeRix.UI
 
             // The text starts at the avatar's height above the button and travels 1.5 times the
             // avatar-to-button gap.
-            Vector3 offset = new Vector3(0, HeroAvatar.transform.position.y, 0);
-            Vector3 offset2 = new Vector3(0,
+            Vector3 startOffset = new Vector3(0, HeroAvatar.transform.position.y, 0);
+            Vector3 travelOffset = new Vector3(0,
                                  (HeroAvatar.transform.position.y - UpgradeButton.transform.position.y) * 1.5f, 0);
-            PooledObject obj = ObjectPool.GetPool(LevelUpTemplate).GetObject();
-            obj.transform.SetParent(UpgradeButton.transform, false);
-            obj.transform.position = UpgradeButton.transform.position + offset;
-            Vector3 targetPosition = obj.transform.position + offset2;
+            PooledObject levelUpText = ObjectPool.GetPool(LevelUpTemplate).GetObject();
+            levelUpText.transform.SetParent(UpgradeButton.transform, false);
+            levelUpText.transform.position = UpgradeButton.transform.position + startOffset;
+            Vector3 targetPosition = levelUpText.transform.position + travelOffset;
             // The shown level is Level + 1 because the text is built from the stat before LevelUp.
-            obj.GetComponent<Text>().text = "LV " + (mHero.CharacterStat.Level + 1) + ": +" +
+            levelUpText.GetComponent<Text>().text = "LV " + (mHero.CharacterStat.Level + 1) + ": +" +
                                             mHero.GetNextLevelBonusDPSDisplay().ToDisplayString();
             SingletonMono<SoundManager>.instance.PlaySFX("Assets/Resources_Asset/Common/Sound/SFX/Upgrade.mp3");
             // Decremented only when the tween finishes; a tween killed before then would leave the
             // count raised.
             sLevelUpTextEffectCount++;
-            DOTween.To(() => { return obj.transform.position; }, x => { obj.transform.position = x; }, targetPosition,
+            DOTween.To(() => { return levelUpText.transform.position; }, x => { levelUpText.transform.position = x; }, targetPosition,
                     duration)
                 .OnComplete(() =>
                 {
-                    obj.ReturnToPool();
+                    levelUpText.ReturnToPool();
                     sLevelUpTextEffectCount--;
                 });
         }

@@ -20,16 +20,14 @@ namespace TormeRix.UI
         {
             ElementInfoButton.onClick.RemoveAllListeners();
             ElementInfoButton.onClick.AddListener(() => {
-                var p = SingletonMono<PopUpManager>.instance.PushPopup("PopupElementInfo2");
-                p.GetComponent<RectTransform>().position = ElementInfoButton.GetComponent<RectTransform>().position;
+                var popup = SingletonMono<PopUpManager>.instance.PushPopup("PopupElementInfo2");
+                popup.GetComponent<RectTransform>().position = ElementInfoButton.GetComponent<RectTransform>().position;
             });
         }
 
         public void Init(int currentChapter, Dictionary<string, int> rewardEarneds, Gameplay.eCharacterElement nextBossElement)
         {
-            string text;
-            text = string.Format("Your reward after finish chapter {0}", currentChapter);
-            CurrentChapterText.text = text;
+            CurrentChapterText.text = string.Format("Your reward after finish chapter {0}", currentChapter);
             BossElementImage.sprite = ResourceManager.Load<Sprite>(string.Format("Assets/Resources_Asset/Common/Image/Elements/{0}.png", ((int)nextBossElement)));
 
             foreach (var reward in rewardEarneds)

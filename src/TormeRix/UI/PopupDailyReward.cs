@@ -26,8 +26,7 @@ namespace TormeRix.UI
 			// Thirty slots for a 30-day calendar; InitUI indexes them by reward position, so a
 			// reward list longer than 30 would overflow.
 			for(int i = 0; i < 30; i++) {
-				var item = Instantiate<GameObject>(UIDailyRewardTemplate, ScrollContent).GetComponent<DailyRewardItem>();
-				mItemsList.Add(item);
+				mItemsList.Add(Instantiate<GameObject>(UIDailyRewardTemplate, ScrollContent).GetComponent<DailyRewardItem>());
 			}
             UIDailyRewardTemplate.SetActive(false);
 			// Listeners are added here, and Start runs once, so each button gets one handler.
@@ -141,8 +140,8 @@ namespace TormeRix.UI
 				} else {
 					// The "PopupOk" popup is cast to PopupYesNo, so its prefab must carry that
 					// component.
-					PopupYesNo ad = (PopupYesNo)SingletonMono<PopUpManager>.instance.PushPopup("PopupOk");
-					ad.Init("Dont have Video! Please check your internet connection.", null);
+					PopupYesNo popup = (PopupYesNo)SingletonMono<PopUpManager>.instance.PushPopup("PopupOk");
+					popup.Init("Dont have Video! Please check your internet connection.", null);
 				}
             });
 
@@ -228,9 +227,9 @@ namespace TormeRix.UI
 
 			// Splits seconds into h:m:s, e.g. 3725.4 gives 01:02:05.
 			int hour = (int)(mRemainTime / 3600);
-			int minus = (int)(mRemainTime / 60) % 60;
-			int seconds = (int)(mRemainTime - hour * 3600 - minus * 60);
-			mRemainTimeText.text = string.Format("{0:00}:{1:00}:{2:00}", hour, minus, seconds);
+			int minutes = (int)(mRemainTime / 60) % 60;
+			int seconds = (int)(mRemainTime - hour * 3600 - minutes * 60);
+			mRemainTimeText.text = string.Format("{0:00}:{1:00}:{2:00}", hour, minutes, seconds);
 		}
     }
 }
