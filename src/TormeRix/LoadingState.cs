@@ -140,11 +140,11 @@ namespace TormeRix
 			float diff = Time.realtimeSinceStartup - mLoadingTime;
 
 			// The label changes with elapsed time, not with real progress.
-			if (diff < ((float)1.5))
+			if (diff < 1.5f)
 			{
 				LoadingTextTemplate = "Loading Character Data";
 			}
-			else if (diff < (float)3.0)
+			else if (diff < 3.0f)
 			{
 				LoadingTextTemplate = "Loading Menu Data";
 			}
@@ -162,17 +162,17 @@ namespace TormeRix
 			{
 				case 0:
 				default:
-					LoadingText.text = LoadingTextTemplate + ".  " + ((int)mCurrentPercent).ToString() + "%";
+					LoadingText.text = LoadingTextTemplate + ".  " + mCurrentPercent.ToString() + "%";
 					mDotCount = 1;
 					break;
 
 				case 1:
-					LoadingText.text = LoadingTextTemplate + ".. " + ((int)mCurrentPercent).ToString() + "%";
+					LoadingText.text = LoadingTextTemplate + ".. " + mCurrentPercent.ToString() + "%";
 					mDotCount = 2;
 					break;
 
 				case 2:
-					LoadingText.text = LoadingTextTemplate + "..." + ((int)mCurrentPercent).ToString() + "%";
+					LoadingText.text = LoadingTextTemplate + "..." + mCurrentPercent.ToString() + "%";
 					mDotCount = 0;
 					break;
 			}
@@ -270,7 +270,7 @@ namespace TormeRix
 				foreach (string packageKey in mLoadCustom.Keys) {
 					// Entries with no asset names are skipped, though their bundles are still
 					// downloaded above.
-					string[] loadAssetNames = (string[])mLoadCustom [packageKey];
+					string[] loadAssetNames = mLoadCustom [packageKey];
 					if (loadAssetNames == null || loadAssetNames.Length == 0)
 						continue;
 
@@ -289,11 +289,11 @@ namespace TormeRix
 			// first real opening does not stall.
 			if (LoadingState.sHardCodeLoad == true) {
 				LoadingState.sHardCodeLoad = false;
-			    GameObject tempobj = SingletonMono<PopUpManager>.instance.PushPopup("PopupHeroInfo", null).gameObject;
+			    GameObject warmUpPopup = SingletonMono<PopUpManager>.instance.PushPopup("PopupHeroInfo", null).gameObject;
 				yield return waitTime;
 				SingletonMono<PopUpManager>.instance.PopPopup (false);
 
-			    tempobj = SingletonMono<PopUpManager>.instance.PushPopup("PopupAllShop", null).gameObject;
+			    warmUpPopup = SingletonMono<PopUpManager>.instance.PushPopup("PopupAllShop", null).gameObject;
 				yield return waitTime;
 				SingletonMono<PopUpManager>.instance.PopPopup (false);
 			}
