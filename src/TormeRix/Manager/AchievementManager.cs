@@ -60,14 +60,14 @@ namespace TormeRix.Manager
             AchievementData data = mData[id];
             AchievementInfo info = ConfigManager.instance.mConfigAchievement.GetConfig(id);
 
-            long requi = info.GetRequirement(data.ClaimedLevel);
+            long requirement = info.GetRequirement(data.ClaimedLevel);
             // True when the current level was already claimable before this add, so the notice is
             // raised only on the transition into claimable.
-            bool show = data.ClaimedLevel < info.MaxLevel && !(data.CurrentPoint < requi);
+            bool wasClaimable = data.ClaimedLevel < info.MaxLevel && !(data.CurrentPoint < requirement);
             // Progress keeps growing past the requirement; claiming does not reset it.
             mData[id].CurrentPoint += num;
 
-            if (!show && data.ClaimedLevel < info.MaxLevel && data.CurrentPoint >= requi)
+            if (!wasClaimable && data.ClaimedLevel < info.MaxLevel && data.CurrentPoint >= requirement)
             {
                 BattleHUD_TopRight.instance.AchievementNotice.SetActive(true);
                 BattleHUD_TopRight.instance.OnNoticeUpdated();
@@ -110,11 +110,11 @@ namespace TormeRix.Manager
 
             if (num > data.CurrentPoint)
             {
-                long requi = info.GetRequirement(data.ClaimedLevel);
-                bool show = data.ClaimedLevel < info.MaxLevel && !(data.CurrentPoint < requi);
+                long requirement = info.GetRequirement(data.ClaimedLevel);
+                bool wasClaimable = data.ClaimedLevel < info.MaxLevel && !(data.CurrentPoint < requirement);
                 data.CurrentPoint = num;
 
-                if (!show && data.ClaimedLevel < info.MaxLevel && data.CurrentPoint >= requi)
+                if (!wasClaimable && data.ClaimedLevel < info.MaxLevel && data.CurrentPoint >= requirement)
                 {
                     BattleHUD_TopRight.instance.AchievementNotice.SetActive(true);
                     BattleHUD_TopRight.instance.OnNoticeUpdated();
