@@ -184,16 +184,16 @@ namespace TormeRix.Manager
                     if (give)
                     {
                         // Picks one hero uniformly by position in enumeration order.
-                        int num1 = UnityEngine.Random.Range(0, Singleton<HeroesManager>.instance.Heroes.Values.Count);
-                        int count1 = 0;
+                        int pickedIndex = UnityEngine.Random.Range(0, Singleton<HeroesManager>.instance.Heroes.Values.Count);
+                        int index = 0;
                         foreach (HeroLogic h in Singleton<HeroesManager>.instance.Heroes.Values)
                         {
-                            if (count1 == num1)
+                            if (index == pickedIndex)
                             {
                                 h.GainRelic(mRewardMultiplier[rewardId]);
                                 break;
                             }
-                            ++count1;
+                            ++index;
                         }
                     }
                     return mRewardMultiplier[rewardId];
