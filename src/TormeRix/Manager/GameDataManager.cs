@@ -410,23 +410,23 @@ namespace TormeRix.Manager
                 case "BeastPiece":
                     // Hero slots 0 to 4 follow the piece names in this order: Beast, Mermaid,
                     // Jack, Cat, Alad.
-                    Singleton<HeroesManager>.instance.GetCreatedHero(0).GainRelic(Mathf.RoundToInt(value.ToFloat()));
+                    Singleton<HeroesManager>.instance.GetCreatedHero((int)SpecialHeroes.Barbaros).GainRelic(Mathf.RoundToInt(value.ToFloat()));
                     break;
 
                 case "MermaidPiece":
-                    Singleton<HeroesManager>.instance.GetCreatedHero(1).GainRelic(Mathf.RoundToInt(value.ToFloat()));
+                    Singleton<HeroesManager>.instance.GetCreatedHero((int)SpecialHeroes.Mermaid).GainRelic(Mathf.RoundToInt(value.ToFloat()));
                     break;
 
                 case "JackPiece":
-                    Singleton<HeroesManager>.instance.GetCreatedHero(2).GainRelic(Mathf.RoundToInt(value.ToFloat()));
+                    Singleton<HeroesManager>.instance.GetCreatedHero((int)SpecialHeroes.Jack).GainRelic(Mathf.RoundToInt(value.ToFloat()));
                     break;
 
                 case "CatPiece":
-                    Singleton<HeroesManager>.instance.GetCreatedHero(3).GainRelic(Mathf.RoundToInt(value.ToFloat()));
+                    Singleton<HeroesManager>.instance.GetCreatedHero((int)SpecialHeroes.Kitty).GainRelic(Mathf.RoundToInt(value.ToFloat()));
                     break;
 
                 case "AladPiece":
-                    Singleton<HeroesManager>.instance.GetCreatedHero(4).GainRelic(Mathf.RoundToInt(value.ToFloat()));
+                    Singleton<HeroesManager>.instance.GetCreatedHero((int)SpecialHeroes.Aladdin).GainRelic(Mathf.RoundToInt(value.ToFloat()));
                     break;
 
                 case "CommonEquip":
@@ -741,7 +741,7 @@ namespace TormeRix.Manager
 
             int vertical = 4;
             int horizontal = 10;
-            int ind = horizontal * vertical;
+            int coinCount = horizontal * vertical;
 
             // Worked example: EnemyGold 50 and difficulty 3 give 503 × 20 = 10060 gold. Divided
             // over 40 coins, that is 251.5 each. Each coin below is created with 252.5, and the
@@ -756,14 +756,14 @@ namespace TormeRix.Manager
                 gold *= (BigInteger)(1 + (gainAmount / 100f));
             }
 
-            gold = gold / ind;
+            gold = gold / coinCount;
 
             float widthGoldArea = Singleton<StagesManager>.instance.mGoldArea[1].x - Singleton<StagesManager>.instance.mGoldArea[0].x;
             float heightGoldArea = Singleton<StagesManager>.instance.mGoldArea[1].y - Singleton<StagesManager>.instance.mGoldArea[0].y;
 
             Vector3 pos = Vector3.zero;
 
-            for (int i = 0; i < ind; i++)
+            for (int i = 0; i < coinCount; i++)
             {
                 // The coins form a 10 × 4 grid inside mGoldArea. Columns sit at 1/11 to 10/11 of
                 // the width and rows at 1/5 to 4/5 of the height, each jittered by up to ±1 unit.
@@ -775,7 +775,7 @@ namespace TormeRix.Manager
                 CoinLogic.CreateCoin("Assets/Resources_Asset/Common/Image/Item/coin_drop.png", gold + 1, pos + new Vector3(0, 10f), pos, -1);
             }
 
-            mDiamondSkillText = (gold * ind).ToDisplayString() + " Golds rain on you!";
+            mDiamondSkillText = (gold * coinCount).ToDisplayString() + " Golds rain on you!";
             OnDiamondSkillTrigger(null, "  " + mDiamondSkillText + "  ");
             callback();
             
@@ -815,7 +815,7 @@ namespace TormeRix.Manager
 
         public void DiamondSkill_Auto(CustomDelegate.void_None callback)
         {
-            if (GetModeData(0)[-1].Level >= Auto_UnlockLevel
+            if (GetModeData(GameMode.CLASSIC)[HeroType.Main].Level >= Auto_UnlockLevel
                 && (mData.FreeAuto > 0
                     || mData.Gem >= Auto_Price))
             {
@@ -841,7 +841,7 @@ namespace TormeRix.Manager
             {
                 // Having enough level but too few gems returns silently here. Only the level lock
                 // shows a message.
-                if (GetModeData(0)[-1].Level < Auto_UnlockLevel)
+                if (GetModeData(GameMode.CLASSIC)[HeroType.Main].Level < Auto_UnlockLevel)
                 {
                     var popup = SingletonMono<PopUpManager>.instance.PushPopup("PopupOk", null);
                     (popup as PopupYesNo).Init("This skill will unlock at level " + Auto_UnlockLevel, null);
@@ -962,7 +962,7 @@ namespace TormeRix.Manager
 
         public void DiamondSkill_GodSpeed(CustomDelegate.void_None callback)
         {
-            if (GetModeData(0)[-1].Level >= GodSpeed_UnlockLevel
+            if (GetModeData(GameMode.CLASSIC)[HeroType.Main].Level >= GodSpeed_UnlockLevel
                 && (mData.FreeGodSpeed > 0
                     || mData.Gem >= GodSpeed_Price))
             {
@@ -986,7 +986,7 @@ namespace TormeRix.Manager
             }
             else
             {
-                if (GetModeData(0)[-1].Level < GodSpeed_UnlockLevel)
+                if (GetModeData(GameMode.CLASSIC)[HeroType.Main].Level < GodSpeed_UnlockLevel)
                 {
                     var popup = SingletonMono<PopUpManager>.instance.PushPopup("PopupOk", null);
                     (popup as PopupYesNo).Init("This skill will unlock at level " + GodSpeed_UnlockLevel, null);
