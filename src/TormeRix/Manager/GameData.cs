@@ -164,16 +164,16 @@ namespace TormeRix.Manager
             Difficult = 1;
 
             ModeProgress = new ModeProgressDictionary();
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < (int)StagesManager.GameModeType.COUNT; i++)
             {
                 ModeProgress[i] = new GameModeDataDictionary();
             }
 
-            GameModeData default_model = new GameModeData();
-            default_model.Level = 1;
-            default_model.Wave = 0;
+            GameModeData defaultModeData = new GameModeData();
+            defaultModeData.Level = 1;
+            defaultModeData.Wave = 0;
 
-            ModeProgress[0][-1] = default_model;
+            ModeProgress[GameMode.CLASSIC][HeroType.Main] = defaultModeData;
 
             AutoSkillTime = 0;
             GodSpeedSkillTime = 0;
