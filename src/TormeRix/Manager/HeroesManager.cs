@@ -53,10 +53,10 @@ namespace TormeRix.Manager
             {
                 if (mData.HeroDataList.Find(x => x.HeroID == heroId) == null)
                 {
-                    HeroStat heroLogic = new HeroStat();
-                    heroLogic.HeroID = heroId;
+                    HeroStat heroStat = new HeroStat();
+                    heroStat.HeroID = heroId;
 
-                    mData.HeroDataList.Add(heroLogic);
+                    mData.HeroDataList.Add(heroStat);
 
                     bAddFirst = true;
                 }
@@ -78,13 +78,13 @@ namespace TormeRix.Manager
                 mCurrentLeaderHeroID = mData.HeroDataList[0].HeroID;
             }
 
-            if (!mData.HeroDataList.Exists(x => x.HeroID == 5))
+            if (!mData.HeroDataList.Exists(x => x.HeroID == (int)SpecialHeroes.Santa))
             {
-                HeroStat heroLogic = new HeroStat();
-                heroLogic.HeroID = 5;
-                heroLogic.EvolutionLevel = -1;
+                HeroStat heroStat = new HeroStat();
+                heroStat.HeroID = (int)SpecialHeroes.Santa;
+                heroStat.EvolutionLevel = -1;
 
-                mData.HeroDataList.Add(heroLogic);
+                mData.HeroDataList.Add(heroStat);
             }
 
             int heroSlot = 0;
@@ -287,9 +287,9 @@ namespace TormeRix.Manager
             return mHeroes.ContainsKey(heroID);
         }
 
-        public void SetLeaderHero(params object[] agrs)
+        public void SetLeaderHero(params object[] args)
         {
-            int newLeaderHeroID = (int)agrs[1];
+            int newLeaderHeroID = (int)args[1];
 
             if (!mHeroes.ContainsKey(newLeaderHeroID) || newLeaderHeroID == mCurrentLeaderHeroID || newLeaderHeroID < 0)
                 return;
@@ -330,7 +330,7 @@ namespace TormeRix.Manager
             }
         }
 
-        public void BuyNextHero(object[] agrs, bool skipEvent = false)
+        public void BuyNextHero(object[] args, bool skipEvent = false)
         {
             bool isBought = false;
             
@@ -339,7 +339,7 @@ namespace TormeRix.Manager
                 isBought = false;
 
                 if (mNextHero2Unlock != null && mNextHero2Unlock.Count > 0 && mNextHero2Unlock[0].CharacterInfo.UnlockPrice >= 0
-                && mNextHero2Unlock[0].CharacterInfo.UnlockPrice <= (int)agrs[0])
+                && mNextHero2Unlock[0].CharacterInfo.UnlockPrice <= (int)args[0])
                 {
                     HeroLogic heroLogic = mNextHero2Unlock[0];
                     mHeroes[heroLogic.CharacterInfo.id] = heroLogic;
