@@ -67,10 +67,8 @@ namespace TormeRix.Manager {
 
         public void RemoveQuest()
         {
-            var questsList = mData.mDailyQuests;
-            var quest = questsList.Values;
-            foreach (var q in quest)
-                q.UnRegister(Quest.AllQuest);
+            foreach (var quest in mData.mDailyQuests.Values)
+                quest.UnRegister(Quest.AllQuest);
 
             mData.mDailyQuests.Clear();
         }
@@ -89,20 +87,19 @@ namespace TormeRix.Manager {
             for (var type = QuestType.DAILY_QUEST_SKILL_TYPE; type < QuestType.NUM; ++type)
                 allType.Add(type);
 
-            var questList = mData.mDailyQuests;
-            foreach (var currentQuest in questList.Values)
+            foreach (var currentQuest in mData.mDailyQuests.Values)
             {
                 allType.Remove(ConfigManager.instance.mConfigQuests.GetConfig(currentQuest.mId).type);
             }
 
             // Range(0, 10) gives 0..9: 0-5 easy (60%), 6-8 normal (30%), 9 hard (10%).
-            int rd = UnityEngine.Random.Range(0, 10);
-            QuestDifficult diff = QuestDifficult.NORMAL;
+            int roll = UnityEngine.Random.Range(0, 10);
+            QuestDifficult difficulty = QuestDifficult.NORMAL;
 
-            if (rd == 9)
-                diff = QuestDifficult.HARD;
-            else if (rd <= 5)
-                diff = QuestDifficult.EASY;
+            if (roll == 9)
+                difficulty = QuestDifficult.HARD;
+            else if (roll <= 5)
+                difficulty = QuestDifficult.EASY;
 
             List<int> possibleQuest = new List<int>();
             foreach (var type in allType)
@@ -110,17 +107,17 @@ namespace TormeRix.Manager {
                 var questOfType = ConfigManager.instance.mConfigQuests.GetConfig(type);
                 foreach (var quest in questOfType)
                 {
-                    if (quest.difficulty == (int)diff)
+                    if (quest.difficulty == (int)difficulty)
                         possibleQuest.Add(quest.id);
                 }
             }
 
             // With no matching quest, Range(0, 0) returns 0 and the indexing throws; the refill
             // loops need the config to have a quest of every difficulty for each remaining type.
-            rd = UnityEngine.Random.Range(0, possibleQuest.Count);
+            roll = UnityEngine.Random.Range(0, possibleQuest.Count);
             // Keyed by config id, so rolling an id already held would overwrite it and the count
             // would not grow.
-            mData.mDailyQuests[possibleQuest[rd]] = AddQuest(possibleQuest[rd]);
+            mData.mDailyQuests[possibleQuest[roll]] = AddQuest(possibleQuest[roll]);
         }
 
         public Quest AddQuest(int id) {
