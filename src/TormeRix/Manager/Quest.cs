@@ -41,9 +41,7 @@ namespace TormeRix.Manager
 		/// </summary>
 		public void Register()
 		{
-			ConfigManager config = ConfigManager.instance;
-				
-			var quest = config.mConfigQuests.GetConfig(mId).quest;
+			var quest = ConfigManager.instance.mConfigQuests.GetConfig(mId).quest;
 			// Walks a copy of the keys, since capping or zeroing a count writes to the dictionary.
 			foreach(var objective in new List<string>(mObjectives.Keys))
 			{
