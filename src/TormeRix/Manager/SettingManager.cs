@@ -176,8 +176,8 @@ namespace TormeRix.Manager
 		{
 			// Grows the array when it is shorter than the hero count, keeping the notices already
 			// stored.
-			if (mData.HeroNotices == null || mData.HeroNotices.Length == 0 || mData.HeroNotices.Length < (int)HeroType.MAX)
-				Array.Resize(ref mData.HeroNotices, (int)HeroType.MAX);
+			if (mData.HeroNotices == null || mData.HeroNotices.Length == 0 || mData.HeroNotices.Length < HeroType.MAX)
+				Array.Resize(ref mData.HeroNotices, HeroType.MAX);
 			
 			if (mData.HeroNotices[heroId] == null)
 				mData.HeroNotices[heroId] = new GameSetting.HeroNoticesDictionary();
