@@ -297,22 +297,22 @@ namespace TormeRix.Manager
 
         void RequestLoadData(string nextmap, List<string> enemylist, bool startLoading = true)
         {
-            string MapPackName = "";
+            string mapPackName = "";
             switch (nextmap)
             {
                 case "FOREST":
                 default:
-                    MapPackName = TapGlobalConfig.AssetBundles_BG_Forest;
+                    mapPackName = TapGlobalConfig.AssetBundles_BG_Forest;
                     break;
                 case "SEA":
-                    MapPackName = TapGlobalConfig.AssetBundles_BG_Sea;
+                    mapPackName = TapGlobalConfig.AssetBundles_BG_Sea;
                     break;
                 case "MOUNTAIN":
                 case "DESERT":
-                    MapPackName = TapGlobalConfig.AssetBundles_BG_Sky;
+                    mapPackName = TapGlobalConfig.AssetBundles_BG_Sky;
                     break;
                 case "CASTLE":
-                    MapPackName = TapGlobalConfig.AssetBundles_BG_Tower;
+                    mapPackName = TapGlobalConfig.AssetBundles_BG_Tower;
                     break;
             }
             // The enemy bundle gets every prefab path for the 20-level block, and the map's bundle
@@ -323,12 +323,12 @@ namespace TormeRix.Manager
             {
               { TapGlobalConfig.AssetBundles_Common_Enemy, enemylist.ToArray() },
             };
-            var mathi = new string[mMapDataMapping[nextmap].Length];
-            for (int i = 0; i < mathi.Length; i++)
+            var mapImagePaths = new string[mMapDataMapping[nextmap].Length];
+            for (int i = 0; i < mapImagePaths.Length; i++)
             {
-              mathi[i] = mMapDataMapping[nextmap][i] + ".png";
+              mapImagePaths[i] = mMapDataMapping[nextmap][i] + ".png";
             }
-            customList[MapPackName] = mathi;
+            customList[mapPackName] = mapImagePaths;
             if (startLoading)
             {
                 SingletonMono<SettingManager>.instance.TriggerSaveToCloud();
@@ -655,13 +655,13 @@ namespace TormeRix.Manager
                     info.MapName = chapterReward.ChapterLand;
                     info.ChapterID = chapterReward.Chapter;
 
-                    var split = GetEnemyList(info.MapName);
+                    var enemyNames = GetEnemyList(info.MapName);
                     {
-                        info.EnemyList = new int[split.Length];
-                        for (var i = 0; i < split.Length; ++i)
+                        info.EnemyList = new int[enemyNames.Length];
+                        for (var i = 0; i < enemyNames.Length; ++i)
                         {
                             var enemy = Singleton<ConfigManager>.instance.mConfigEnemies.GetConfigByName(
-                                split[i].TrimStart()
+                                enemyNames[i].TrimStart()
                             );
 
 
@@ -673,7 +673,7 @@ namespace TormeRix.Manager
                             }
                             else
                             {
-                                Debug.LogError("Could not parse enemy name: " + split[i]);
+                                Debug.LogError("Could not parse enemy name: " + enemyNames[i]);
                             }
                         }
                     }
@@ -681,25 +681,25 @@ namespace TormeRix.Manager
                     // Boss stages use the chapter's main boss. All other stages get a mini boss
                     // picked by level modulo the map's mini-boss list, so the same level always
                     // gets the same mini boss.
-                    split = chapterReward.IsMainBossStage(level)
+                    enemyNames = chapterReward.IsMainBossStage(level)
                         ? new[] {chapterReward.MainBossName}
                         : new[]
                         {
                             GetUnchangeRandomMiniBoss(level, GetMiniBossList(chapterReward.ChapterLand))
                         };
                     {
-                        info.BossList = new int[split.Length];
-                        for (var i = 0; i < split.Length; ++i)
+                        info.BossList = new int[enemyNames.Length];
+                        for (var i = 0; i < enemyNames.Length; ++i)
                         {
                             var enemy = Singleton<ConfigManager>.instance.mConfigEnemies.GetConfigByName(
-                                split[i].TrimStart());
+                                enemyNames[i].TrimStart());
 
                             if (enemy != null)
                             {
                                 info.BossList[i] = enemy.id;
                                 info.PrefabRequirement.Add(enemy.PrefabPath);
                             }
-                            else if (split[i].TrimStart() == "GENERATEMIRRORBOSS")
+                            else if (enemyNames[i].TrimStart() == "GENERATEMIRRORBOSS")
                             {
                                 int index = 0;
                                 // This finds the first locked hero from index 1 to 4. If all are
@@ -753,7 +753,7 @@ namespace TormeRix.Manager
                             }
                             else
                             {
-                                Debug.LogError("Could not parse enemy name: " + split[i]);
+                                Debug.LogError("Could not parse enemy name: " + enemyNames[i]);
                             }
                         }
                     }
