@@ -238,9 +238,9 @@ namespace TormeRix.Manager
             HeroLogic hero = HeroesManager.instance.GetCreatedHero(heroID);
             if (hero == null) 
             {
-                var curPackList = new List<HeroLogic>(HeroesManager.instance.Heroes.Values);
-                var rand = Random.Range(0, curPackList.Count);
-                hero = curPackList[rand];
+                var heroes = new List<HeroLogic>(HeroesManager.instance.Heroes.Values);
+                var rand = Random.Range(0, heroes.Count);
+                hero = heroes[rand];
                 heroID = (hero.CharacterStat as HeroStat).HeroID;
             }
 
@@ -327,12 +327,12 @@ namespace TormeRix.Manager
             // loop stops once it runs out.
             while (remain > 0 && coinValue > 0)
             {
-                var beenSplit = coinValue / remain;
+                var pileValue = coinValue / remain;
                 remain--;
-                if (beenSplit < 1)
-                    beenSplit = 1;
-                coinValue -= beenSplit;
-                SpawnReward("Assets/Resources_Asset/Common/Image/Item/coin_drop.png", beenSplit,
+                if (pileValue < 1)
+                    pileValue = 1;
+                coinValue -= pileValue;
+                SpawnReward("Assets/Resources_Asset/Common/Image/Item/coin_drop.png", pileValue,
                             enemy.transform.position, isBoss);
             }
 
@@ -346,20 +346,20 @@ namespace TormeRix.Manager
         }
 
         /// <summary>
-        /// Lays num coins on an X_NUM by Y_NUM grid inside mGoldArea with up to one unit of jitter.
+        /// Lays X_NUM * Y_NUM coins on a grid inside mGoldArea with up to one unit of jitter.
         /// X_NUM or Y_NUM of zero divides by zero.
         /// </summary>
         public void SpawnGoldRain(BigInteger totalGold, int X_NUM, int Y_NUM)
         {
-            int num = X_NUM * Y_NUM;
+            int coinCount = X_NUM * Y_NUM;
             var goldValue = totalGold;
             // Integer division; each coin gets value + 1, so e.g. 100 over 3x3 gives 9 coins of
             // 12.
-            goldValue /= num;
+            goldValue /= coinCount;
             float width = StagesManager.instance.mGoldArea[1].x - StagesManager.instance.mGoldArea[0].x;
             float height = StagesManager.instance.mGoldArea[1].y - StagesManager.instance.mGoldArea[0].y;
             Vector3 fromPos = Vector3.zero;
-            for (int i = 0; i < num; ++i)
+            for (int i = 0; i < coinCount; ++i)
             {
                 fromPos.x = StagesManager.instance.mGoldArea[0].x + width / (X_NUM + 1) * (i % X_NUM + 1) + Random.Range(-1f, 1f);
                 fromPos.y = StagesManager.instance.mGoldArea[0].y + height / (Y_NUM + 1) * (i / X_NUM + 1) + Random.Range(-1f, 1f);
@@ -444,31 +444,31 @@ namespace TormeRix.Manager
         /// </summary>
         public bool InstantKill()
         {
-            bool ret = false;
+            bool anyKilled = false;
             if (mEnemyRemain > 0)
             {
                 SpawnReward("Assets/Resources_Asset/Common/Image/Item/coin_drop.png", StagesManager.instance.EnemyGold * mEnemyRemain, StagesManager.instance.GetMapPos(5));
                 mEnemyRemain = 0;
-                ret = true;
+                anyKilled = true;
             }
 
             lock (mEnemies)
             {
-                var curPack = mEnemies.ToArray();
-                for (int i = 0; i < curPack.Length; ++i)
+                var enemies = mEnemies.ToArray();
+                for (int i = 0; i < enemies.Length; ++i)
                 {
-                    if (curPack[i] != null && curPack[i].CanBeAttacked())
+                    if (enemies[i] != null && enemies[i].CanBeAttacked())
                     {
-                        TimeEffect.SpawnLighting(curPack[i].transform.position);
+                        TimeEffect.SpawnLighting(enemies[i].transform.position);
                         // Deals damage equal to max hp, so a full kill passes through the normal
                         // death path.
-                        curPack[i].ApplyDamage(new Damage(curPack[i].GetMaxHP(), Damage.eDamageType.EDT_Normal, eCharacterElement.ECE_NONE, true, false));
-                        ret = true;
+                        enemies[i].ApplyDamage(new Damage(enemies[i].GetMaxHP(), Damage.eDamageType.EDT_Normal, eCharacterElement.ECE_NONE, true, false));
+                        anyKilled = true;
                     }
                 }
             }
 
-            return ret;
+            return anyKilled;
         }
 
         public CharacterLogic GetTarget()
