@@ -79,7 +79,7 @@ namespace TormeRix.GameState
             StagesManager.GameModeInfo gameMode = new StagesManager.GameModeInfo();
             gameMode.Type = StagesManager.GameModeType.NORMAL;
             // Key -1 of the mode data is used as the entry for the normal mode.
-            gameMode.Data = SingletonMono<GameDataManager>.instance.GetModeData((int)gameMode.Type)[-1];
+            gameMode.Data = SingletonMono<GameDataManager>.instance.GetModeData((int)gameMode.Type)[HeroType.Main];
 
             Singleton<StagesManager>.instance.Load(gameMode, SingletonMono<GameDataManager>.instance.GetCurrentLevel());
 

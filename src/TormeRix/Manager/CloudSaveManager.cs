@@ -103,7 +103,7 @@ namespace TormeRix.Manager
                                     UIManager.instance.ConfictDataDialog.SetActive(true);
                                     // The dialog shows progress from ModeProgress[0][-1], gold and
                                     // gems of the cloud copy so the player can choose.
-                                    UIManager.instance.ConfictDataDialog.GetComponent<PopupLoadCloudSave>().Init(cloudData.ModeProgress[0][-1].Level,cloudData.Gold, cloudData.Gem, ResolveConflict);
+                                    UIManager.instance.ConfictDataDialog.GetComponent<PopupLoadCloudSave>().Init(cloudData.ModeProgress[GameMode.CLASSIC][HeroType.Main].Level,cloudData.Gold, cloudData.Gem, ResolveConflict);
                                 }
                                 else
                                 {
