@@ -668,9 +668,9 @@ namespace TormeRix.Config
 			this.RebuildIndexField<int>("id");
             this.RebuildIndexField<QuestType>("type");
 			// Fills each quest's placeholders from its own quest values, once per load.
-			foreach(var itr in this.records)
+			foreach(var questInfo in this.records)
 			{
-				itr.UpdateDescriptionText();
+				questInfo.UpdateDescriptionText();
 			}
 		}
 
