@@ -78,13 +78,13 @@ namespace TormeRix.Manager
                 mCurrentLeaderHeroID = mData.HeroDataList[0].HeroID;
             }
 
-            if (!mData.HeroDataList.Exists(x => x.HeroID == (int)SpecialHeroes.Santa))
+            if (!mData.HeroDataList.Exists(x => x.HeroID == 5))
             {
-                HeroStat heroStat = new HeroStat();
-                heroStat.HeroID = (int)SpecialHeroes.Santa;
-                heroStat.EvolutionLevel = -1;
+                HeroStat heroLogic = new HeroStat();
+                heroLogic.HeroID = 5;
+                heroLogic.EvolutionLevel = -1;
 
-                mData.HeroDataList.Add(heroStat);
+                mData.HeroDataList.Add(heroLogic);
             }
 
             int heroSlot = 0;
